@@ -1,0 +1,16 @@
+using WeldaTix.Model.Card;
+using WeldaTix.Model.Utilities;
+using WeldaTix.Utilities;
+
+namespace WeldaTix.Model.AnalysisFeedback
+{
+    public class Feedback
+    {
+        public FeedbackKind Kind { get; set; }
+        /// <summary>
+        /// Assessment and Reason are optional and may be null.
+        /// </summary>
+        public Assessment? Assessment { get; set; }
+        public string? Reason { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace WeldaTix.Model.Utilities;
+
+public interface IHasher
+{
+    string Hash(string input);
+}

@@ -1,0 +1,28 @@
+using Microsoft.Win32;
+using WeldaTix.Model.Enum;
+using WeldaTix.Model.Forme;
+using System.Windows;
+using System.Windows.Controls;
+using WeldaTix.Model;
+using WeldaTix.View.ReleveView.OutilsView;
+using WeldaTix.ViewModel;
+using WeldaTix.ViewModel.VMReleve;
+
+namespace WeldaTix.View.ReleveView
+{
+    /// <summary>
+    /// Logique d'interaction pour FenetreReleveView.xaml
+    /// </summary>
+    public partial class FenetreReleveView : UserControl
+    {
+        /// <summary>
+        /// Builds the image view: the canvas sits in a Viewbox in the first column and the palette
+        /// selector in an Auto-width second column.
+        /// </summary>
+        public FenetreReleveView()
+        {
+            InitializeComponent();
+        }
+
+    }
+}
