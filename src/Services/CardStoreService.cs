@@ -5,8 +5,6 @@ using Newtonsoft.Json;
 using WeldaTix.ApplicationLayer.Services.HttpService;
 using WeldaTix.Services;
 using WeldaTix.Model.Card;
-using WeldaTix.Model.Cameras;
-using learnRestApi.ApplicationLayer.Services.ApiHelper;
 using Infralution.Localization.Wpf;
 
 namespace WeldaTix.Services

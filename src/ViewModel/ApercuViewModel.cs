@@ -17,7 +17,6 @@ using WeldaTix.Model.Images;
 using WeldaTix.Model.Helpers;
 using Microsoft.Win32;
 using OxyPlot.Wpf;
-using WeldaTix.ViewModel.ReleveEtImage;
 using WeldaTix.View.ReleveView;
 
 namespace WeldaTix.ViewModel

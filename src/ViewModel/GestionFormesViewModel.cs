@@ -1,4 +1,3 @@
-using WeldaTix.Model.Temperature;
 using WeldaTix.ViewModel.Releve.FormesViewModel;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using WeldaTix.ViewModel.Releve.StreamingViewModel;

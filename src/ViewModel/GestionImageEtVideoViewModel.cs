@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using System.IO;
 using WPF.MDI;
 using System.Windows.Media;
-using Workshop.Mediator;
 using WeldaTix.View.ReleveView;
 using System.ComponentModel;
 using System.Windows.Shapes;
@@ -24,7 +23,6 @@ using WeldaTix.ViewModel.Releve.StreamingViewModel;
 using WeldaTix.ViewModel.Converter;
 using WeldaTix.View.ReleveView.OutilsView;
 using System.Windows.Threading;
-using WeldaTix.Model.Extractions;
 using WeldaTix.Model.Rapport;
 using WeldaTix.ViewModel.Releve;
 

@@ -1,5 +1,4 @@
 using GemBox.Document;
-using GemBox.Document.Drawing;
 using GemBox.Document.Tables;
 using WeldaTix.Model.Formes;
 using WeldaTix.Model.Images;

@@ -9,9 +9,7 @@ namespace WeldaTix.ViewModel
     using System.Windows.Input;
     using System.Collections.ObjectModel;
     using WeldaTix.ViewModel.Converter;
-    using WeldaTix.ViewModel.Releve.FormesCanvas;
     using WeldaTix.ViewModel.Releve;
-    using WeldaTix.ViewModel.Releve.TabBluetooth;
     using WeldaTix.ViewModel.Rapport;
     using WeldaTix.ViewModel.Releve.ImagesViewModel;
     using WeldaTix.ViewModel.Releve.FormesViewModel;

@@ -1,6 +1,4 @@
 using WeldaTix.Model.Formes;
-using WeldaTix.Tools.Converter;
-using WeldaTix.Tools.Converter.FormesConverter;
 using WeldaTix.ViewModel;
 using WeldaTix.ViewModel.Releve.FormesViewModel;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;

@@ -1,11 +1,8 @@
-using WeldaTix.CustomException;
-using WeldaTix.Model.Capture;
 using WeldaTix.View;
 using WeldaTix.ViewModel.Releve;
 using WeldaTix.ViewModel.Releve.FormesViewModel;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using WeldaTix.ViewModel.Releve.VideoViewModel;
-using WeldaTix.ViewModel.Repertoire;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using WeldaTix.Commands.Json;
 using WeldaTix.Exceptions;
 using WeldaTix.Model.Analysis;
 using WeldaTix.Model.Card;

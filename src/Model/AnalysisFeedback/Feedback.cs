@@ -1,6 +1,5 @@
 using WeldaTix.Model.Card;
 using WeldaTix.Model.Utilities;
-using WeldaTix.Utilities;
 
 namespace WeldaTix.Model.AnalysisFeedback
 {

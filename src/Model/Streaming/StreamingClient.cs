@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using WeldaTix.Model.Images.Tools;
 using System.Windows;
 using System.Threading;
 using System.Net.NetworkInformation;

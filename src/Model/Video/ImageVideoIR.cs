@@ -8,7 +8,6 @@ namespace WeldaTix.Model.Video {
     using System.IO;
     using System.Runtime.InteropServices;
     using WeldaTix.Model.Video.Chunk;
-    using WeldaTix.Model.Operations;
     using WeldaTix.Model;
 
     class ImageVideoIR {

@@ -15,9 +15,7 @@ namespace WeldaTix.Model.Video {
     using WeldaTix.Model.Images.Chunk;
     using TextBox = System.Windows.Controls.TextBox;
     using WeldaTix.Model;
-    using WeldaTix.Model.Video.Chunk.RatioGrandeurs;
     using System.Resources;
-    using WeldaTix.Model.Operations;
     using Point = System.Drawing.Point;
     using Size = System.Windows.Size;
     using Color = System.Windows.Media.Color;

@@ -1,6 +1,5 @@
 using System;
 using WeldaTix.Model.Helpers.ResourceLoader;
-using WeldaTix.Model.MAKieme;
 
 namespace WeldaTix.Services.FriendlyMessage;
 

@@ -5,9 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
-using WeldaTix.Methodes.Debug;
 using WeldaTix.ViewModel;
-using WeldaTix.ViewModel.Files;
 
 namespace WeldaTix.Services.ImageLoader;
 

@@ -1,12 +1,9 @@
 using Microsoft.Win32;
-using WeldaTix.Model.Enum;
-using WeldaTix.Model.Forme;
 using System.Windows;
 using System.Windows.Controls;
 using WeldaTix.Model;
 using WeldaTix.View.ReleveView.OutilsView;
 using WeldaTix.ViewModel;
-using WeldaTix.ViewModel.VMReleve;
 
 namespace WeldaTix.View.ReleveView
 {

@@ -1,10 +1,6 @@
-using CamReport;
 using Infralution.Localization.Wpf;
 using WeldaTix.Model;
 using WeldaTix.ViewModel;
-using WeldaTix.ViewModel.ReleveVM;
-using WeldaTix.ViewModel.VMConnexionBluetooth;
-using WeldaTix.ViewModel.VMReleve;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows;

@@ -1,8 +1,6 @@
-using WeldaTix.ViewModel.ReleveVM;
 using System.Windows;
 using System.Windows.Controls;
 using Infralution.Localization.Wpf;
-using WeldaTix.ViewModel.VMReleve;
 
 namespace WeldaTix.View.ReleveView
 {

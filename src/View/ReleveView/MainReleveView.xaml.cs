@@ -1,6 +1,4 @@
 using WeldaTix.Model;
-using WeldaTix.Model.Bluetooth.CamBlue860;
-using WeldaTix.Model.Cam860Log;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;

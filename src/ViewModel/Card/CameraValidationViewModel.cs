@@ -1,6 +1,5 @@
 using WeldaTix.Model;
 using WeldaTix.Services;
-using WeldaTix.Services.Interfactes.Card;
 using WeldaTix.ViewModel;
 using Resources = WeldaTix.Languages.Errors;
 using System.Windows.Input;

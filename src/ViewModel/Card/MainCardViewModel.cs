@@ -5,7 +5,6 @@ using WeldaTix.ViewModel;
 using WeldaTix.Services;
 using WeldaTix.Model.Utilities;
 using WeldaTix.Model.Card;
-using WeldaTix.Model.User;
 using System;
 using System.Windows;
 using System.Windows.Input;

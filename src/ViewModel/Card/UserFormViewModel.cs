@@ -14,7 +14,6 @@ using WeldaTix.Model.Card;
 using WeldaTix.Model.Helpers.PhoneNumber;
 using WeldaTix.Model.Tooltip;
 using WeldaTix.Model.Utilities;
-using WeldaTix.Model.Utilities.Logging;
 using WeldaTix.Model.Utilities.Masker;
 using WeldaTix.Model.Verification;
 using WeldaTix.View.UserControls;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using CamOperationManager;
 using System.Globalization;
 
 namespace WeldaTix.ViewModel.Converter

@@ -6,7 +6,6 @@ namespace WeldaTix.ViewModel.Converter
 
     using System.Windows.Data;
     using System.Globalization;
-    using WeldaTix.Metier;
     using System.Linq;
     using WeldaTix.Model;
 

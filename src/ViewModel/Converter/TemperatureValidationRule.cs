@@ -4,7 +4,6 @@ namespace WeldaTix.ViewModel.Converter
     using System.Windows.Controls;
     using System.Globalization;
 
-    using WeldaTix.Metier;
     using WeldaTix.Model;
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace WeldaTix.ViewModel.Converter
 {
-    using WeldaTix.Metier;
     using System;
     using System.Globalization;
     using System.Resources;

@@ -5,7 +5,6 @@ namespace WeldaTix.ViewModel.Converter
     using System.Resources;
 
     using WeldaTix.Model;
-    using WeldaTix.Metier;
 
     /// <summary>
     /// Represents a transmittance. Transmittance can be set to any value between 0.0 and 1.0, inclusive.

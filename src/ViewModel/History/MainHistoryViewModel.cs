@@ -1,9 +1,5 @@
 using WeldaTix.Model.Analysis;
-using WeldaTix.Model.UserControls;
 using WeldaTix.Services;
-using WeldaTix.Services.Front_end_services;
-using WeldaTix.Services.Utilities;
-using WeldaTix.Model.History;
 using Infralution.Localization.Wpf;
 using System;
 using System.Windows.Input;

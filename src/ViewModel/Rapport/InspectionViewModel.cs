@@ -1,15 +1,7 @@
 using Microsoft.Win32;
 using WeldaTix.Model.Rapport;
-using WeldaTix.Resources;
-using WeldaTix.View.Process;
-using WeldaTix.View.Rapport.CreationRapport.Other;
-using WeldaTix.View.Releve.ProcessImages;
-using WeldaTix.View.Releve.Ressource_IR.Fichier_démo;
-using WeldaTix.View.Releve.Ressource_IR.Formes;
-using WeldaTix.Model.Configuration;
 using WeldaTix.Model.Formes;
 using WeldaTix.Model.Images;
-using WeldaTix.Model.Releve.ImageIR;
 using WeldaTix.ViewModel.Releve.FormesViewModel;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using System;
@@ -24,8 +16,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Point = System.Windows.Point;
 using Color = System.Drawing.Color;
-using WeldaTix.UserControls.Releve.Plage;
-using WeldaTix.View.Process.Options.Units;
 using System.Xml.Linq;
 
 namespace WeldaTix.ViewModel.Rapport

@@ -8,18 +8,14 @@ using WeldaTix.Languages;
 using WeldaTix.Model.AI;
 using WeldaTix.Model.Analysis;
 using WeldaTix.Model.Analysis.Images;
-using WeldaTix.Model.Calculs;
 using WeldaTix.Model.Card;
 using WeldaTix.Model.Utilities;
 using WeldaTix.Services;
 using WeldaTix.Services.ImageLoader;
 using WeldaTix.Model.Images;
-using WeldaTix.Model.Medium;
 using WeldaTix.View;
 using WeldaTix.View.RapportView;
 using WeldaTix.ViewModel.Converter;
-using WeldaTix.ViewModel.Conversion;
-using WeldaTix.ViewModel.Presentation;
 using WeldaTix.ViewModel.Releve;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using System;
@@ -33,7 +29,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Xceed.Wpf.AvalonDock.Layout;
 using static OxyPlot.Model;
 
 namespace WeldaTix.ViewModel.Rapport

@@ -1,7 +1,4 @@
 using WeldaTix.Model.Rapport;
-using WeldaTix.Resources;
-using WeldaTix.View.Rapport.CreationRapport;
-using WeldaTix.View.Rapport.CreationRapport.OpenSaveRAPModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,4 @@
-using WeldaTix.Model.Grandeurs;
 using WeldaTix.Model.Images;
-using WeldaTix.Outils;
-using WeldaTix.ViewModel.Autosave;
 using WeldaTix.ViewModel.Releve;
 using WeldaTix.ViewModel.Releve.FormesViewModel;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;

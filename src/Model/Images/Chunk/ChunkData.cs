@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using WeldaTix.Model;
 using WeldaTix.Model;
-using WeldaTix.Model.Décodage.Décodage_réponse;
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;

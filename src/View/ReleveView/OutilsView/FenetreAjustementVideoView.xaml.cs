@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
-using WeldaTix.Model.Enum;
 using WeldaTix.ViewModel;
 using WeldaTix.Model;
 using Microsoft.Win32;

@@ -1,4 +1,3 @@
-using Model.Documents;
 using WeldaTix.View.RapportView;
 using WeldaTix.View.RapportView.ApercuView;
 using System;

@@ -28,7 +28,6 @@ using WeldaTix.Model.Images;
 using System.Globalization;
 using WeldaTix.ViewModel.Releve.VideoViewModel;
 using WeldaTix.ViewModel.Releve.StreamingViewModel;
-using WeldaTix.ViewModel.Releve.RapportViewModel;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel
 {

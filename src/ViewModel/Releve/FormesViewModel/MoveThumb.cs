@@ -12,7 +12,6 @@ using WeldaTix.ViewModel.Releve.FormesViewModel;
 using WeldaTix.ViewModel.HistoriqueActions;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using WeldaTix.ViewModel.Releve.VideoViewModel;
-using WeldaTix.Model.Kernel;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel {
     #region MoveThumbImageFusionnee

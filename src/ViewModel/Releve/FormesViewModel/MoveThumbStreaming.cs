@@ -1,5 +1,4 @@
 using WeldaTix.Model.Formes;
-using WeldaTix.Model.Instruments;
 using WeldaTix.ViewModel.HistoriqueActions;
 using System;
 using System.Windows;

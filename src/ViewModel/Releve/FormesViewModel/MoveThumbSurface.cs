@@ -1,4 +1,3 @@
-using WeldaTix.ViewModel.MessageBox;
 using System;
 using System.Drawing.Drawing2D;
 using System.Linq;

@@ -1,4 +1,3 @@
-using WeldaTix.ViewModel.MessageBox;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using WeldaTix.Model.Formes;
-using WeldaTix.Model.Instruments;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,5 @@
 using WeldaTix.Model.Formes;
-using WeldaTix.Model.Instruments;
 using WeldaTix.ViewModel.HistoriqueActions;
-using WeldaTix.ViewModel.MessageBox;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using WeldaTix.ViewModel.HistoriqueActions;
-using WeldaTix.ViewModel.MessageBox;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,4 +1,3 @@
-using WeldaTix.ViewModel.MessageBox;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -8,7 +8,6 @@ using WeldaTix.Model.Formes;
 using WeldaTix.Model.Images;
 using WeldaTix.View.ReleveView;
 using WeldaTix.ViewModel.Converter;
-using WeldaTix.ViewModel.Releve.GestionImageEtVideoViewModel;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using WeldaTix.ViewModel.Releve.StreamingViewModel;
 using WeldaTix.ViewModel.Releve.VideoViewModel;

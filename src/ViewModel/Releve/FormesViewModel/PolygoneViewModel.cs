@@ -15,7 +15,6 @@ using WeldaTix.ViewModel.HistoriqueActions;
 using WeldaTix.Ressources;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using WeldaTix.ViewModel.Releve.VideoViewModel;
-using WeldaTix.ViewModel.TableauReleve;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel
 {

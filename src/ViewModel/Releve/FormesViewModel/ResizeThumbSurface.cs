@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Diagnostics;
 using System.Windows.Controls.Primitives;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
-using WeldaTix.ViewModel.Releve.VideoIRViewModel;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel
 {

@@ -9,7 +9,6 @@ using WeldaTix.Model.Formes;
 using WeldaTix.Model.Images;
 using WeldaTix.Model.Images.Chunk;
 using WeldaTix.View.ReleveView;
-using WeldaTix.View.ReleveView.FormesView;
 using WeldaTix.View.ReleveView.OutilsView;
 using WeldaTix.ViewModel.Converter;
 using WeldaTix.ViewModel.HistoriqueActions;

@@ -39,7 +39,6 @@ using SystemColors = System.Drawing.SystemColors;
 using TextBox = System.Windows.Controls.TextBox;
 using TreeView = System.Windows.Controls.TreeView;
 using Uri = System.Uri;
-using WeldaTix.PalettesSaveAndLoad;
 
 namespace WeldaTix.ViewModel.Releve.VideoViewModel
 {
