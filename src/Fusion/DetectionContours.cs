@@ -11,7 +11,7 @@ namespace Fusion
         #region detection de contours brute
 
         public static BitmapSource DetectionCoutoursBitmapSource(BitmapSource bmp, byte seuil,
-            Couleur couleurContour, double coefficientIntensiteContours)
+            Couleur couleurContour, double coefficientIntensiteContours = 1)
         {
             byte[] bits = ImageProcessing.GetBytesFromBitmapSource(bmp);
             int stride = ImageProcessing.GetStrideFromeBitmapSource(bmp);

@@ -4,7 +4,6 @@ using System.Windows.Media;
 
 namespace WeldaTix.Model.Images
 {
-    [Serializable]
     partial class Palette
     {
         /// <summary>

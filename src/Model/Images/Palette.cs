@@ -110,12 +110,6 @@ namespace WeldaTix.Model.Images
         #region Constructeurs
 
         /// <summary>
-        /// Every colour list below is sized from this static value at the moment an instance's
-        /// field initializers run. Changing precision later does not resize lists that already
-        /// exist.
-        /// </summary>
-        [NonSerialized()] static int precision;
-        /// <summary>
         /// Each list is replaced by InitialiserColorList through a ref argument, so this initial
         /// array only survives for palettes the constructor never builds.
         /// </summary>
@@ -333,6 +327,69 @@ namespace WeldaTix.Model.Images
             paletteNoirEtBlanc = CreateBitmap(1, 2000, 96, (drawingContext) =>
             {
                 drawingContext.DrawRectangle(linearGradientBrush, null, new Rect(0, 0, 1, 2000));
+            });
+        }
+
+        public void GenererPaletteHotAndCold()
+        {
+            LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
+            linearGradientBrush.StartPoint = new System.Windows.Point(0, 0);
+            linearGradientBrush.EndPoint = new System.Windows.Point(1, 1);
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 0, 0), 0));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 128, 128, 128), 0.5));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 0, 255), 1));
+            paletteHotAndCold = CreateBitmap(1, precision, 96, (drawingContext) =>
+            {
+                drawingContext.DrawRectangle(linearGradientBrush, null, new Rect(0, 0, 1, precision));
+            });
+        }
+
+        public void GenererPaletteNoirEtBlancFusion()
+        {
+            LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
+            linearGradientBrush.StartPoint = new System.Windows.Point(0, 0);
+            linearGradientBrush.EndPoint = new System.Windows.Point(1, 1);
+            // Grey only, as the black and white scale, but darker sooner in the cold part.
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 255), 0));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 192, 192, 192), 0.6));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 0, 0), 1));
+            paletteNoirEtBlancFusion = CreateBitmap(1, precision, 96, (drawingContext) =>
+            {
+                drawingContext.DrawRectangle(linearGradientBrush, null, new Rect(0, 0, 1, precision));
+            });
+        }
+
+        public void GenererPaletteRainbow3()
+        {
+            LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
+            linearGradientBrush.StartPoint = new System.Windows.Point(0, 0);
+            linearGradientBrush.EndPoint = new System.Windows.Point(1, 1);
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 255), 0));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 0, 0), 0.1));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 0), 0.3));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 255, 0), 0.5));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 255, 255), 0.7));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 0, 255), 0.9));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 0, 0), 1));
+            paletteRainbow3 = CreateBitmap(1, precision, 96, (drawingContext) =>
+            {
+                drawingContext.DrawRectangle(linearGradientBrush, null, new Rect(0, 0, 1, precision));
+            });
+        }
+
+        public void GenererPaletteFire()
+        {
+            LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
+            linearGradientBrush.StartPoint = new System.Windows.Point(0, 0);
+            linearGradientBrush.EndPoint = new System.Windows.Point(1, 1);
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 255), 0));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 0), 0.25));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 128, 0), 0.5));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 192, 0, 0), 0.75));
+            linearGradientBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 0, 0, 0), 1));
+            paletteFire = CreateBitmap(1, precision, 96, (drawingContext) =>
+            {
+                drawingContext.DrawRectangle(linearGradientBrush, null, new Rect(0, 0, 1, precision));
             });
         }
         #endregion

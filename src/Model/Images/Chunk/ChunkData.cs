@@ -332,9 +332,13 @@ namespace WeldaTix.Model.Images.Chunk
             }
 
             cursIsoColor = (ushort)LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursIsoColor"], 2, encodage_info);
-            cursIsoRef = (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursIsoRef"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
+            // In the 3500-byte layout the iso reference and width are 4-byte floats, read as the
+            // video database reads them.
+            cursIsoRef = origin == 1 ? LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["cursIsoRef"], 4, encodage_info)
+                : (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursIsoRef"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
             // The width is stored in two-hundredths, so a raw value of 300 gives 1.5.
-            cursIsoWidth = LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursIsoWidth"], 2, encodage_info) / 200.0f;
+            cursIsoWidth = (origin == 1 ? LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["cursIsoWidth"], 4, encodage_info)
+                : LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursIsoWidth"], 2, encodage_info)) / 200.0f;
             cursSize = LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursSize"], 2, encodage_info);
 
             cursX = LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursX"], 2, encodage_info);
@@ -390,9 +394,12 @@ namespace WeldaTix.Model.Images.Chunk
 
             dispPaletteLock = (char)LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["dispPaletteLock"], 1, encodage_info);
 
-            dispPaletteMax = (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["dispPaletteMax"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
+            // The palette bounds are 4-byte floats in the 3500-byte layout.
+            dispPaletteMax = origin == 1 ? LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["dispPaletteMax"], 4, encodage_info)
+                : (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["dispPaletteMax"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
 
-            dispPaletteMin = (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["dispPaletteMin"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
+            dispPaletteMin = origin == 1 ? LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["dispPaletteMin"], 4, encodage_info)
+                : (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["dispPaletteMin"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
 
             // The palette type is a 4-byte value cast straight to e_Palette. An out-of-range
             // number is kept as is, because C# enum casts do not check the value.

@@ -11,5 +11,6 @@ enum e_BtDeviceUse
     /// <summary>
     /// Last member counts the values above, so it must stay last.
     /// </summary>
-    NB_BT_DEV_VALUES    ///< Number of values
+    NB_BT_DEV_VALUES,   ///< Number of values
+    Bt_Not_Used = BT_DEV_UNUSED
 }

@@ -18,5 +18,6 @@ enum e_BtMeasureUse
     /// <summary>
     /// Last member counts the values above, so it must stay last.
     /// </summary>
-    NB_BT_MEAS_USE_VALUES
+    NB_BT_MEAS_USE_VALUES,
+    Bt_Measure_Not_Used = BT_MEAS_UNKNOWN	///< Empty slot
 }
