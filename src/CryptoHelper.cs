@@ -12,8 +12,8 @@ public class CryptoHelper
     {
         Env.Load(); // charge les variables du .env
 
-        var keyStr = "REPLACE_WITH_BASE64_AES_KEY";
-        var ivStr = "REPLACE_WITH_BASE64_AES_IV";
+        var keyStr = Environment.GetEnvironmentVariable("AES_KEY");
+        var ivStr = Environment.GetEnvironmentVariable("AES_IV");
 
         Key = Convert.FromBase64String(keyStr);
         IV = Convert.FromBase64String(ivStr);

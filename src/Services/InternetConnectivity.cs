@@ -9,8 +9,11 @@ namespace WeldaTix.Services
         public static async Task<bool> CheckInternetAvailabilityAsync()
         {
             // Hosts are tried in order, with a 1000 ms timeout each; the first successful reply
-            // returns true.
-            string[] hosts = { "www.google.com", "www.microsoft.com" };
+            // returns true. CAMREPORTAI_CONNECTIVITY_HOST, when set, is the only host tried.
+            string configuredHost = Environment.GetEnvironmentVariable("CAMREPORTAI_CONNECTIVITY_HOST");
+            string[] hosts = string.IsNullOrWhiteSpace(configuredHost)
+                ? new[] { "www.google.com", "www.microsoft.com" }
+                : new[] { configuredHost.Trim() };
 
             foreach (var host in hosts)
             {

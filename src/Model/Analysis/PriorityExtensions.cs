@@ -32,7 +32,7 @@ namespace WeldaTix.Model.Analysis
         /// Inverse of FromApiValue. Any enum value outside these five throws, so a value added to
         /// Priorite needs a case in both methods.
         /// </summary>
-        public static string ToApiValue(Priorite value)
+        public static string ToApiValue(this Priorite value)
         {
             switch (value)
             {

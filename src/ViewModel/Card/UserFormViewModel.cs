@@ -795,14 +795,14 @@ namespace WeldaTix.ViewModel.Card
             // Replacing User raises User and HasUser notifications. ShareMyInfo is stored as
             // TermsOfUse.
             User = new UserFormModel(
-                lastName: lastName,
-                firstName: firstName,
-                Company: company,
-                Activity: activity,
-                Address: address,
-                Phone: phoneEdited ?  PhoneNumberNormalizer.Normalize(this.Phone)  : realPhone,
-                Email: emailEdited ? Email.Trim().ToLower() : realEmail.ToLower(),
-                Consents: new ConsentsModel
+                nom: lastName,
+                prenom: firstName,
+                societe: company,
+                activite: activity,
+                address: address,
+                telephone: phoneEdited ?  PhoneNumberNormalizer.Normalize(this.Phone)  : realPhone,
+                email: emailEdited ? Email.Trim().ToLower() : realEmail.ToLower(),
+                consents: new ConsentsModel
                 {
                     PrivacyPolicy = PrivacyPolicy,
                     TermsOfUse = ShareMyInfo

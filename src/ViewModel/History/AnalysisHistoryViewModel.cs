@@ -235,7 +235,7 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
         DisplayItems = new ObservableCollection<object>();
 
         // Preview box size for the list view; the detail popup uses its own 230 by 230 preview.
-        ImagesPreviewViewModel = new ImagesPreviewViewModel(imageWidth: 330, imageHeight: 280);
+        ImagesPreviewViewModel = new ImagesPreviewViewModel(maxWidth: 330, maxHeight: 280);
         OpenDetailsCommand = new RelayCommand<AnalysisHistoryItem>(OpenHistoryDetails);
 
 

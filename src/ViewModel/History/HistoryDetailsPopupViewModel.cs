@@ -463,7 +463,7 @@ public class HistoryDetailsPopupViewModel : DialogViewModel
         CloseCommand = new RelayCommand(CloseDialog);
         ToggleOriginalCommand = new RelayCommand(ToggleOriginal);
         CultureManager.UICultureChanged += OnLanguageChanged;
-        ImagesPreviewViewModel = new ImagesPreviewViewModel(imageWidth: 230, imageHeight: 230);
+        ImagesPreviewViewModel = new ImagesPreviewViewModel(maxWidth: 230, maxHeight: 230);
 
         // Strings are read before LoadProperties because SetAnalysisTag copies the edited or
         // rejected text into Tag.

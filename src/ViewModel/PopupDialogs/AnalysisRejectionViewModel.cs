@@ -7,6 +7,9 @@ using WeldaTix.Model.Utilities;
 using WeldaTix.View.UserControls;
 using WeldaTix.ViewModel;
 using System.Diagnostics.CodeAnalysis;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -81,7 +84,7 @@ public class AnalysisRejectionViewModel : ViewModelBase
         // The trimmed text is sent. Length validation, however, runs on the untrimmed Reason, so
         // surrounding spaces count toward the 40 and 1000 limits.
         ContestedFeedback contestedFeedback = new(Reason?.Trim());
-        Result<bool> result = await analysisProvider.SendFeedback(id, contestedFeedback);
+        Result result = await analysisProvider.SendFeedback(id, contestedFeedback);
 
         // A failed result that throws nothing leaves the popup open and shows no message.
         if (result.IsSuccess)

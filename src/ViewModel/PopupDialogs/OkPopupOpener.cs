@@ -1,6 +1,7 @@
 using WeldaTix.Model.Card;
 using WeldaTix.View.UserControls;
 using System.Windows;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using WeldaTix.ViewModel;
 
 namespace WeldaTix.ViewModel.PopupDialogs

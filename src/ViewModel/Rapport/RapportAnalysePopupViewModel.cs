@@ -431,7 +431,7 @@ namespace WeldaTix.ViewModel.Rapport
             ProgressBarViewModel = new ProgressBarViewModel();
             // The preview is built once at 250 by 250 and later only refreshed through
             // InitializeWithImages.
-            ImagesPreviewViewModel = new ImagesPreviewViewModel(width: 250, height: 250);
+            ImagesPreviewViewModel = new ImagesPreviewViewModel(maxWidth: 250, maxHeight: 250);
             this.analysisProvider = analysisProvider;
             this.userInteraction = userInteraction;
 
@@ -502,7 +502,7 @@ namespace WeldaTix.ViewModel.Rapport
 
         private void HandleAdjusted()
         {
-            DiffViewModel = new DiffViewModel(AnalysisResult, includeLabels: true);
+            DiffViewModel = new DiffViewModel(AnalysisResult, shouldShowFillReportButton: true);
             // The diff view can ask to fill the report with either version; each handler raises
             // the matching event and then closes the popup.
             DiffViewModel.FillWithAdjustedAssessmentRequest += FillWithAdjustedAssessment;

@@ -491,7 +491,7 @@ namespace WeldaTix.ViewModel.Rapport
             {
                 var realImage = new AnalysisImage
                 {
-                    ContentType = GetMimeType(irExtension),
+                    ContentType = GetMimeType(Path.GetExtension(realPath)),
                     ContentInBase64 = ConvertToBase64String(realPath),
                 };
                 analysisImages.Add(realImage);
