@@ -1,0 +1,204 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Threading.Tasks;
+using CamReportApi;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using WeldaTix.ApplicationLayer.Services.HttpService;
+using WeldaTix.ApplicationLayer.UseCases;
+using WeldaTix.Model.AI;
+using WeldaTix.Model.Card;
+using WeldaTix.Model.Helpers.ResourceLoader;
+using WeldaTix.Model.Utilities;
+using WeldaTix.Services;
+using WeldaTix.Services.ApiEnvironment;
+using WeldaTix.Services.CodeVerifier;
+using WeldaTix.Services.FriendlyMessage;
+using WeldaTix.ViewModel.PopupDialogs;
+using Xunit;
+
+namespace CamReport.Tests.WebApi
+{
+    /// <summary>
+    /// The web API tests share one stand-in, the process environment and the active card file: one after the other.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class WebApiCollection
+    {
+        public const string Name = "Web API";
+    }
+
+    /// <summary>
+    /// The stand-in of the web API hosted in this process, and the program's services pointed at it.
+    /// </summary>
+    internal static class WebApiServices
+    {
+        private static readonly Lazy<ApiStandIn> api = new Lazy<ApiStandIn>(Start);
+
+        public static ApiStandIn Api => api.Value;
+
+        private static ApiStandIn Start()
+        {
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            int free = ((IPEndPoint)port.LocalEndpoint).Port;
+            port.Stop();
+
+            var standIn = new ApiStandIn(free);
+            standIn.Start();
+            Environment.SetEnvironmentVariable("CAMREPORTAI_CENTRAL_API_URL", standIn.BaseUrl);
+            Environment.SetEnvironmentVariable("CAMREPORTAI_CONNECTIVITY_HOST", "127.0.0.1");
+            // A key for this run only, set before CryptoHelper's first use.
+            using (var aes = Aes.Create())
+            {
+                Environment.SetEnvironmentVariable("AES_KEY", Convert.ToBase64String(aes.Key));
+                Environment.SetEnvironmentVariable("AES_IV", Convert.ToBase64String(aes.IV));
+            }
+            return standIn;
+        }
+
+        /// <summary>
+        /// The registrations of ServiceRegistration.AddApplicationServices for the web API, which stays out of the build
+        /// while UserInteraction (its AddUserInteraction) needs PopupWindow's XAML; without its retry and timeout policies.
+        /// Once it compiles: new ServiceCollection().AddApplicationServices(), then the answers below.
+        /// With answers, both named clients get them instead of the network.
+        /// </summary>
+        public static IServiceProvider Provider(HttpMessageHandler answers = null)
+        {
+            _ = Api;
+            var services = new ServiceCollection();
+            services.AddSingleton<IApiEnvironmentManager, ApiEnvironmentManager>();
+            services.AddSingleton<ErrorMessageProvider>();
+            services.AddSingleton<IFriendlyMessageService, FriendlyMessageService>();
+            services.AddSingleton<IHttpRequestExecutor, HttpRequestExecutor>();
+            foreach (string name in new[] { "HttpClientWithRetry", "HttpClientWithoutRetry" })
+            {
+                IHttpClientBuilder client = services.AddHttpClient(name, (sp, c) =>
+                {
+                    c.BaseAddress = sp.GetRequiredService<IApiEnvironmentManager>().Current.BaseUrl;
+                    c.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                });
+                if (answers != null)
+                    client.ConfigurePrimaryHttpMessageHandler(() => answers);
+            }
+            services.AddTransient<IRemoteClientWithRetry, HttpServiceWithRetry>();
+            services.AddTransient<IRemoteClientWithoutRetry, HttpServiceWithoutRetry>();
+            services.AddSingleton<IOTPVerificationUseCase, OTPVerificationUseCase>();
+            services.AddTransient<ICardStoreService>(sp => new CardStoreService(sp.GetRequiredService<IRemoteClientWithRetry>()));
+            services.AddSingleton<ICardStoreManager>(sp => new CardStoreManager(sp.GetRequiredService<ICardStoreService>()));
+            services.AddSingleton<IActiveCardService>(sp => new ActiveCardService(sp.GetRequiredService<IApiEnvironmentManager>()));
+            services.AddSingleton<IActiveCardManager>(sp => new ActiveCardManager(
+                sp.GetRequiredService<IActiveCardService>(), sp.GetRequiredService<ICardStoreManager>()));
+            services.AddSingleton<IVerificationService, EmailVerificationService>();
+            services.AddTransient<IAnalisisHistoryService>(sp => new AnalysisHistoryService(sp.GetRequiredService<IRemoteClientWithRetry>()));
+            services.AddTransient<IAnalysisProvider>(sp => new AnalysisProvider(sp.GetRequiredService<IRemoteClientWithoutRetry>()));
+            return services.BuildServiceProvider();
+        }
+
+        public static T Get<T>(this IServiceProvider provider) => provider.GetRequiredService<T>();
+
+        public static string NewEmail() => $"u{Guid.NewGuid():N}@exemple.fr";
+
+        /// <summary>
+        /// A card holder as the stand-in stores it after an assignment.
+        /// </summary>
+        public static JObject Customer(string email)
+        {
+            return JObject.FromObject(new
+            {
+                firstName = "Ada",
+                lastName = "Martin",
+                company = "Atelier",
+                activity = "Maintenance",
+                email,
+                phone = "+33612345678",
+                address = new { street = "1 rue Haute", city = "Lyon", postalCode = "69001", country = "FR" },
+                consents = new { privacyPolicy = true, termsOfUse = false },
+            });
+        }
+
+        public static UserFormModel User(string email, string city = "Lyon")
+        {
+            var address = new AddressModel { Street = "1 rue Haute", City = city, PostalCode = "69001", Country = "FR" };
+            return new UserFormModel("Martin", "Ada", "Atelier", "Maintenance", address, "+33612345678", email,
+                new ConsentsModel { PrivacyPolicy = true });
+        }
+
+        /// <summary>
+        /// Registers an active card (a holder, credit left, no expiry) and returns its id.
+        /// </summary>
+        public static Guid ActiveCard(int remaining = 3, int total = 10)
+        {
+            Guid id = Guid.NewGuid();
+            Api.RegisterCard(id, "Pro", total, remaining, null, Customer(NewEmail()));
+            return id;
+        }
+
+        public static int RequestCount => Api.Requests.Count;
+
+        /// <summary>
+        /// The provider's active card manager once its start is over: a card restored from the file has been
+        /// refreshed from the server (its constructor does not wait for that).
+        /// </summary>
+        public static async Task<IActiveCardManager> Started(IServiceProvider services)
+        {
+            var active = services.Get<IActiveCardManager>();
+            if (active.CurrentCard != null)
+            {
+                var refreshed = new TaskCompletionSource<bool>();
+                active.CurrentCardWasUpdated += () => refreshed.TrySetResult(true);
+                Assert.Same(refreshed.Task, await Task.WhenAny(refreshed.Task, Task.Delay(5000)));
+            }
+            return active;
+        }
+
+        /// <summary>
+        /// Waits for a condition set by code the program does not await.
+        /// </summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                await Task.Delay(50);
+            Assert.True(condition());
+        }
+    }
+
+    /// <summary>
+    /// Answers every request itself, in place of the network.
+    /// </summary>
+    internal sealed class FixedAnswers : HttpMessageHandler
+    {
+        private readonly Func<HttpRequestMessage, HttpResponseMessage> answer;
+
+        public FixedAnswers(Func<HttpRequestMessage, HttpResponseMessage> answer)
+        {
+            this.answer = answer;
+        }
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(answer(request));
+        }
+    }
+
+    /// <summary>
+    /// Dialogs without a screen: messages go nowhere, questions are answered no.
+    /// </summary>
+    internal sealed class SilentUserInteraction : IUserInteraction
+    {
+        public void CloseWaitingDialogIfOpened() { }
+        public void ShowMessageDialog(string title, string message, string yesText) { }
+        public void ShowPopup(DialogViewModel dialogViewModel) { }
+        public void DispatcherInvoke(Action action) => action();
+        public void DispatcherRefreshUI() { }
+        public void Confirm(string title, string message, string yesText, string noText, Action<bool> onConfirm) => onConfirm(false);
+        public bool Confirm(string title, string message, string yesText, string noText) => false;
+        public void Warning(string title, string message, string yesText, string noText, Action<bool> onConfirm) => onConfirm(false);
+        public bool Warning(string title, string message, string yesText, string noText) => false;
+        public void OpenPopup(DialogViewModel dialogViewModel) { }
+    }
+}
