@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using WeldaTix.Model.Analysis;
 using WeldaTix.Services;
 using WeldaTix.Services.ApiEnvironment;
@@ -12,7 +11,7 @@ namespace CamReport.Tests.WebApi
     public class ActiveCardTests
     {
         [Fact]
-        public async Task CarteActive_EnregistreeRestaureePuisDeconnecteeQuandElleExpire()
+        public void CarteActive_EnregistreeRestaureePuisDeconnecteeQuandElleExpire() => DispatcherThread.Run(async () =>
         {
             Guid id = ActiveCard(remaining: 5);
             Assert.True((await (await Started(Provider())).SetCardAsync(id)).IsSuccess);
@@ -35,6 +34,6 @@ namespace CamReport.Tests.WebApi
             Assert.Equal(1, logouts);
             Assert.Null(active.CurrentCard);
             Assert.Null(new ActiveCardService(restart.Get<IApiEnvironmentManager>()).LoadCurrentCard());
-        }
+        });
     }
 }

@@ -61,7 +61,7 @@ namespace CamReport.Tests.WebApi
             Assert.Equal("fr-FR", result.Value.Culture);
             Assert.Equal(2, result.Value.Credit.Remaining);
             Assert.Equal(2, (await services.Get<ICardStoreManager>().GetCard(card)).Value.UsesRemaining);
-            JObject sent = JObject.Parse(Api.Requests[Api.Requests.Count - 2].Body);
+            JObject sent = JObject.Parse(Sent("POST", "/api/v1/analyses").Last().Body);
             Assert.Equal(card.ToString(), (string)sent["cardId"]);
             Assert.Equal(60, (double)sent["influences"]["maxTemperatureInCelsius"]);
             Assert.Equal(Convert.ToBase64String(Png), (string)sent["images"][0]["contentInBase64"]);
@@ -73,11 +73,11 @@ namespace CamReport.Tests.WebApi
             Assert.Equal(Resources.CardBlocked, (await analyses.Analyze(Request(blocked, Png))).Message);
             Assert.Equal(Resources.CardNotFound, (await analyses.Analyze(Request(Guid.NewGuid(), Png))).Message);
 
-            int sentBefore = RequestCount;
+            int analysesSent = Sent("POST", "/api/v1/analyses").Count;
             AnalysisRequest withoutMeasures = Request(card, Png);
             withoutMeasures.Influences = null;
             Assert.False((await analyses.Analyze(withoutMeasures)).IsSuccess);
-            Assert.Equal(sentBefore, RequestCount);
+            Assert.Equal(analysesSent, Sent("POST", "/api/v1/analyses").Count);
         }
 
         [Fact]
@@ -88,22 +88,22 @@ namespace CamReport.Tests.WebApi
             Guid card = ActiveCard();
             Guid analysis = (await analyses.Analyze(Request(card, Png))).Value.Id;
 
+            string feedback = $"/api/v1/analyses/{analysis}/feedback";
             await analyses.SendFeedback(analysis, new AdjustedFeedback(new Assessment("o", "r", Priorite.Faible, null)));
             Assert.Equal("{\"kind\":\"Adjusted\",\"assessment\":{\"observations\":\"o\",\"recommendations\":\"r\",\"repairPriority\":\"Low\"}}",
-                Api.Requests[Api.Requests.Count - 1].Body);
+                Sent("PUT", feedback).Single().Body);
             AnalysisHistoryItem adjusted = await Item(services, card);
             Assert.Equal(FeedbackKind.Adjusted, adjusted.Feedback.Kind);
             Assert.Equal(Priorite.Faible, adjusted.Feedback.Assessment.RepairPriority);
 
             await analyses.SendFeedback(analysis, new ContestedFeedback("Le point chaud est un reflet du soleil."));
-            Assert.Equal($"/api/v1/analyses/{analysis}/feedback", Api.Requests[Api.Requests.Count - 1].PathAndQuery);
+            Assert.Equal("{\"kind\":\"Contested\",\"reason\":\"Le point chaud est un reflet du soleil.\"}", Sent("PUT", feedback).Last().Body);
             AnalysisHistoryItem contested = await Item(services, card);
             Assert.Equal(FeedbackKind.Contested, contested.Feedback.Kind);
             Assert.Equal("Le point chaud est un reflet du soleil.", contested.Feedback.Reason);
 
-            int sent = RequestCount;
             await Assert.ThrowsAsync<InvalidOperationException>(() => analyses.SendFeedback(analysis, new RetainedFeedback()));
-            Assert.Equal(sent, RequestCount);
+            Assert.Equal(2, Sent("PUT", feedback).Count);
         }
 
         private static async Task<AnalysisHistoryItem> Item(IServiceProvider services, Guid card)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using WeldaTix.Exceptions;
@@ -27,7 +28,7 @@ namespace CamReport.Tests.WebApi
             Assert.Equal(CardStatus.Active, found.Value.Status);
             Assert.Equal(3, found.Value.UsesRemaining);
             Assert.Equal("Lyon", found.Value.Customer.City);
-            Assert.Equal($"/api/v1/cards/{id}", Api.Requests[Api.Requests.Count - 1].PathAndQuery);
+            Assert.Single(Sent("GET", $"/api/v1/cards/{id}"));
 
             Guid blocked = ActiveCard();
             Api.SetBlocked(blocked, "Suspended");
@@ -40,10 +41,9 @@ namespace CamReport.Tests.WebApi
             Assert.Equal("NOT_FOUND", unknown.ErrorCode);
             Assert.Equal(Resources.CardNotFound, unknown.Message);
 
-            int sent = RequestCount;
             Result<CardModel> empty = await cards.GetCard(Guid.Empty);
             Assert.Equal(Resources.InvalidSerialMsg, empty.Message);
-            Assert.Equal(sent, RequestCount);
+            Assert.Empty(Sent("GET", $"/api/v1/cards/{Guid.Empty}"));
         }
 
         [Fact]
@@ -89,7 +89,7 @@ namespace CamReport.Tests.WebApi
             Assert.Equal(trial, claimed.Value.Id);
             Assert.Equal(CardType.Freemium, claimed.Value.Type);
             Assert.Equal(CardStatus.New, claimed.Value.Status);
-            Assert.Equal(new JObject { ["cameraId"] = camera }.ToString(), JObject.Parse(Api.Requests[Api.Requests.Count - 1].Body).ToString());
+            Assert.Equal(new JObject { ["cameraId"] = camera }.ToString(), JObject.Parse(Sent("POST", "/api/v1/freemiums").Last().Body).ToString());
 
             Result<CardModel> again = await cards.ClaimFreemiumAsync(camera);
             Assert.False(again.IsSuccess);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using WeldaTix.ApplicationLayer.UseCases;
@@ -27,20 +28,19 @@ namespace CamReport.Tests.WebApi
 
             string id = (await otp.SendOTPAsync(Request(email))).Message;
             Assert.Equal(new JObject { ["recipient"] = email, ["channel"] = "email", ["culture"] = "fr-FR" }.ToString(),
-                JObject.Parse(Api.Requests[Api.Requests.Count - 1].Body).ToString());
+                JObject.Parse(Sent("POST", "/api/v1/verifications/send").Last().Body).ToString());
             string code = Api.LatestCode(email);
 
             var wrong = await Assert.ThrowsAsync<OTPVerificationException>(() => otp.VerifyOTPAsync(id, code == "000000" ? "111111" : "000000"));
             Assert.Equal("Verification_Failure", wrong.ErrorCode);
             Assert.Equal(Errors.CODE_INVALID, wrong.Message);
 
-            int sent = RequestCount;
             var format = await Assert.ThrowsAsync<OTPVerificationException>(() => otp.VerifyOTPAsync(id, "12345"));
             Assert.Equal("Code_invalid_format", format.ErrorCode);
-            Assert.Equal(sent, RequestCount);
+            Assert.Single(Sent("POST", $"/api/v1/verifications/{id}/confirm"));
 
             Assert.True((await otp.VerifyOTPAsync(id, code)).IsSuccess);
-            Assert.Equal($"/api/v1/verifications/{id}/confirm", Api.Requests[Api.Requests.Count - 1].PathAndQuery);
+            Assert.Equal(2, Sent("POST", $"/api/v1/verifications/{id}/confirm").Count);
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace CamReport.Tests.WebApi
         }
 
         [Fact]
-        public async Task AttributionDeLaCarte_ApresLeCodeDeLaMemeAdresseSeulement()
+        public void AttributionDeLaCarte_ApresLeCodeDeLaMemeAdresseSeulement() => DispatcherThread.Run(async () =>
         {
             IServiceProvider services = Provider();
             var otp = services.Get<IOTPVerificationUseCase>();
@@ -89,7 +89,7 @@ namespace CamReport.Tests.WebApi
             Assert.Equal(Errors.FORBIDDEN, refused.Error);
             Assert.False(nextAfterRefusal);
             Assert.Null((await services.Get<ICardStoreManager>().GetCard(second)).Value.Customer);
-        }
+        });
 
         /// <summary>
         /// The wizard's e-mail step for the user, built as MainCardViewModel builds it, with the code typed in.

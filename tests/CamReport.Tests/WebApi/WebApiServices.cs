@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -138,7 +141,11 @@ namespace CamReport.Tests.WebApi
             return id;
         }
 
-        public static int RequestCount => Api.Requests.Count;
+        /// <summary>
+        /// The requests the stand-in received with this method and path, in order.
+        /// </summary>
+        public static List<RecordedRequest> Sent(string method, string pathAndQuery) =>
+            Api.Requests.Where(r => r.Method == method && r.PathAndQuery == pathAndQuery).ToList();
 
         /// <summary>
         /// The provider's active card manager once its start is over: a card restored from the file has been
@@ -164,6 +171,52 @@ namespace CamReport.Tests.WebApi
             for (int i = 0; i < 100 && !condition(); i++)
                 await Task.Delay(50);
             Assert.True(condition());
+        }
+    }
+
+    /// <summary>
+    /// Runs a test body on the calling thread alone, its continuations queued back to it, as the program's code runs
+    /// on the WPF dispatcher thread: handlers the program does not await then run one after the other.
+    /// </summary>
+    internal sealed class DispatcherThread : SynchronizationContext
+    {
+        private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+
+        public static void Run(Func<Task> body)
+        {
+            SynchronizationContext previous = Current;
+            var thread = new DispatcherThread();
+            SetSynchronizationContext(thread);
+            try
+            {
+                Task test = body();
+                test.ContinueWith(_ =>
+                {
+                    lock (thread.queue)
+                        thread.queue.CompleteAdding();
+                }, TaskScheduler.Default);
+                foreach (Action action in thread.queue.GetConsumingEnumerable())
+                    action();
+                test.GetAwaiter().GetResult();
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
+            }
+        }
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            // Once the test is over, what is still running finishes on the thread pool.
+            lock (queue)
+            {
+                if (!queue.IsAddingCompleted)
+                {
+                    queue.Add(() => d(state));
+                    return;
+                }
+            }
+            ThreadPool.QueueUserWorkItem(_ => d(state));
         }
     }
 
