@@ -3,9 +3,13 @@ using System.Globalization;
 using System.IO;
 using System.Windows;
 using Infralution.Localization.Wpf;
+using Microsoft.Extensions.DependencyInjection;
 using WeldaTix.Model;
+using WeldaTix.Model.Card;
 using WeldaTix.Model.Utilities;
+using WeldaTix.Services;
 using WeldaTix.ViewModel;
+using WeldaTix.ViewModel.PopupDialogs;
 
 namespace WeldaTix
 {
@@ -43,11 +47,29 @@ namespace WeldaTix
             Directory.CreateDirectory(Paths.DataDirectory);
             DataDirectory = new Uri(Paths.DataDirectory + Path.DirectorySeparatorChar);
 
+            Services = new ServiceCollection().AddApplicationServices().BuildServiceProvider();
+
+            // The dialogs' service takes the main window when first resolved: the window comes first.
             var window = new MainWindow();
             MainWindow = window;
             var mainViewModel = new MainViewModel(window);
             window.DataContext = mainViewModel;
+            window.ContentRendered += (s, args) => AfficherAvisDemarrage(mainViewModel);
             window.Show();
+        }
+
+        /// <summary>
+        /// Start-up notice, unless the user asked not to see it again.
+        /// </summary>
+        private static void AfficherAvisDemarrage(MainViewModel mainViewModel)
+        {
+            if (WeldaTix.Properties.Settings.Default.DoNotShowStartUpPopup)
+                return;
+
+            var avis = new StartUpPopViewModel(new PopupText(Languages.Resources.StartUpTitle, Languages.Resources.StartupDesc,
+                                                             Languages.Resources.Later, Languages.Resources.TryNow));
+            avis.OnRequestGoNow += mainViewModel.OpenCarteActivation;
+            Services.GetRequiredService<IUserInteraction>().ShowPopup(avis);
         }
     }
 }

@@ -8,6 +8,7 @@ using System.IO;
 using System.IO.Packaging;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace WeldaTix.ViewModel
@@ -44,7 +45,7 @@ namespace WeldaTix.ViewModel
             try
             {
                 RemplirTemplate();
-                ApercuDocumentPDF(cheminRapport);
+                ApercuDocumentPDF(cheminRapport).Wait();
                 //Affichage rapport
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
@@ -84,12 +85,13 @@ namespace WeldaTix.ViewModel
             // There is one thread for the cover page and one per inspection. All of them are
             // started before any is joined, so the pages fill concurrently.
             List<Thread> pagesRapport = new List<Thread>();
-            Thread pageDeGardeThread = new Thread(pageDeGarde.Remplir);
+            List<Exception> erreurs = new List<Exception>();
+            Thread pageDeGardeThread = new Thread(Proteger(pageDeGarde.Remplir, erreurs));
             pagesRapport.Add(pageDeGardeThread);
             foreach (var inspection in listeInspection)
             {
 
-                Thread inspectionThread = new Thread(inspection.Remplir);
+                Thread inspectionThread = new Thread(Proteger(inspection.Remplir, erreurs));
                 pagesRapport.Add(inspectionThread);
             }
 
@@ -108,9 +110,35 @@ namespace WeldaTix.ViewModel
                 // page.
                 pageRapport.Join();
             }
+            if (erreurs.Count > 0)
+            {
+                throw new AggregateException(erreurs);
+            }
         }
 
-        private async void ApercuDocumentPDF(string filename)
+        /// <summary>
+        /// An exception in a page is kept and thrown once all pages are joined, so that it reaches
+        /// the caller's catch instead of ending the process.
+        /// </summary>
+        private static ThreadStart Proteger(Action remplir, List<Exception> erreurs)
+        {
+            return () =>
+            {
+                try
+                {
+                    remplir();
+                }
+                catch (Exception e)
+                {
+                    lock (erreurs)
+                    {
+                        erreurs.Add(e);
+                    }
+                }
+            };
+        }
+
+        private async Task ApercuDocumentPDF(string filename)
         {
             string? directoryName = Path.GetDirectoryName(filename);
             if (directoryName == null) 

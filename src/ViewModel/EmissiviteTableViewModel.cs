@@ -385,18 +385,18 @@ namespace WeldaTix.ViewModel
                     VideoIRViewModel popVideoActive = null;
                     StreamingPlayerViewModel popStreamActive = null;
 
-                    // Type 0, 1 and 2 pick image, video or stream; any other Type leaves all three
-                    // null and only the highlight animation below runs.
-                    if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+                    // Type 0, 1 and 2 pick image, video or stream; with no window open, or any other
+                    // Type, all three stay null and only the highlight animation below runs.
+                    if (mainViewModel.RelViewModel.MdiChildActive?.Type == 0)
                     {
                         popMdiActive = mainViewModel.RelViewModel.MdiChildActive as ImageIRViewModel;
 
                     }
-                    else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+                    else if (mainViewModel.RelViewModel.MdiChildActive?.Type == 1)
                     {
                         popVideoActive = mainViewModel.RelViewModel.MdiChildActive as VideoIRViewModel;
                     }
-                    else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+                    else if (mainViewModel.RelViewModel.MdiChildActive?.Type == 2)
                     {
                         popStreamActive = mainViewModel.RelViewModel.MdiChildActive as StreamingPlayerViewModel;
                     }

@@ -304,7 +304,9 @@ namespace WeldaTix.ViewModel
                         fullImagePreview.explorerBorderImg.SetBinding(Border.BorderBrushProperty, bindingBackground);                        
                         // A second click handler on the same image also tells the report's
                         // resource tab about the selection, alongside the drag handler.
-                        fullImagePreview.explorerImg.MouseLeftButtonDown += new MouseButtonEventHandler(this.mainViewModel.RapViewModel.RessourceTabViewModel.OnSelection);
+                        // Looked up at click time: the first load runs inside RapViewModel's
+                        // constructor, before MainViewModel.RapViewModel is set.
+                        fullImagePreview.explorerImg.MouseLeftButtonDown += (s, e) => this.mainViewModel.RapViewModel.RessourceTabViewModel.OnSelection(s, e);
                     }
 
 

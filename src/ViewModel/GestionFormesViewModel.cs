@@ -296,7 +296,7 @@ namespace WeldaTix.ViewModel
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                     foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
                     {
-                        if (currentFormeViewModel1.EditableVisible == EditableVisibleEnum.Visible)
+                        if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                         {
                             if (currentFormeViewModel1 is SurfaceViewModel currentSurface1) bVal1 = true;
                         }
@@ -313,7 +313,7 @@ namespace WeldaTix.ViewModel
             if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                 foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
                 {
-                    if (currentFormeViewModel1.EditableVisible == EditableVisibleEnum.Visible)
+                    if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                     {
                         if (currentFormeViewModel1 is SurfaceViewModel currentSurface1) currentSurface1.DoGenererGraphique(true);
                     }
@@ -333,7 +333,7 @@ namespace WeldaTix.ViewModel
                     if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                         foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
                         {
-                            if (currentFormeViewModel1.EditableVisible == EditableVisibleEnum.Visible)
+                            if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                             {
                                 if (currentFormeViewModel1 is PolylineViewModel currentLine1) bVal1 = true;
                             }
@@ -344,7 +344,7 @@ namespace WeldaTix.ViewModel
                     if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                         foreach (FormeViewModel currentFormeViewModel1 in videoIRViewModel.ListeFormeViewModel)
                         {
-                            if (currentFormeViewModel1.EditableVisible == EditableVisibleEnum.Visible)
+                            if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                             {
                                 bVal1 = true;
                             }
@@ -363,7 +363,7 @@ namespace WeldaTix.ViewModel
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                     foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
                     {
-                        if (currentFormeViewModel1.EditableVisible == EditableVisibleEnum.Visible)
+                        if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                         {
                             if (currentFormeViewModel1 is PolylineViewModel currentLine1) currentLine1.DoGenererGraphique(true);
                         }
@@ -374,7 +374,7 @@ namespace WeldaTix.ViewModel
                 if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                     foreach (FormeViewModel currentFormeViewModel1 in videoIRViewModel.ListeFormeViewModel)
                     {
-                        if (currentFormeViewModel1.EditableVisible == EditableVisibleEnum.Visible)
+                        if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                         {
                             // Order matters: "Pt" must be tested before "P", since any name
                             // containing "Pt" also contains "P"; e.g. "Pt1" goes to the point

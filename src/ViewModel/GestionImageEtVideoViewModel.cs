@@ -459,7 +459,7 @@ namespace WeldaTix.ViewModel
                     imageIRVM = new ImageIRViewModel(imageIR, mainViewModel);
                     OpenMdiChild(imageIRVM);
                     // on génère l'explorer de l'image IR dans la partie ressource du rapport
-                    mainViewModel.RapViewModel.RessourceTabViewModel.GenererExplorerImageIR(imageIRVM);
+                    mainViewModel.RapViewModel.RessourceTabViewModel.GenererExplorerImageIR((ImageIRViewModel)imageIRVM, false);
                 }
                 catch
                 {
@@ -483,7 +483,7 @@ namespace WeldaTix.ViewModel
                     string path = GetLocalPathImageNum(uri, extension);
                     // on ouvre l'image si elle existe
                     if (System.IO.File.Exists(path))
-                        OpenFile(new Uri(path), navigation, imageIRVM);
+                        OpenFile(new Uri(path), navigation, imageIRVM as ImageIRViewModel);
                 }
                 catch { }
                 // The cascade offset is increased only after the linked digital image has been

@@ -10,6 +10,19 @@ namespace WeldaTix.ViewModel
     /// </summary>
     abstract class MdiChildViewModel: ViewModelBase
     {
+        public const int _IMAGENUMIR = 0;
+        public const int _VIDEO = 1;
+        public const int _VIDEOSTREAMING = 2;
+
+        /// <summary>
+        /// Values of Type read by the report workspace (image 0, video 1).
+        /// </summary>
+        public static class TypeViewModel
+        {
+            public const int Image = 0;
+            public const int Video = 1;
+        }
+
         private MdiChild mdiChild;
         private int _type;
 
@@ -41,5 +54,23 @@ namespace WeldaTix.ViewModel
             } 
         }
 
+    }
+
+    /// <summary>
+    /// Values of MdiChildViewModel.Type under the names the readings view model uses.
+    /// </summary>
+    static class TypeMdiChild
+    {
+        public const int ImageInfrarouge = MdiChildViewModel._IMAGENUMIR;
+        public const int VideoInfrarouge = MdiChildViewModel._VIDEO;
+        public const int VideoInfrarougeStreaming = MdiChildViewModel._VIDEOSTREAMING;
+    }
+
+    /// <summary>
+    /// Value of MdiChildViewModel.Type for image windows (IR and visible).
+    /// </summary>
+    static class MdiChildType
+    {
+        public const int IRIMAGE = MdiChildViewModel._IMAGENUMIR;
     }
 }

@@ -727,6 +727,51 @@ namespace WeldaTix.ViewModel
         }
 
         /// <summary>
+        /// Called by the ribbon after App.TemperatureUnit changed: every open window shows its
+        /// temperatures again in the new unit.
+        /// </summary>
+        public void UniteTemperatureMiseAJours()
+        {
+            foreach (MdiChildViewModel mdiChildViewModel in this.MdiChildren)
+            {
+                if (mdiChildViewModel is ImageIRViewModel imageIR)
+                {
+                    imageIR.UniteTemperatureMiseAJours();
+                }
+                else if (mdiChildViewModel is VideoIRViewModel videoIR)
+                {
+                    videoIR.UniteTemperatureMiseAJours();
+                }
+                else if (mdiChildViewModel is StreamingPlayerViewModel streaming)
+                {
+                    streaming.UniteTemperatureMiseAJours();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same as UniteTemperatureMiseAJours, after App.LengthUnit changed.
+        /// </summary>
+        public void UniteDistanceMiseAJours()
+        {
+            foreach (MdiChildViewModel mdiChildViewModel in this.MdiChildren)
+            {
+                if (mdiChildViewModel is ImageIRViewModel imageIR)
+                {
+                    imageIR.UniteDistanceMiseAJours();
+                }
+                else if (mdiChildViewModel is VideoIRViewModel videoIR)
+                {
+                    videoIR.UniteDistanceMiseAJours();
+                }
+                else if (mdiChildViewModel is StreamingPlayerViewModel streaming)
+                {
+                    streaming.UniteDistanceMiseAJours();
+                }
+            }
+        }
+
+        /// <summary>
         /// A true value means a connected sensor supplies humidity: the sensor icon shows and the
         /// field is locked; false unlocks it.
         /// </summary>

@@ -104,16 +104,34 @@ namespace CamReport.Tests
             Assert.Equal(35.5f, ajustementMax);
         }
 
+        /// <summary>
+        /// Session with the camera stand-in (stubs/CameraIR) on 127.0.0.1:50010: ping, ident, video on, info and
+        /// database replies of their exact sizes; OpenFlux then stops on the palette (PresentationCore), after
+        /// which one image comes in five packets and gives the camera's own hottest pixel.
+        /// </summary>
         [Fact]
-        public void LesCommandesDuFluxCameraSeLisentCommeEllesSEcrivent()
+        public void LeFluxDeLaCameraDonneInfoDatabaseEtUneImageComplete()
         {
-            foreach (CommandsStreaming.CommandKey commande in Enum.GetValues(typeof(CommandsStreaming.CommandKey)))
+            using (var camera = new CameraIR.CameraSimulee())
             {
-                if (commande == CommandsStreaming.CommandKey.ERROR) continue;
-                Assert.Equal(commande, CommandsStreaming.StringToCommand(CommandsStreaming.CommandToString(commande)));
+                camera.Demarrer();
+                var client = new StreamingClient(null);
+                Assert.True(client.setIpAddress(127, 0, 0, 1));
+
+                Assert.ThrowsAny<Exception>(() => client.OpenFlux());
+                Assert.Equal(178, client.ChunkInFOByte.Length);
+                Assert.Equal(3500, client.DatabaseByte.Length);
+                Assert.Equal("CA1958-SIM", new ChunkInfo(client.ChunkInFOByte, 0, 178, true).IDENT_);
+
+                Assert.True(client.getImage());
+                Assert.Equal(0, client.NbErrorImage);
+                Assert.Equal(StreamingClient.TAILLE_IMAGE_OCTETS, client.LastImageByte.Length);
+                byte[] attendue = CameraIR.CameraSimulee.Image(client.LastImage.HeaderImg.AcqNb);
+                int idMax = BitConverter.ToInt32(attendue, 112);
+                Assert.Equal(BitConverter.ToSingle(attendue, 128 + 4 * idMax), client.LastImage.TempMax);
+                Assert.Equal(idMax % 320, client.LastImage.TempMaxPoint.X);
+                Assert.Equal(idMax / 320, client.LastImage.TempMaxPoint.Y);
             }
-            Assert.Equal("/ident", CommandsStreaming.CommandToString(CommandsStreaming.CommandKey.IDENT));
-            Assert.Equal(CommandsStreaming.CommandKey.ERROR, CommandsStreaming.StringToCommand("/inconnue"));
         }
     }
 }

@@ -37,7 +37,7 @@ namespace WeldaTix.Model.Rapport
         /// back into an image after loading.
         /// </summary>
         [NonSerialized]
-        private BitmapSource logoSociete = new BitmapImage(new Uri("pack://application:,,,../../Ressources/Icones/1460_PaintPalette_256x256.png"));
+        private BitmapSource logoSociete = new BitmapImage(new Uri("pack://application:,,,/CamReport;component/Ressources/Icones/1460_PaintPalette_256x256.png"));
 
         private Bitmap SERIALIZ_logoSociete { get; set; }
 

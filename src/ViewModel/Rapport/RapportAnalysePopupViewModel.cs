@@ -447,7 +447,7 @@ namespace WeldaTix.ViewModel.Rapport
         /// <summary>
         /// The original fields are filled before the adjusted ones and before the tag, because
         /// SetAnalysisTag builds its DiffViewModel from the result itself. AnalysisResult must not
-        /// be null here, since Credit and Feedback are read directly.
+        /// be null here, since Credit is read directly.
         /// </summary>
         private void ExtractAssessment()
         {
@@ -470,9 +470,9 @@ namespace WeldaTix.ViewModel.Rapport
 
         private void ExtractAdjustedAssessment()
         {
-            // The null-conditional stops only at AnalysisResult; Feedback itself must be non-null.
-            // With no assessment the adjusted fields keep their earlier values.
-            var assessment = AnalysisResult?.Feedback.Assessment;
+            // A new analysis has no feedback yet. With no assessment the adjusted fields keep their
+            // earlier values.
+            var assessment = AnalysisResult?.Feedback?.Assessment;
             if (assessment != null)
             {
                 AdjustedRecommandations = assessment.Recommendations;
@@ -484,9 +484,9 @@ namespace WeldaTix.ViewModel.Rapport
         private void SetAnalysisTag()
         {
             var feedback = AnalysisResult.Feedback;
-            // Only Adjusted and Contested set a tag; any other kind leaves Tag, the flags and the
-            // tooltip as they were.
-            switch (feedback.Kind)
+            // Only Adjusted and Contested set a tag; any other kind, or no feedback, leaves Tag, the
+            // flags and the tooltip as they were.
+            switch (feedback?.Kind)
             {
                 case FeedbackKind.Adjusted:
                     HandleAdjusted();

@@ -975,7 +975,7 @@ namespace WeldaTix.ViewModel.Rapport
         public void OnSelection(object sender, MouseButtonEventArgs e)
         {
             string? path = null;
-            Image? image = sender as Image;
+            System.Windows.Controls.Image? image = sender as System.Windows.Controls.Image;
             if (image != null && image.Tag != null)
             {
                 path = image.Tag.ToString();

@@ -317,6 +317,8 @@ namespace WeldaTix.ViewModel.UserControls
                 
                 var result=await otpVerificationUseCase.SendOTPAsync(otpRequest);
                 if (result.IsSuccess) {
+                    // The code just mailed belongs to the verification id the send returns.
+                    verificationId = result.Message;
                     IsResendInProgress = true;
                     StatusMessage = resendFeedback;
                     // Awaits the whole countdown, so IsResendInProgress stays true and resend

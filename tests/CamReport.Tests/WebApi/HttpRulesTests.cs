@@ -76,5 +76,29 @@ namespace CamReport.Tests.WebApi
             Assert.Equal("HTTP_ERROR", notJson.ErrorCode);
             Assert.Equal(Errors.SomethingWrongTryLater, notJson.Message);
         }
+    
+
+        [Fact]
+        public async Task Relance_Sur5xxSeulement_EtJamaisPourLAnalyse()
+        {
+            var calls = new Dictionary<string, int>();
+            var answers = new FixedAnswers(request =>
+            {
+                string path = request.RequestUri.AbsolutePath;
+                lock (calls)
+                    calls[path] = calls.TryGetValue(path, out int n) ? n + 1 : 1;
+                return Answer(path.StartsWith("/api/v1/freemiums/") ? HttpStatusCode.BadRequest : HttpStatusCode.ServiceUnavailable);
+            });
+            IServiceProvider services = Provider(answers);
+            Guid card = Guid.NewGuid();
+
+            await Assert.ThrowsAsync<HttpServiceException>(() => services.Get<ICardStoreManager>().GetCard(card));
+            Assert.Equal(Errors.BAD_REQUEST, (await services.Get<ICardStoreManager>().GetFreemiumByCameraId("123456ABH")).Message);
+            Assert.False((await services.Get<IAnalysisProvider>().Analyze(Analysis)).IsSuccess);
+
+            Assert.Equal(4, calls["/api/v1/cards/" + card.ToString("D")]);
+            Assert.Equal(1, calls["/api/v1/freemiums/123456ABH"]);
+            Assert.Equal(1, calls["/api/v1/analyses"]);
+        }
     }
 }

@@ -65,40 +65,18 @@ namespace CamReport.Tests.WebApi
         }
 
         /// <summary>
-        /// The registrations of ServiceRegistration.AddApplicationServices for the web API, which stays out of the build
-        /// while UserInteraction (its AddUserInteraction) needs PopupWindow's XAML; without its retry and timeout policies.
-        /// Once it compiles: new ServiceCollection().AddApplicationServices(), then the answers below.
+        /// The program's services (ServiceRegistration.AddApplicationServices), pointed at the stand-in.
         /// With answers, both named clients get them instead of the network.
         /// </summary>
         public static IServiceProvider Provider(HttpMessageHandler answers = null)
         {
             _ = Api;
-            var services = new ServiceCollection();
-            services.AddSingleton<IApiEnvironmentManager, ApiEnvironmentManager>();
-            services.AddSingleton<ErrorMessageProvider>();
-            services.AddSingleton<IFriendlyMessageService, FriendlyMessageService>();
-            services.AddSingleton<IHttpRequestExecutor, HttpRequestExecutor>();
-            foreach (string name in new[] { "HttpClientWithRetry", "HttpClientWithoutRetry" })
+            IServiceCollection services = new ServiceCollection().AddApplicationServices();
+            if (answers != null)
             {
-                IHttpClientBuilder client = services.AddHttpClient(name, (sp, c) =>
-                {
-                    c.BaseAddress = sp.GetRequiredService<IApiEnvironmentManager>().Current.BaseUrl;
-                    c.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                });
-                if (answers != null)
-                    client.ConfigurePrimaryHttpMessageHandler(() => answers);
+                foreach (string name in new[] { "HttpClientWithRetry", "HttpClientWithoutRetry" })
+                    services.AddHttpClient(name).ConfigurePrimaryHttpMessageHandler(() => answers);
             }
-            services.AddTransient<IRemoteClientWithRetry, HttpServiceWithRetry>();
-            services.AddTransient<IRemoteClientWithoutRetry, HttpServiceWithoutRetry>();
-            services.AddSingleton<IOTPVerificationUseCase, OTPVerificationUseCase>();
-            services.AddTransient<ICardStoreService>(sp => new CardStoreService(sp.GetRequiredService<IRemoteClientWithRetry>()));
-            services.AddSingleton<ICardStoreManager>(sp => new CardStoreManager(sp.GetRequiredService<ICardStoreService>()));
-            services.AddSingleton<IActiveCardService>(sp => new ActiveCardService(sp.GetRequiredService<IApiEnvironmentManager>()));
-            services.AddSingleton<IActiveCardManager>(sp => new ActiveCardManager(
-                sp.GetRequiredService<IActiveCardService>(), sp.GetRequiredService<ICardStoreManager>()));
-            services.AddSingleton<IVerificationService, EmailVerificationService>();
-            services.AddTransient<IAnalisisHistoryService>(sp => new AnalysisHistoryService(sp.GetRequiredService<IRemoteClientWithRetry>()));
-            services.AddTransient<IAnalysisProvider>(sp => new AnalysisProvider(sp.GetRequiredService<IRemoteClientWithoutRetry>()));
             return services.BuildServiceProvider();
         }
 

@@ -172,8 +172,8 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel {
                 formeVM.ImageIR.MAJTemperaturesActuelles();
 
                 // A click without movement removes the undo entry pushed at drag start, so no
-                // empty move is kept.
-                if(e.VerticalChange == 0 && e.HorizontalChange == 0) {
+                // empty move is kept; a click that deleted the shape keeps its Delete entry.
+                if(!suppression && e.VerticalChange == 0 && e.HorizontalChange == 0) {
                     formeVM.ImageIR.Historique.RemoveLastInsertObject();
                 }
             }

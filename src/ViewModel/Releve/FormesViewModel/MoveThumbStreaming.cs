@@ -126,9 +126,10 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 formeVM.StreamingPlayerVM.MiseAJoursDeTout();
                 
                 // A click without movement removes the undo entry just added, so an empty move
-                // cannot be undone. When no entry was added (a shape that is not a point), this
-                // still removes the last entry.
-                if(e.VerticalChange==0 && e.HorizontalChange == 0) { formeVM.StreamingPlayerVM.Historique.RemoveLastInsertObject(); }
+                // cannot be undone; a click that deleted the shape keeps its Delete entry. When
+                // no entry was added (a shape that is not a point), this still removes the last
+                // entry.
+                if(!suppression && e.VerticalChange==0 && e.HorizontalChange == 0) { formeVM.StreamingPlayerVM.Historique.RemoveLastInsertObject(); }
             }
         }
     }

@@ -164,8 +164,9 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 // Temperatures are refreshed once, at the end of the drag.
                 formeVM.VideoIRVM.MAJTemperaturesActuelles();
 
-                // A click without movement removes the undo entry added at the start.
-                if (e.VerticalChange == 0 && e.HorizontalChange == 0)
+                // A click without movement removes the undo entry added at the start; a click
+                // that deleted the shape keeps its Delete entry.
+                if (!suppression && e.VerticalChange == 0 && e.HorizontalChange == 0)
                 { formeVM.VideoIRVM.Historique.RemoveLastInsertObject(); }
 
                 // The temperature chart is updated only if the shape has one.

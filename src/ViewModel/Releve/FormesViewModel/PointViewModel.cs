@@ -213,7 +213,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                             // Converts the Kelvin reading with the point's current physical
                             // parameters and writes the Celsius result back into temperatureC
                             // through the ref argument.
-                            GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref temperatureK, ref temperatureC);
+                            WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref temperatureK, ref temperatureC);
                             temperature = new Temperature((decimal)temperatureC);
                             // The shared buffer always receives Celsius, whatever unit the chart
                             // is drawn in. Only the plotted series follows the unit setting.

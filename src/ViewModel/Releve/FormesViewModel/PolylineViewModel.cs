@@ -1499,6 +1499,15 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 }
             }
         }
+
+        // Streams hold points only.
+        public override void CreerVisuelStreaming()
+        {
+        }
+
+        public override void MAJGraphiqueTemperatureStreaming()
+        {
+        }
         #endregion Creer visuel
     }
 }

@@ -466,15 +466,15 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     // names; neither box checked plots the mean.
                     if (IsChecked_CheckBoxMax)
                     {
-                        GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMin, ref temperature);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMin, ref temperature);
                     }
                     else if (IsChecked_CheckBoxMin)
                     {
-                        GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMax, ref temperature);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMax, ref temperature);
                     }
                     else
                     {
-                        GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMoy, ref temperature);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMoy, ref temperature);
                     }
 
                     // Enregistrement des données pour la visualisation

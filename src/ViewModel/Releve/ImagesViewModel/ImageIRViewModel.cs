@@ -439,7 +439,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                         zoomCoef = (MdiChild.MinHeight / height100PerDisplay) * 100;
                     }
                 }
-                OnPropertyChanged("zoomCoef");
+                OnPropertyChanged(nameof(ZoomCoef));
             }
         }
         public override bool CanDoZoom(double zoom)
@@ -692,7 +692,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         }
         private void GenererPlotDistributionTemperature_Donnees()
         {
-            plotDistributionTemperature[0].Series.Clear();
+            this.plotDistributionTemperature[0].Series.Clear();
             BarSeries plotDistributionTemperature = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
             List<BarItem> data = new List<BarItem>();
 
@@ -858,8 +858,8 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         {
             // The existing bars are copied and re-coloured in a new series; their heights are kept
             // and only the colours follow the palette, bounds and isotherm settings.
-            List<BarItem> data = new List<BarItem>(((BarSeries)plotDistributionTemperature[0].Series[0]).Items);
-            plotDistributionTemperature[0].Series.RemoveAt(0);
+            List<BarItem> data = new List<BarItem>(((BarSeries)this.plotDistributionTemperature[0].Series[0]).Items);
+            this.plotDistributionTemperature[0].Series.RemoveAt(0);
             BarSeries plotDistributionTemperature = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
             int j = 0;
             foreach (BarItem bi in data)

@@ -132,8 +132,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                     }
                 }
 
-                // The notification uses the field name "zoomCoef", not the property name ZoomCoef.
-                OnPropertyChanged("zoomCoef");
+                OnPropertyChanged(nameof(ZoomCoef));
 
             }
         }

@@ -160,7 +160,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
                         _zoomCoef = (MdiChild.MinHeight / _height100PerDisplay) * 100;
                     }
                 }
-                OnPropertyChanged("zoomCoef");
+                OnPropertyChanged(nameof(ZoomCoef));
             }
         }
         /// <summary> Permet de récupérer le zoom max </summary>

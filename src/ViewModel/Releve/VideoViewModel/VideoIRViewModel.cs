@@ -566,9 +566,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
                         _zoomCoef = MdiChild.MinHeight / Height100PerDisplay * 100;
                     }
                 }
-                // The notified name differs in case from the ZoomCoef property, so bindings on
-                // ZoomCoef are not refreshed by it.
-                OnPropertyChanged("zoomCoef");
+                OnPropertyChanged(nameof(ZoomCoef));
             }
         }
 
