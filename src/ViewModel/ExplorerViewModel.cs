@@ -295,8 +295,9 @@ namespace WeldaTix.ViewModel
                         // In the report explorer, the border colour compares the report's selected
                         // path with this file's path. The converter parameter keeps this item's
                         // own path for that comparison.
-                        Binding bindingBackground = new Binding("ExplorerSelectedPath");
-                        bindingBackground.Source = this.mainViewModel.RapViewModel;
+                        // Through MainViewModel: the first load runs before its RapViewModel is set.
+                        Binding bindingBackground = new Binding("RapViewModel.ExplorerSelectedPath");
+                        bindingBackground.Source = this.mainViewModel;
                         bindingBackground.Mode = BindingMode.OneWay;
                         bindingBackground.ConverterParameter = f.FullName;
                         bindingBackground.Converter = new StringCompareToBrushConverter();

@@ -1,6 +1,5 @@
 using WeldaTix.Model;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
-using WeldaTix.Windows.WindowsBase;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace WeldaTix.ViewModel
             {
                 if (ouvrirImageFusionnee == null)
                 {
-                    ouvrirImageFusionnee = new Windows.WindowsBase.RelayCommand(
+                    ouvrirImageFusionnee = new RelayCommand(
                         () => DoOuvrirImageFusionnee(),
                         () => CanDoOuvrirImageFusionnee());
                 }

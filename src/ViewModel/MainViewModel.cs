@@ -76,6 +76,7 @@ namespace WeldaTix.ViewModel
             RelViewModel = new RelViewModel(this);
             // Assigned only once built: the templates view model skips its work while this is null.
             RapViewModel = new RapViewModel(this, cardStoreManager, activeCardManager, userInteraction);
+            OnPropertyChanged(nameof(RapViewModel));
             RapViewModel.RessourceTabViewModel.OuvrirCarteActivation += OpenCarteActivation;
             MainWindow.Rubban.Ribbon.SelectionChanged += ChangementOngletRuban;
 

@@ -53,14 +53,3 @@ namespace WeldaTix.ViewModel
         public void Execute(object parameter) => execute(parameter);
     }
 }
-
-namespace WeldaTix.Windows.WindowsBase
-{
-    /// <summary>
-    /// The same command under the namespace the fusion view model names.
-    /// </summary>
-    public class RelayCommand : WeldaTix.ViewModel.RelayCommand
-    {
-        public RelayCommand(Action execute, Func<bool> canExecute = null) : base(execute, canExecute) { }
-    }
-}

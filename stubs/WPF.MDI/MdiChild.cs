@@ -63,9 +63,6 @@ namespace WPF.MDI
         public static readonly RoutedEvent ClosingEvent = EventManager.RegisterRoutedEvent(
             nameof(Closing), RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(MdiChild));
 
-        public static readonly RoutedEvent ClosedEvent = EventManager.RegisterRoutedEvent(
-            nameof(Closed), RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(MdiChild));
-
         static MdiChild()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(MdiChild), new FrameworkPropertyMetadata(typeof(MdiChild)));
@@ -94,13 +91,10 @@ namespace WPF.MDI
         /// <summary>Raised by <see cref="Close"/> with a <see cref="ClosingEventArgs"/>.</summary>
         public event RoutedEventHandler Closing { add => AddHandler(ClosingEvent, value); remove => RemoveHandler(ClosingEvent, value); }
 
-        /// <summary>Raised once the window has left its container.</summary>
-        public event RoutedEventHandler Closed { add => AddHandler(ClosedEvent, value); remove => RemoveHandler(ClosedEvent, value); }
-
         /// <summary>
-        /// Raises Closing; unless a handler cancels, takes the window out of its container and raises
-        /// Closed. A Close called again from a Closing handler does the same, and the outer call then
-        /// finds the window already gone.
+        /// Raises Closing; unless a handler cancels, takes the window out of its container. A Close
+        /// called again from a Closing handler does the same, and the outer call then finds the window
+        /// already gone.
         /// </summary>
         public void Close()
         {
@@ -111,7 +105,6 @@ namespace WPF.MDI
                 return;
             }
             panel.Children.Remove(this);
-            RaiseEvent(new RoutedEventArgs(ClosedEvent, this));
         }
 
         public override void OnApplyTemplate()

@@ -31,9 +31,6 @@ namespace Xceed.Wpf.Toolkit
             nameof(Maximum), typeof(int), typeof(IntegerUpDown),
             new PropertyMetadata(int.MaxValue, (d, e) => d.CoerceValue(ValueProperty)));
 
-        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register(
-            nameof(Increment), typeof(int), typeof(IntegerUpDown), new PropertyMetadata(1));
-
         private TextBox textBox;
 
         static IntegerUpDown()
@@ -46,8 +43,6 @@ namespace Xceed.Wpf.Toolkit
         public int Minimum { get => (int)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
 
         public int Maximum { get => (int)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
-
-        public int Increment { get => (int)GetValue(IncrementProperty); set => SetValue(IncrementProperty, value); }
 
         public override void OnApplyTemplate()
         {
@@ -95,7 +90,7 @@ namespace Xceed.Wpf.Toolkit
 
         private void Pas(int sens)
         {
-            long valeur = (long)(Value ?? Math.Max(0, Minimum)) + (long)sens * Increment;
+            long valeur = (long)(Value ?? Math.Max(0, Minimum)) + (long)sens;
             Value = (int)Math.Max(Minimum, Math.Min(Maximum, valeur));
         }
 

@@ -12,6 +12,7 @@ using WeldaTix.Model.Rapport;
 using WeldaTix.Model.Utilities;
 using WeldaTix.Model.Verification;
 using WeldaTix.Services;
+using WeldaTix.ViewModel.Card;
 using WeldaTix.ViewModel.PopupDialogs;
 using WeldaTix.ViewModel.Souscription;
 using WeldaTix.ViewModel.UserControls;
@@ -66,6 +67,26 @@ namespace CamReport.Tests
             Saisir(saisie, Api.LatestCode(email));
             await verifier.ExecuteAsync(null);
             Assert.True(verifie);
+        });
+
+        [Fact]
+        public void ConfirmationMontreLaCarteRendueActiveApresLOuvertureDeLAssistant() => DispatcherThread.Run(async () =>
+        {
+            IServiceProvider services = Provider();
+            var active = await Started(services);
+            await active.ClearAsync();
+
+            // Built with the wizard, before the code step makes the card active.
+            var confirmation = new CardConfirmationViewModel(services.Get<ICardStoreManager>(), active);
+            bool suite = false;
+            confirmation.NextStep += () => suite = true;
+
+            Assert.True((await active.SetCardAsync(ActiveCard(remaining: 7, total: 10))).IsSuccess);
+            Assert.Equal("7/10", confirmation.UsesRemaining);
+            Assert.Equal(CardType.Pro, confirmation.Type);
+
+            confirmation.CardValidationDoneCommand.Execute(null);
+            Assert.True(suite);
         });
 
         [Fact]

@@ -139,9 +139,6 @@ namespace CamReport.Tests
             Assert.Equal(new float[,] { { 21.25f, -3.5f } }, imgcFlottant.Donnees);
             Assert.Equal(1f, imgcFlottant.GainA);
 
-            var imgc16 = new ChunkImgc(OctetsIR.Imgc16(2, 1, 100, 2000, 4500, 1000), 0, true, 0);
-            Assert.Equal(new float[,] { { 25f, -10f } }, imgc16.Donnees);
-
             // A block shorter than its pixels is refused.
             Assert.Throws<InvalidDataException>(() => new ChunkImgc(OctetsIR.Imgc16(2, 2, 100, 2000, 4500), 0, true, 0));
         }

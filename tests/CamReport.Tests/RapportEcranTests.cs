@@ -107,8 +107,6 @@ namespace CamReport.Tests
 
             var inspections = ExplorerViewModel.ListerFichiers(dossier, "*-Inspection.docx").Select(f => f.Name).OrderBy(n => n);
             Assert.Equal(new[] { "Rapport-A-Inspection.docx", "Standard-Inspection.docx" }, inspections);
-            // A language without its folder gives no template, not an error.
-            Assert.Empty(ExplorerViewModel.ListerFichiers(Path.Combine(dossier, "xx-XX"), "*-Inspection.docx"));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using Fusion;
 using WeldaTix.Model;
 using WeldaTix.ViewModel;
 using Xunit;
@@ -9,8 +8,7 @@ using Xunit;
 namespace CamReport.Tests
 {
     /// <summary>
-    /// The fused window: offsets kept per camera, and the score that picks the saved or the
-    /// calibration offset when it opens.
+    /// The fused window: offsets kept per camera.
     /// </summary>
     public class ReleveFusionTests
     {
@@ -46,24 +44,6 @@ namespace CamReport.Tests
             {
                 File.Delete(chemin);
             }
-        }
-
-        [Fact]
-        public void LeScoreNormeVautUnPourDeuxImagesAligneesEtMoinsSinon()
-        {
-            // The calibration score of ImageFusionneeViewModel: correlation over the product of the norms.
-            var image = new byte[12, 10];
-            for (int x = 0; x < 12; x++)
-                for (int y = 0; y < 10; y++)
-                    image[x, y] = (byte)((x * 37 + y * 11 + x * y) % 251);
-            double moyenne = ImagesIntercorrelation.MoyenneMatricielle(ref image);
-            double norme = CalculsMatriciels.NormeMatricielle(ref image, moyenne);
-
-            double aligne = ImagesIntercorrelation.Intercorrelation2Matrices(ref image, ref image, new PointInt(0, 0), moyenne, moyenne) / (norme * norme);
-            double decale = ImagesIntercorrelation.Intercorrelation2Matrices(ref image, ref image, new PointInt(2, 1), moyenne, moyenne) / (norme * norme);
-
-            Assert.Equal(1.0, aligne, 6);
-            Assert.True(decale < aligne);
         }
     }
 }

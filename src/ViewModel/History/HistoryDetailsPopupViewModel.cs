@@ -527,14 +527,14 @@ public class HistoryDetailsPopupViewModel : DialogViewModel
     private void SetAnalysisTag()
     {
         // Adjusted entries start in diff mode; contested ones carry the user's reason; all other
-        // kinds, and an entry without feedback, count as accepted.
-        if (AnalysisHistoryItem.Feedback?.Kind == FeedbackKind.Adjusted)
+        // kinds count as accepted.
+        if (AnalysisHistoryItem.Feedback.Kind == FeedbackKind.Adjusted)
         {
             Tag = edited;
             IsModified = true;
             IsModeDiff = true;
         }
-        else if (AnalysisHistoryItem.Feedback?.Kind == FeedbackKind.Contested)
+        else if (AnalysisHistoryItem.Feedback.Kind == FeedbackKind.Contested)
         {
             Reason = analysisHistoryItem.Feedback.Reason;
             Tag = rejected;

@@ -1,7 +1,6 @@
 using WeldaTix.Model.Card;
 using WeldaTix.View.UserControls;
 using System.Windows;
-using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
 

@@ -303,8 +303,8 @@ namespace WeldaTix.Model.Images.Chunk
             ValeurChampDate(tab, offset + dictionnaireOffset["acqDateTime"], 4, encodage_info);
 
             // Raw count to temperature: (raw - OffsetB) / GainA. For example, with OffsetB 1000
-            // and GainA 10, a raw value of 1250 gives 25. The same conversion is used for the iso
-            // reference and for the palette limits.
+            // and GainA 10, a raw value of 1250 gives 25. The non-3500 layout uses the same
+            // conversion for the iso reference and for the palette limits.
             acqMountContactTemp = (LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["acqMountContactTemp"], 2, encodage_info) - chunkImgc.OffsetB) / chunkImgc.GainA;
 
             cursType = LectureFichier.ValeurChamp(tab, offset + dictionnaireOffset["cursType"], 2, encodage_info);
