@@ -1,5 +1,5 @@
 /* CamReport_ImageVideoIRLib_x86: float pixels of a video or stream frame and their statistics
-   (ImageVideoIR.cs, ImageStreamingIR.cs; managed twin ImageIR.CalculerStatImageIR). */
+   (ImageVideoIR.cs, ImageStreamingIR.cs, FormeViewModel.cs; managed twin ImageIR.CalculerStatImageIR). */
 #include <string.h>
 #include "CamReport.h"
 
@@ -74,4 +74,25 @@ EXPORT void APPEL CalculerStatImageIR(int width, int height, float *ajustementMi
         *ajustementMin = *tempMin;
         *ajustementMax = *tempMax;
     }
+}
+
+/* Max, min and mean of the first taille values of donnees (FormeViewModel: the pixels of a shape on a video
+   or stream frame). With no value the results are left as they are. */
+EXPORT void APPEL MinMaxMoyForme(const float *donnees, float *max, float *min, float *moy, int taille)
+{
+    int i;
+    double somme = 0;
+
+    if (taille <= 0)
+        return;
+
+    *max = donnees[0];
+    *min = donnees[0];
+    for (i = 0; i < taille; i++)
+    {
+        if (donnees[i] > *max) *max = donnees[i];
+        if (donnees[i] < *min) *min = donnees[i];
+        somme += donnees[i];
+    }
+    *moy = (float)(somme / taille);
 }

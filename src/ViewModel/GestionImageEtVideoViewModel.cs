@@ -1078,6 +1078,9 @@ namespace WeldaTix.ViewModel
                         mainViewModel.RelViewModel.MdiChildren.Remove(imageIRVM.ImageNumVM);
                         if (imageIRVM.ImageNumVM.MdiChild != null)
                         {
+                            // Already out of MdiChildren: its closing must not run DoFermer, which
+                            // would focus a window that no view model holds.
+                            imageIRVM.ImageNumVM.MdiChild.Closing -= DoFermer;
                             imageIRVM.ImageNumVM.MdiChild.Close();
                             imageIRVM.ImageNumVM.MdiChild = null;
                         }

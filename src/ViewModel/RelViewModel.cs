@@ -740,10 +740,12 @@ namespace WeldaTix.ViewModel
                 }
                 else if (mdiChildViewModel is VideoIRViewModel videoIR)
                 {
+                    videoIR.TemperatureUnit = ((App)Application.Current).TemperatureUnit;
                     videoIR.UniteTemperatureMiseAJours();
                 }
                 else if (mdiChildViewModel is StreamingPlayerViewModel streaming)
                 {
+                    streaming.TemperatureUnit = ((App)Application.Current).TemperatureUnit;
                     streaming.UniteTemperatureMiseAJours();
                 }
             }

@@ -7,8 +7,9 @@ using Xunit;
 namespace CamReport.Tests
 {
     /// <summary>
-    /// The native libraries through the program's DllImports. Palette holds WPF fields and cannot load under
-    /// Mono, so its export is declared here with the signature of Palette.cs.
+    /// The native libraries through the program's DllImports. Palette and FormeViewModel hold WPF fields and
+    /// cannot load under Mono, so their exports are declared here with the signatures of Palette.cs and
+    /// FormeViewModel.cs.
     /// </summary>
     public class BibliothequesNativesTests
     {
@@ -17,6 +18,9 @@ namespace CamReport.Tests
 
         [DllImport("CamReport_PaletteLib_x86.dll")]
         private static extern void calculerCouleurImageAvecIsotherme(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneInfPalette, float borneSupPalette, float isothermeMin, float isothermeMax, byte isothermeOpacity, Couleur isothermeColor, [In] Couleur[] paletteCouleur);
+
+        [DllImport("CamReport_ImageVideoIRLib_x86.dll")]
+        private static extern void MinMaxMoyForme(float[] donnees, ref float max, ref float min, ref float moy, int taille);
 
         [Fact]
         public void LaCouleurDUnPixelVientDeLaPaletteEntreSesBornes()
@@ -86,6 +90,10 @@ namespace CamReport.Tests
             ImageVideoIR.CalculerStatImageIR(3, 2, ref ajMin, ref ajMax, -1, 6, temperatures, ref min, ref max, ref moy, ref minX, ref minY, ref maxX, ref maxY);
             Assert.Equal(new[] { 1, 0, 2, 0 }, new[] { minX, minY, maxX, maxY });
             Assert.Equal(new[] { 0f, 80f }, new[] { ajMin, ajMax });
+
+            // A shape's pixels: only the first taille values count.
+            MinMaxMoyForme(new[] { 12f, -4f, 31f, 5f, 99f }, ref max, ref min, ref moy, 4);
+            Assert.Equal(new[] { 31f, -4f, 11f }, new[] { max, min, moy });
         }
     }
 }

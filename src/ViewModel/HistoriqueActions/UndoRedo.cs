@@ -183,10 +183,11 @@ internal class UndoRedo : IUndoRedo
                         vernier.P1 = points[0];
                         vernier.P2 = points[1];
                         vernier.CoordoneVernier = Mesures.GetVernierPoint(vernier.P1, vernier.P2, vernier.Pourcentage);
-                        if (vernier.VernierVue.VernierControl != null)
+                        UIElement curseur = vernier.VernierVueVideo != null ? vernier.VernierVueVideo.VernierControl : vernier.VernierVue.VernierControl;
+                        if (curseur != null)
                         {
-                            Canvas.SetLeft(vernier.VernierVue.VernierControl, Canvas.GetLeft(vernier.VernierVue.VernierControl) + vernier.CoordoneVernier.X - ancien.X);
-                            Canvas.SetTop(vernier.VernierVue.VernierControl, Canvas.GetTop(vernier.VernierVue.VernierControl) + vernier.CoordoneVernier.Y - ancien.Y);
+                            Canvas.SetLeft(curseur, Canvas.GetLeft(curseur) + vernier.CoordoneVernier.X - ancien.X);
+                            Canvas.SetTop(curseur, Canvas.GetTop(curseur) + vernier.CoordoneVernier.Y - ancien.Y);
                         }
                     }
                     polyligne.LancerCalculs();

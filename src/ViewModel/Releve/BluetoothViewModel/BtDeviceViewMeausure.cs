@@ -201,6 +201,7 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
                         reEntrant = true;
                     }
                 }
+                this.MeasureUse = e_BtMeasureUse.BT_MEAS_INFLUENCE;
                 switch (this.Measure.ident)
                 {
                     case e_MeasureType.MEASURE_CODE_DISTANCE:

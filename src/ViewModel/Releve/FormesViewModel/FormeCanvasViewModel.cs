@@ -991,7 +991,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                             if (mdchild != null)
                             {
                                 mdchild.Focus();
-                                streamingIRViewModel.ListeFormeViewModel[i].VideoIRVM.MainViewModel.RelViewModel
+                                streamingIRViewModel.ListeFormeViewModel[i].StreamingPlayerVM.MainViewModel.RelViewModel
                                     .GestionImageEtVideoViewModel.DoFermer(mdchild, new RoutedEventArgs());
                                 mdchild.Close();
                             }

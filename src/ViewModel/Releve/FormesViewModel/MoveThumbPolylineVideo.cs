@@ -116,8 +116,8 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         {
                             // Sliders move by the same step and the same correction as the points,
                             // so they stay on their segment.
-                            Canvas.SetLeft(polyVM.VernierViewModels[i].VernierVue.VernierControl, Canvas.GetLeft(polyVM.VernierViewModels[i].VernierVue.VernierControl) + e.HorizontalChange - (distanceXNegatif == double.MaxValue ? 0 : distanceXNegatif) - (distanceXPositif == double.MinValue ? 0 : distanceXPositif) - xChange);
-                            Canvas.SetTop(polyVM.VernierViewModels[i].VernierVue.VernierControl, Canvas.GetTop(polyVM.VernierViewModels[i].VernierVue.VernierControl) + e.VerticalChange - (distanceYPositif == double.MinValue ? 0 : distanceYPositif) - (distanceYNegatif == double.MaxValue ? 0 : distanceYNegatif) - yChange);
+                            Canvas.SetLeft(polyVM.VernierViewModels[i].VernierVueVideo.VernierControl, Canvas.GetLeft(polyVM.VernierViewModels[i].VernierVueVideo.VernierControl) + e.HorizontalChange - (distanceXNegatif == double.MaxValue ? 0 : distanceXNegatif) - (distanceXPositif == double.MinValue ? 0 : distanceXPositif) - xChange);
+                            Canvas.SetTop(polyVM.VernierViewModels[i].VernierVueVideo.VernierControl, Canvas.GetTop(polyVM.VernierViewModels[i].VernierVueVideo.VernierControl) + e.VerticalChange - (distanceYPositif == double.MinValue ? 0 : distanceYPositif) - (distanceYNegatif == double.MaxValue ? 0 : distanceYNegatif) - yChange);
                             // Sliders ride on the first segment, so a polyline with fewer than two
                             // points would throw here.
                             polyVM.VernierViewModels[i].P1 = listPoint[0];

@@ -37,7 +37,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                             // and the model, then resets the mode to none.
                             if (canvasViewModel.TypeForme == FormesTypes.DeleteType)
                             {
-                                canvas.Children.Remove(vernierVM.VernierVue);
+                                canvas.Children.Remove(vernierVM.VernierVueVideo);
                                 canvasViewModel.TypeForme = FormesTypes.NoneType;
 
                                 //Suppression

@@ -46,8 +46,8 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         // Marks use points 0 and 1 only; fewer than two points throws here.
                         var point = Mesures.GetVernierPoint(polylineVM.PolylinePoints[0], polylineVM.PolylinePoints[1], polylineVM.VernierViewModels[i].Pourcentage);
 
-                        Canvas.SetLeft(polylineVM.VernierViewModels[i].VernierVue.VernierControl, point.X - hauteurLargeurVernier);
-                        Canvas.SetTop(polylineVM.VernierViewModels[i].VernierVue.VernierControl, point.Y - hauteurLargeurVernier);
+                        Canvas.SetLeft(polylineVM.VernierViewModels[i].VernierVueVideo.VernierControl, point.X - hauteurLargeurVernier);
+                        Canvas.SetTop(polylineVM.VernierViewModels[i].VernierVueVideo.VernierControl, point.Y - hauteurLargeurVernier);
                         polylineVM.VernierViewModels[i].CoordoneVernier = point;
                         polylineVM.VernierViewModels[i].P1 = pointsPolyligne[0];
                         polylineVM.VernierViewModels[i].P2 = pointsPolyligne[1];

@@ -18,6 +18,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
         public Point P2;
         public Point CoordoneVernier;
         VernierContentControlView vernierVue;
+        public VernierVideoContentControlView VernierVueVideo;
         public Canvas CanvasLigne;
         public PolylineViewModel PolyligneViewModel { get; set; }
 
@@ -127,27 +128,27 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
             {
                 CoordoneVernier = Mesures.CorrectionVernier(P1, P2, p);
 
-                VernierVue.VernierControl = new MoveThumbVernier();
-                VernierVue.VernierControl.DataContext = this;
-                
-                // The video branch looks up the MoveThumbVernierVideo style even though the
-                // control is a MoveThumbVernier.
+                VernierVueVideo = new VernierVideoContentControlView();
+                VernierVueVideo.DataContext = this;
+                VernierVueVideo.VernierControl = new MoveThumbVernierVideo();
+                VernierVueVideo.VernierControl.DataContext = this;
+
                 Style style2 = (System.Windows.Application.Current.TryFindResource(typeof(MoveThumbVernierVideo)) as Style);
                 if (style2 != null)
                 {
                     double valeur = (double)Application.Current.Resources["HauteurLargeurVernier"] * Math.Min(PolyligneViewModel.VideoIRVM.VideoIR.ImagesVideoIR.Width, PolyligneViewModel.VideoIRVM.VideoIR.ImagesVideoIR.Height) / 200;
-                    VernierVue.VernierControl.Style = style2;
-                    VernierVue.VernierControl.Cursor = Cursors.Hand;
-                    Canvas.SetLeft(VernierVue.VernierControl, (CoordoneVernier.X - valeur));
-                    Canvas.SetTop(VernierVue.VernierControl, (CoordoneVernier.Y - valeur));
-                    Panel.SetZIndex(VernierVue.VernierControl, PolyligneViewModel.VideoIRVM.FormeCanvasViewModel.Zindexmax);
-                    VernierVue.CanvasVernier.Children.Add(VernierVue.VernierControl);
+                    VernierVueVideo.VernierControl.Style = style2;
+                    VernierVueVideo.VernierControl.Cursor = Cursors.Hand;
+                    Canvas.SetLeft(VernierVueVideo.VernierControl, (CoordoneVernier.X - valeur));
+                    Canvas.SetTop(VernierVueVideo.VernierControl, (CoordoneVernier.Y - valeur));
+                    Panel.SetZIndex(VernierVueVideo.VernierControl, PolyligneViewModel.VideoIRVM.FormeCanvasViewModel.Zindexmax);
+                    VernierVueVideo.CanvasVernier.Children.Add(VernierVueVideo.VernierControl);
                 }
-                VernierVue.Content = VernierVue.CanvasVernier;
-                Canvas.SetLeft(VernierVue, 0);
-                Canvas.SetTop(VernierVue, 0);
-                Panel.SetZIndex(VernierVue, PolyligneViewModel.VideoIRVM.FormeCanvasViewModel.Zindexmax);
-                CanvasLigne.Children.Add(VernierVue);
+                VernierVueVideo.Content = VernierVueVideo.CanvasVernier;
+                Canvas.SetLeft(VernierVueVideo, 0);
+                Canvas.SetTop(VernierVueVideo, 0);
+                Panel.SetZIndex(VernierVueVideo, PolyligneViewModel.VideoIRVM.FormeCanvasViewModel.Zindexmax);
+                CanvasLigne.Children.Add(VernierVueVideo);
             }
         }
         public void CalculPourcentage()
