@@ -483,7 +483,7 @@ namespace WeldaTix.ViewModel
                 }
                 catch
                 {
-                    MessageBox.Show(this.MainViewModel.RmRapport.GetString("UneErreurSEstProduiteLorsDeLEnregistremenTDuRapport"));
+                    MessageBox.Show(this.MainViewModel.RmRapport.GetString("UneErreurSEstProduiteLorsDeLEnregistrementDuRapport"));
                 }
             }
         }
@@ -521,7 +521,7 @@ namespace WeldaTix.ViewModel
                 }
                 catch
                 {
-                    MessageBox.Show(this.MainViewModel.RmRapport.GetString("UneErreurSEstProduiteLorsDeLEnregistremenTDuRapport"));
+                    MessageBox.Show(this.MainViewModel.RmRapport.GetString("UneErreurSEstProduiteLorsDeLEnregistrementDuRapport"));
                 }
             }
         }
@@ -566,7 +566,7 @@ namespace WeldaTix.ViewModel
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                MessageBox.Show(this.MainViewModel.RmRapport.GetString("UneErreurSEstProduiteLorsDeLEnregistremenTDuRapport"));
+                MessageBox.Show(this.MainViewModel.RmRapport.GetString("UneErreurSEstProduiteLorsDeLEnregistrementDuRapport"));
             }
         }
 

@@ -269,6 +269,11 @@ namespace GemBox.Document
 
             var sourceMain = source.Package.MainDocumentPart;
             var main = Package.MainDocumentPart;
+            // Parts are copied from their stored streams: the edited headers and footers are saved first.
+            foreach (var entete in sourceMain.HeaderParts)
+                entete.Header.Save();
+            foreach (var pied in sourceMain.FooterParts)
+                pied.Footer.Save();
             var listes = FusionnerNumerotation(sourceMain, main);
             FusionnerStyles(sourceMain, main, listes);
 

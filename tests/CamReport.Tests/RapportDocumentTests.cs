@@ -86,7 +86,18 @@ namespace CamReport.Tests
             GemBoxHelper.Replace(garde, "<<<Title>>>", "GARDE");
             var p1 = GemBoxHelper.LoadFile(Path.Combine(Modeles, "Standard-Inspection.docx"));
             GemBoxHelper.Replace(p1, "<<<InspectionName>>>", "PREMIERE");
-            var p2 = GemBoxHelper.LoadFile(Path.Combine(Modeles, "Standard-Inspection.docx"));
+            // The second page has a header of its own, with a marker.
+            string avecEntete = Path.Combine(dossier, "entete.docx");
+            File.Copy(Path.Combine(Modeles, "Standard-Inspection.docx"), avecEntete);
+            using (var document = WordprocessingDocument.Open(avecEntete, true))
+            {
+                var main = document.MainDocumentPart;
+                var entete = main.AddNewPart<HeaderPart>();
+                entete.Header = new W.Header(new W.Paragraph(new W.Run(new W.Text("Inspection <<<InspectionName>>>"))));
+                var section = main.Document.Body.Elements<W.SectionProperties>().LastOrDefault() ?? main.Document.Body.AppendChild(new W.SectionProperties());
+                section.PrependChild(new W.HeaderReference { Type = W.HeaderFooterValues.Default, Id = main.GetIdOfPart(entete) });
+            }
+            var p2 = GemBoxHelper.LoadFile(avecEntete);
             GemBoxHelper.Replace(p2, "<<<InspectionName>>>", "SECONDE");
 
             // A page whose thread produced nothing is skipped.
@@ -100,6 +111,7 @@ namespace CamReport.Tests
             {
                 // Each part keeps its own section, so each starts on a new page.
                 Assert.Equal(3, document.MainDocumentPart.Document.Body.Descendants<W.SectionProperties>().Count());
+                Assert.Equal("Inspection SECONDE", string.Join("|", document.MainDocumentPart.HeaderParts.Select(h => h.Header.InnerText)));
             }
         }
 

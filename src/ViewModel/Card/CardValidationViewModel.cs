@@ -437,6 +437,7 @@ namespace WeldaTix.ViewModel.Card
 
         private void ValidateCamera()
         {
+            IsFreemiumHidden = true;
             IsCameraValidationHidden = false;
         }
 
