@@ -64,9 +64,9 @@ namespace WeldaTix.Model.Images.Chunk
             offset += 2;
             hauteur = LectureFichier.ValeurChamp(tab, offset, 2, encodage);
             offset += 2;
-            // This local shadows the field, so the NbOctetsPPx property keeps its default of 0
-            // after construction; the loops below use the local.
-            int nbOctetsPPx = LectureFichier.ValeurChamp(tab, offset, 2, encodage);
+            // Stored in the field, so the NbOctetsPPx property reports the parsed value
+            // after construction; the loops below use the field.
+            nbOctetsPPx = LectureFichier.ValeurChamp(tab, offset, 2, encodage);
             offset += 2;
 
             int dataLength;
