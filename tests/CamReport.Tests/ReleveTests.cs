@@ -76,6 +76,11 @@ namespace CamReport.Tests
             Assert.Equal(0.5f, materiel.GrandeursPhysiquesActuelles.TransHublot);
             Assert.True(vm.Transmittance < avant);
 
+            // Setting the same humidity again recomputes the air and keeps the window factor.
+            float avecHublot = vm.Transmittance;
+            vm.Humidite = 50f;
+            Assert.Equal(avecHublot, vm.Transmittance);
+
             // The ambient field writes the reflected temperature of the model.
             vm.TempAmbiante = 31f;
             Assert.Equal(31f, materiel.GrandeursPhysiquesActuelles.TempAmbiantReflect);

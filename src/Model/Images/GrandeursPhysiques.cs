@@ -23,7 +23,7 @@ internal class GrandeursPhysiques
   private float distanceEffective;
   private float transmittance;
   private float tempAtm;
-  private float _transHublot;
+  private float _transHublot = 1f;
   private float tempMaxImage;
   private float tempMinImage;
   private int imageOrigin;
@@ -53,9 +53,9 @@ internal class GrandeursPhysiques
     set
     {
       this.humidite = value;
-      // Recomputing here overwrites transmittance, so any earlier window factor is no longer
-      // applied until TransHublot is set again.
+      // Recomputing here overwrites transmittance, so the window factor is applied again.
       this.CalculTransmittance();
+      this.transmittance *= this._transHublot;
     }
   }
 
@@ -69,6 +69,7 @@ internal class GrandeursPhysiques
     {
       this.tempAmbiantReflect = value;
       this.CalculTransmittance();
+      this.transmittance *= this._transHublot;
     }
   }
 
@@ -83,6 +84,7 @@ internal class GrandeursPhysiques
       this.distanceEffective = value;
       // Distance 0 is passed straight to Transmittance, as the three-value constructor also does.
       this.CalculTransmittance();
+      this.transmittance *= this._transHublot;
     }
   }
 
