@@ -173,7 +173,7 @@ namespace WeldaTix.Model.Images
             }
             catch
             {
-
+                MessageBox.Show(_rmReleve.GetString("SauvegardeImpossibleACetEmplacement"));
             }
 
         }
