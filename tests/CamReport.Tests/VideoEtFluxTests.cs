@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using WeldaTix.Model;
 using WeldaTix.Model.Images;
 using WeldaTix.Model.Images.Chunk;
@@ -131,6 +134,16 @@ namespace CamReport.Tests
                 Assert.Equal(BitConverter.ToSingle(attendue, 128 + 4 * idMax), client.LastImage.TempMax);
                 Assert.Equal(idMax % 320, client.LastImage.TempMaxPoint.X);
                 Assert.Equal(idMax / 320, client.LastImage.TempMaxPoint.Y);
+            }
+
+            // A camera that never answers the identification ends the opening after the socket's wait.
+            using (new UdpClient(new IPEndPoint(IPAddress.Loopback, CameraIR.CameraSimulee.PortCamera)))
+            {
+                var client = new StreamingClient(null);
+                Assert.True(client.setIpAddress(127, 0, 0, 1));
+                Task ouverture = Task.Factory.StartNew(() => client.OpenFlux(), TaskCreationOptions.LongRunning);
+                Assert.Same(ouverture, Task.WhenAny(ouverture, Task.Delay(10000)).Result);
+                Assert.IsType<SocketException>(ouverture.Exception.InnerException);
             }
         }
     }

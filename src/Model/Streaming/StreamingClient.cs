@@ -274,6 +274,7 @@ namespace WeldaTix.Model.Streaming
             this._udpClient = new UdpClient();
             // Large enough to hold one full image (307328 bytes) in the socket buffer.
             this._udpClient.Client.ReceiveBufferSize = 308000;
+            this._udpClient.Client.ReceiveTimeout = MAX_TIMEOUT;
             this._udpClient.DontFragment = false;
         }
 
@@ -360,8 +361,8 @@ namespace WeldaTix.Model.Streaming
         {
             this.sendMessage(CommandsStreaming.CommandToString(CommandsStreaming.CommandKey.IDENT));
 
-            // Blocks with no timeout set on this socket yet; _epServer must be set through
-            // setIpAddress first.
+            // Waits up to MAX_TIMEOUT, set on the socket in connexionServeur; _epServer must be set
+            // through setIpAddress first.
             byte[] bufferIdent = _udpClient.Receive(ref _epServer);
 
             // The last received byte is left out of the decoded identity; an empty reply makes the
@@ -607,11 +608,12 @@ namespace WeldaTix.Model.Streaming
                     }
 
                     // On lis tout le buffer
-                    Array.Copy(_bufferSocket, _bufferSocketOffset, data, cnt == 0 ? cnt : cnt - 1, (data.Length - cnt) > size ? data.Length - cnt : size);
+                    int copied = Math.Min(data.Length - cnt, size);
+                    Array.Copy(_bufferSocket, _bufferSocketOffset, data, cnt, copied);
 
                     // Il va falloir l'aligner pour la fin.
-                    cnt += (data.Length - cnt) > size ? data.Length - cnt : size;
-                    _bufferSocketOffset += (data.Length - cnt) > size ? data.Length - cnt : size;
+                    cnt += copied;
+                    _bufferSocketOffset += copied;
                     start = DateTime.Now;
 
                 }
