@@ -532,9 +532,9 @@ namespace WeldaTix.ViewModel
         /// <returns>True si impression possible, sinon false</returns>
         private bool CanDoImprimerRapport()
         {
-            // A null list makes the lifted comparison false, which disables the command. Unlike
-            // saving, this check does not look at updateEncours.
-            return (mainViewModel.RapViewModel.ListeInspectionViewModel?.Count > 0 );
+            // A null list makes the lifted comparison false, which disables the command. Like
+            // saving, this check also requires that updateEncours is false.
+            return (mainViewModel.RapViewModel.ListeInspectionViewModel?.Count > 0 ) && !updateEncours;
         }
 
         /// <summary>
