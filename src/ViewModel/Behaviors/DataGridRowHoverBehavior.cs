@@ -32,13 +32,14 @@ namespace WeldaTix.ViewModel.Behaviors
 
         private void OnMouseMove(object sender, MouseEventArgs e)
         {
-            // Whatever element is under the pointer provides its DataContext. When nothing with a
-            // DataContext is hit, HoveredItem keeps its last value and is never reset to null.
+            // The row under the pointer provides its item. When no row with an item is hit,
+            // HoveredItem keeps its last value and is never reset to null.
             var hit = AssociatedObject.InputHitTest(e.GetPosition(AssociatedObject)) as FrameworkElement;
+            var row = hit != null ? AssociatedObject.ContainerFromElement(hit) as DataGridRow : null;
 
-            if (hit != null && hit.DataContext != null)
+            if (row != null && row.Item != null)
             {
-                HoveredItem = hit.DataContext;
+                HoveredItem = row.Item;
             }
         }
     }
