@@ -26,29 +26,36 @@ namespace WeldaTix.ViewModel.Behaviors
             // AllowDrop must be set for DragOver and Drop to be raised.
             element.AllowDrop = true;
 
+            // Removed first, so setting the command again leaves one handler of each.
+            element.DragOver -= OnDragOver;
+            element.DragOver += OnDragOver;
+
+            element.Drop -= OnDrop;
+            element.Drop += OnDrop;
+        }
+
+        private static void OnDragOver(object s, DragEventArgs args)
+        {
             // Only file drops show the copy effect. Marking the event handled keeps the effect
             // chosen here.
-            element.DragOver += (s, args) =>
-            {
-                args.Effects = args.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
-                args.Handled = true;
-            };
+            args.Effects = args.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+            args.Handled = true;
+        }
 
-            element.Drop += (s, args) =>
+        private static void OnDrop(object s, DragEventArgs args)
+        {
+            if (args.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                if (args.Data.GetDataPresent(DataFormats.FileDrop))
+                // FileDrop data is an array of paths. The whole array goes to the command,
+                // which is read at drop time.
+                var files = (string[])args.Data.GetData(DataFormats.FileDrop);
+
+                var command = GetCommand((DependencyObject)s);
+                if (command != null && command.CanExecute(files))
                 {
-                    // FileDrop data is an array of paths. The whole array goes to the command,
-                    // which is read at drop time.
-                    var files = (string[])args.Data.GetData(DataFormats.FileDrop);
-
-                    var command = GetCommand(element);
-                    if (command != null && command.CanExecute(files))
-                    {
-                        command.Execute(files);
-                    }
+                    command.Execute(files);
                 }
-            };
+            }
         }
     }
 }
