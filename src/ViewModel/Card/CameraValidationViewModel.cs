@@ -97,10 +97,11 @@ namespace WeldaTix.ViewModel.Card
         }
         private void GoToNextStep()
         {
-            // A missing file sets the error, but NextStep is still raised in both cases.
+            // A missing file sets the error and NextStep is not raised.
             if (string.IsNullOrEmpty(filePath))
             {
                 Error = selectImage;
+                return;
             }
             NextStep?.Invoke();
         }
