@@ -223,7 +223,15 @@ namespace WeldaTix.ViewModel.Card
                 
                 // The card must become active before advancing, since the next screen reads the
                 // active card.
-                await SetActiveCard();
+                try
+                {
+                    await SetActiveCard();
+                }
+                catch (Exception ex)
+                {
+                    HandleErrorAsync(ex.Message);
+                    return;
+                }
                 GoToNextStep();
             }
         }
