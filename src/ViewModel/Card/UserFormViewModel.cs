@@ -139,7 +139,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             lastName = string.Empty;
                         else
-                            lastName = value.LastOrDefault().ToString();
+                            lastName = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -183,7 +183,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             firstName = string.Empty;
                         else
-                            firstName = value.LastOrDefault().ToString();
+                            firstName = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -223,7 +223,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             company = string.Empty;
                         else
-                            company = value.LastOrDefault().ToString();
+                            company = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -276,7 +276,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             activity = string.Empty;
                         else
-                            activity = value.LastOrDefault().ToString();
+                            activity = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -312,7 +312,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             street = string.Empty;
                         else
-                            street = value.LastOrDefault().ToString();
+                            street = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -373,7 +373,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             city = string.Empty;
                         else
-                            city = value.LastOrDefault().ToString();
+                            city = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -413,7 +413,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             postalCode = string.Empty;
                         else
-                            postalCode = value.LastOrDefault().ToString();
+                            postalCode = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                     {
@@ -456,7 +456,7 @@ namespace WeldaTix.ViewModel.Card
                         if (value.LastOrDefault() == '•')
                             phone = string.Empty;
                         else
-                            phone = value.LastOrDefault().ToString();
+                            phone = value.Contains("•") ? value.LastOrDefault().ToString() : value;
                     }
                     else
                         phone = value;
@@ -753,7 +753,7 @@ namespace WeldaTix.ViewModel.Card
         private VerificationRequest BuildVerificationRequest()
         {
             string culture = CultureManager.UICulture.ToString();
-            string userEmail = this.User?.Email ?? this.Email;
+            string userEmail = emailEdited ? this.Email.Trim() : this.User?.Email ?? this.Email;
 
             var verificationRequest = new VerificationRequest()
             {
