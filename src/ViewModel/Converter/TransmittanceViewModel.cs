@@ -58,7 +58,7 @@ namespace WeldaTix.ViewModel.Converter
         /// A <see cref="T:System.String"/> that represents the current <see cref="T:System.Object"/>.
         /// </returns>
         public override string ToString() {
-            return ToString("G", CultureInfo.CurrentCulture);
+            return ToString("F", CultureInfo.CurrentCulture);
         }
         /// <summary>
         /// Converts the value of this instance to its equivalent string representation using the specified 
