@@ -217,138 +217,144 @@ namespace WeldaTix.ViewModel
             // The wait cursor covers only the file loop, where thumbnails and video previews are
             // decoded. Listing the folders is fast enough without it.
             Mouse.OverrideCursor = Cursors.Wait;
-            foreach (FileInfo f in fichiers)
+            try
             {
-                Uri ImageUri = new Uri(f.FullName);
-
-                if (ImageIR.IsImageIRFile(ImageUri))
+                foreach (FileInfo f in fichiers)
                 {
-                    //Charger l'image dans l'explorateur
-                    BitmapImage bitmapImage = new BitmapImage();
-                    BitmapImage bitmapImageNum = new BitmapImage();
-                    bool bitmapImg = true;
+                    Uri ImageUri = new Uri(f.FullName);
 
-                    // If the thumbnail cannot be loaded, the file is left out of the panel
-                    // entirely.
-                    try
+                    if (ImageIR.IsImageIRFile(ImageUri))
                     {
-                        //Charger l'imagette
-                        bitmapImage = ImageModel.LoadImage(f.FullName, true);
+                        //Charger l'image dans l'explorateur
+                        BitmapImage bitmapImage = new BitmapImage();
+                        BitmapImage bitmapImageNum = new BitmapImage();
+                        bool bitmapImg = true;
+
+                        // If the thumbnail cannot be loaded, the file is left out of the panel
+                        // entirely.
+                        try
+                        {
+                            //Charger l'imagette
+                            bitmapImage = ImageModel.LoadImage(f.FullName, true);
+                        }
+                        catch
+                        {
+                            continue;
+                        }
+
+                        // A missing or unreadable visible photo does not drop the item. It only
+                        // switches the tooltip to a text message.
+                        try
+                        {
+                            bitmapImageNum = ImageModel.LoadImage(GestionImageEtVideoViewModel.GetLocalPathImageNum(ImageUri, f.Extension), true);
+                        }
+                        catch
+                        {
+                            bitmapImg = false;
+                        }
+
+                        ImageExplorerReleveView fullImagePreview = new ImageExplorerReleveView();
+                        fullImagePreview.explorerImg.Source = bitmapImage;
+                        fullImagePreview.explorerImg.Tag = f.FullName;
+                        // The label comes from the loaded bitmap's source path, so it shows the
+                        // thumbnail's file name.
+                        fullImagePreview.explorerLabel.Text = System.IO.Path.GetFileName(bitmapImage.UriSource.LocalPath);
+
+                        if (ImageIR.ImageIRFileHasWaveFile(ImageUri))
+                        {
+                            fullImagePreview.SpeakerImage.Visibility = Visibility.Visible;
+                        }
+
+                        //Tooltip
+                        ToolTip toolTip = new ToolTip();
+
+                        if (bitmapImg)
+                        {
+                            Image img = new Image();
+                            img.Source = bitmapImageNum;
+
+                            toolTip.Content = img;
+
+                            fullImagePreview.explorerImg.ToolTip = toolTip;
+                            fullImagePreview.explorerImg.ToolTipOpening += new ToolTipEventHandler(this.WhenToolTipImageOpens);
+                        }
+                        else
+                        {
+                            TextBlock tb = new TextBlock();
+                            tb.Text = this.MainViewModel.RmReleve.GetString("PasDimageReelle");
+
+                            toolTip.Content = tb;
+
+                            fullImagePreview.explorerImg.ToolTip = toolTip;
+                            fullImagePreview.explorerImg.ToolTipOpening += new ToolTipEventHandler(this.whenToolTipTextBoxOpens);
+                        }
+
+                        fullImagePreview.explorerImg.MouseLeftButtonDown += new MouseButtonEventHandler(doDragImageExplorer);
+
+                        //Selection couleur de l'image dans l'explorateur
+                        if (typeExplorer == TypeExplorer.ExplorerRapport)
+                        {
+                            // In the report explorer, the border colour compares the report's selected
+                            // path with this file's path. The converter parameter keeps this item's
+                            // own path for that comparison.
+                            // Through MainViewModel: the first load runs before its RapViewModel is set.
+                            Binding bindingBackground = new Binding("RapViewModel.ExplorerSelectedPath");
+                            bindingBackground.Source = this.mainViewModel;
+                            bindingBackground.Mode = BindingMode.OneWay;
+                            bindingBackground.ConverterParameter = f.FullName;
+                            bindingBackground.Converter = new StringCompareToBrushConverter();
+
+                            fullImagePreview.explorerBorderImg.SetBinding(Border.BorderBrushProperty, bindingBackground);                        
+                            // A second click handler on the same image also tells the report's
+                            // resource tab about the selection, alongside the drag handler.
+                            // Looked up at click time: the first load runs inside RapViewModel's
+                            // constructor, before MainViewModel.RapViewModel is set.
+                            fullImagePreview.explorerImg.MouseLeftButtonDown += (s, e) => this.mainViewModel.RapViewModel.RessourceTabViewModel.OnSelection(s, e);
+                        }
+
+
+                        if (this.typeExplorer == TypeExplorer.ExplorerReleve)
+                        {
+                            this.mainViewModel.MainWindow.Releve.ExporerReleveView.spExplorer.Children.Add(fullImagePreview);
+                        }
+                        else
+                        {
+                            this.mainViewModel.MainWindow.Rapport.RapportRessources.spExplorer.Children.Add(fullImagePreview);
+                        }
                     }
-                    catch
-                    {
-                        continue;
-                    }
+                    else if (VideoIR.IsVideoIRFile(ImageUri) && this.typeExplorer == TypeExplorer.ExplorerReleve)
+                    { // les videos ne peuvent pas etre chargées dans le rapport
+                        //Charger l'image dans l'explorateur
+                        BitmapSource thumbnailVideo;
+                        BitmapImage bitmapImageColorimetrie = new BitmapImage();
 
-                    // A missing or unreadable visible photo does not drop the item. It only
-                    // switches the tooltip to a text message.
-                    try
-                    {
-                        bitmapImageNum = ImageModel.LoadImage(GestionImageEtVideoViewModel.GetLocalPathImageNum(ImageUri, f.Extension), true);
-                    }
-                    catch
-                    {
-                        bitmapImg = false;
-                    }
+                        ImageVideoIR.CalculerBitmapPreview(ImageUri, infopalette, out thumbnailVideo);
 
-                    ImageExplorerReleveView fullImagePreview = new ImageExplorerReleveView();
-                    fullImagePreview.explorerImg.Source = bitmapImage;
-                    fullImagePreview.explorerImg.Tag = f.FullName;
-                    // The label comes from the loaded bitmap's source path, so it shows the
-                    // thumbnail's file name.
-                    fullImagePreview.explorerLabel.Text = System.IO.Path.GetFileName(bitmapImage.UriSource.LocalPath);
+                        ImageExplorerReleveView videoPreview = new ImageExplorerReleveView();
+                        videoPreview.explorerImg.Source = thumbnailVideo;                   
+                        videoPreview.VideoImage.Visibility = Visibility.Visible;
+                        videoPreview.explorerImg.Tag = f.FullName;
+                        videoPreview.explorerLabel.Text = System.IO.Path.GetFileName(ImageUri.LocalPath);
 
-                    if (ImageIR.ImageIRFileHasWaveFile(ImageUri))
-                    {
-                        fullImagePreview.SpeakerImage.Visibility = Visibility.Visible;
-                    }
+                        if (VideoIR.VideoIRFileHasWaveFile(ImageUri))
+                        {
+                            videoPreview.SpeakerImage.Visibility = Visibility.Visible;
+                        }
 
-                    //Tooltip
-                    ToolTip toolTip = new ToolTip();
 
-                    if (bitmapImg)
-                    {
                         Image img = new Image();
-                        img.Source = bitmapImageNum;
-
-                        toolTip.Content = img;
-
-                        fullImagePreview.explorerImg.ToolTip = toolTip;
-                        fullImagePreview.explorerImg.ToolTipOpening += new ToolTipEventHandler(this.WhenToolTipImageOpens);
-                    }
-                    else
-                    {
-                        TextBlock tb = new TextBlock();
-                        tb.Text = this.MainViewModel.RmReleve.GetString("PasDimageReelle");
-
-                        toolTip.Content = tb;
-
-                        fullImagePreview.explorerImg.ToolTip = toolTip;
-                        fullImagePreview.explorerImg.ToolTipOpening += new ToolTipEventHandler(this.whenToolTipTextBoxOpens);
-                    }
-
-                    fullImagePreview.explorerImg.MouseLeftButtonDown += new MouseButtonEventHandler(doDragImageExplorer);
-
-                    //Selection couleur de l'image dans l'explorateur
-                    if (typeExplorer == TypeExplorer.ExplorerRapport)
-                    {
-                        // In the report explorer, the border colour compares the report's selected
-                        // path with this file's path. The converter parameter keeps this item's
-                        // own path for that comparison.
-                        // Through MainViewModel: the first load runs before its RapViewModel is set.
-                        Binding bindingBackground = new Binding("RapViewModel.ExplorerSelectedPath");
-                        bindingBackground.Source = this.mainViewModel;
-                        bindingBackground.Mode = BindingMode.OneWay;
-                        bindingBackground.ConverterParameter = f.FullName;
-                        bindingBackground.Converter = new StringCompareToBrushConverter();
-
-                        fullImagePreview.explorerBorderImg.SetBinding(Border.BorderBrushProperty, bindingBackground);                        
-                        // A second click handler on the same image also tells the report's
-                        // resource tab about the selection, alongside the drag handler.
-                        // Looked up at click time: the first load runs inside RapViewModel's
-                        // constructor, before MainViewModel.RapViewModel is set.
-                        fullImagePreview.explorerImg.MouseLeftButtonDown += (s, e) => this.mainViewModel.RapViewModel.RessourceTabViewModel.OnSelection(s, e);
-                    }
-
-
-                    if (this.typeExplorer == TypeExplorer.ExplorerReleve)
-                    {
-                        this.mainViewModel.MainWindow.Releve.ExporerReleveView.spExplorer.Children.Add(fullImagePreview);
-                    }
-                    else
-                    {
-                        this.mainViewModel.MainWindow.Rapport.RapportRessources.spExplorer.Children.Add(fullImagePreview);
-                    }
-                }
-                else if (VideoIR.IsVideoIRFile(ImageUri) && this.typeExplorer == TypeExplorer.ExplorerReleve)
-                { // les videos ne peuvent pas etre chargées dans le rapport
-                    //Charger l'image dans l'explorateur
-                    BitmapSource thumbnailVideo;
-                    BitmapImage bitmapImageColorimetrie = new BitmapImage();
-
-                    ImageVideoIR.CalculerBitmapPreview(ImageUri, infopalette, out thumbnailVideo);
-
-                    ImageExplorerReleveView videoPreview = new ImageExplorerReleveView();
-                    videoPreview.explorerImg.Source = thumbnailVideo;                   
-                    videoPreview.VideoImage.Visibility = Visibility.Visible;
-                    videoPreview.explorerImg.Tag = f.FullName;
-                    videoPreview.explorerLabel.Text = System.IO.Path.GetFileName(ImageUri.LocalPath);
-
-                    if (VideoIR.VideoIRFileHasWaveFile(ImageUri))
-                    {
-                        videoPreview.SpeakerImage.Visibility = Visibility.Visible;
-                    }
-
-
-                    Image img = new Image();
-                    img.Source = bitmapImageColorimetrie;
+                        img.Source = bitmapImageColorimetrie;
                     
-                    videoPreview.explorerImg.MouseLeftButtonDown += new MouseButtonEventHandler(doDragImageExplorer);
+                        videoPreview.explorerImg.MouseLeftButtonDown += new MouseButtonEventHandler(doDragImageExplorer);
 
-                    this.mainViewModel.MainWindow.Releve.ExporerReleveView.spExplorer.Children.Add(videoPreview);
+                        this.mainViewModel.MainWindow.Releve.ExporerReleveView.spExplorer.Children.Add(videoPreview);
+                    }
                 }
             }
-            Mouse.OverrideCursor = null;
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
         }
 
         private List<DirectoryInfo> ListerSousDossiers(string topDirectory)
