@@ -2070,10 +2070,8 @@ namespace WeldaTix.ViewModel
         {
             if (sender is FenetreIsothermeView fenetreIsotherme)
             {
-                // The image or video branch is picked from the active child's type, not from the
-                // window's DataContext. If the active child differs in kind, the reference is not
-                // cleared.
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
+                // The image or video branch is picked from the window's DataContext.
+                if (fenetreIsotherme.DataContext is ImageIRViewModel)
                 {
                     ImageIRViewModel imageIRVM = fenetreIsotherme.DataContext as ImageIRViewModel;
                     if (imageIRVM != null)
@@ -2081,7 +2079,7 @@ namespace WeldaTix.ViewModel
                         imageIRVM.FenetreIsotherme = null;
                     }
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
+                else if (fenetreIsotherme.DataContext is VideoIRViewModel)
                 {
                     VideoIRViewModel videoIRVM = fenetreIsotherme.DataContext as VideoIRViewModel;
                     if (videoIRVM != null)
@@ -2099,9 +2097,9 @@ namespace WeldaTix.ViewModel
         {
             foreach (MdiChildViewModel mdiChildViewModel in mainViewModel.RelViewModel.MdiChildren)
             {
-                // The branch is picked from the active child's type, so only the windows of
-                // children of that same kind are closed.
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
+                // The branch is picked from each child's own kind, so windows of images and
+                // videos are all closed.
+                if (mdiChildViewModel is ImageIRViewModel)
                 {
                     ImageIRViewModel imageIRVM = mdiChildViewModel as ImageIRViewModel;
                     if (imageIRVM != null)
@@ -2109,7 +2107,7 @@ namespace WeldaTix.ViewModel
                         FermerFenetresAjustementIsotherme(imageIRVM);
                     }
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
+                else if (mdiChildViewModel is VideoIRViewModel)
                 {
                     VideoIRViewModel videoIRVM = mdiChildViewModel as VideoIRViewModel;
                     if (videoIRVM != null)
