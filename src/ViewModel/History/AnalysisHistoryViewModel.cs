@@ -157,6 +157,7 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
         {
             isBusy = value;
             OnPropertyChanged(nameof(IsBusy));
+            (LoadMoreCommand as IRelayCommand)?.NotifyCanExecuteChanged();
         }
     }
 
@@ -176,6 +177,7 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
         {
             hasMore = value;
             OnPropertyChanged(nameof(HasMore));
+            (LoadMoreCommand as IRelayCommand)?.NotifyCanExecuteChanged();
         }
     }
     public bool IsLoadMoreVisible
@@ -294,6 +296,8 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
     private void InitializeState()
     {
         DisplayItems.Clear();
+        HoveredItem = null;
+        IsBusy = false;
 
         isFirstLoad = true;
         HasMore = false;
@@ -302,21 +306,22 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
     }
 
     /// <summary>
-    /// Errors are written to the console and swallowed; EndLoading always runs so IsBusy never
-    /// stays set.
+    /// Errors are written to the console and swallowed; EndLoading runs unless a newer load has
+    /// taken over, so IsBusy never stays set.
     /// </summary>
     private async Task LoadNextPageAsync()
     {
         if (!CanLoadNextPage())
             return;
 
+        var cts = LoadingCts;
         BeginLoading();
 
         try
         {
             var result = await LoadHistoryAsync();
 
-            if (result.IsSuccess)
+            if (result.IsSuccess && cts == LoadingCts)
                 await AppendHistoryAsync(result.Value);
         }
         catch (Exception e)
@@ -325,7 +330,8 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
         }
         finally
         {
-            EndLoading();
+            if (cts == LoadingCts)
+                EndLoading();
         }
     }
 
@@ -424,10 +430,14 @@ public class AnalysisHistoryViewModel : WeldaTix.ViewModel.ViewModelBase
     {
         // Images load ten at a time, so a page of 25 items appears in batches of 10, 10 and 5.
         var batches = items.Batch(10).ToList();
+        var cts = LoadingCts;
 
         foreach (var batch in batches)
         {
             await LoadBatch(batch);
+
+            if (cts != LoadingCts)
+                throw new OperationCanceledException();
         }
     }
 
