@@ -573,6 +573,7 @@ public class HistoryDetailsPopupViewModel : DialogViewModel
     {
         DiffViewModel = new DiffViewModel(AnalysisHistoryItem.AnalysisResult, false);
         SetAdjustedAssessment();
+        SetOriginalAssessment();
     }
     private void SetAdjustedAssessment()
     {
