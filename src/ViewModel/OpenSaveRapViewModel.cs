@@ -264,22 +264,19 @@ namespace WeldaTix.ViewModel
         {
             //Récupère le chemin d'accès au repertoire qui sera utilisé pour extraire les fichiers du rapport
             Uri repertoireExtraction = new Uri(App.DataDirectory.LocalPath + repertoireExtractionDeSerialisationNom + "/");
-
-            //Nettoyage du workspace (si jamais il avait été préalablement utilisé)
-            if (Directory.Exists(repertoireExtraction.LocalPath) == true)
+            // The archive is read in a separate folder first, so the files of the report already
+            // open stay in place until the new one is known to be valid.
+            string repertoireTemporaire = App.DataDirectory.LocalPath + repertoireExtractionDeSerialisationNom + "Tmp" + Path.DirectorySeparatorChar;
+            if (Directory.Exists(repertoireTemporaire) == true)
             {
-                // The extraction folder is deleted recursively first. Otherwise files from a
-                // previously opened report, such as its .wav notes, would still sit there and be
-                // found by the audio lookup in OpenRapport.
-                DirectoryInfo directoryInfo = new DirectoryInfo(repertoireExtraction.LocalPath);
-                directoryInfo.Delete(true);
+                Directory.Delete(repertoireTemporaire, true);
             }
 
             //Extraction du rapport dans ce répertoire
-            ExtractAllZipSharpZipLib(uri.LocalPath, repertoireExtraction.LocalPath);
+            ExtractAllZipSharpZipLib(uri.LocalPath, repertoireTemporaire);
 
             //Ouverture du rapport extrait
-            RapportModel? rapportModel = Serialization.Charger<RapportModel>(repertoireExtraction.LocalPath + rapportSerialisationNom);
+            RapportModel? rapportModel = Serialization.Charger<RapportModel>(repertoireTemporaire + rapportSerialisationNom);
             if (rapportModel == null)
             {
                 // The null checks turn an unusable archive into an exception that OpenRapport
@@ -288,11 +285,22 @@ namespace WeldaTix.ViewModel
             }
 
             //Ouverture des images ouvertes qui sont en attente de l'option import/export (Pour les afficher sur la pages d'accueil)
-            listeImagesOuvertes = Serialization.Charger<List<ImageModel>>(repertoireExtraction.LocalPath + imagesOuvertesSerialisationNom);
+            listeImagesOuvertes = Serialization.Charger<List<ImageModel>>(repertoireTemporaire + imagesOuvertesSerialisationNom);
             if (listeImagesOuvertes == null)
             {
                 throw new NullReferenceException();
             }
+
+            //Nettoyage du workspace (si jamais il avait été préalablement utilisé)
+            if (Directory.Exists(repertoireExtraction.LocalPath) == true)
+            {
+                // The extraction folder is deleted recursively before the new files are moved in.
+                // Otherwise files from a previously opened report, such as its .wav notes, would
+                // still sit there and be found by the audio lookup in OpenRapport.
+                DirectoryInfo directoryInfo = new DirectoryInfo(repertoireExtraction.LocalPath);
+                directoryInfo.Delete(true);
+            }
+            Directory.Move(repertoireTemporaire.TrimEnd('\\', '/'), repertoireExtraction.LocalPath.TrimEnd('\\', '/'));
 
             //Si le fichier est ouvert, on l'ajoute en première position dans la liste dans les documents recemments ouverts
             SauvegardeHistoriqueViewModel.HistoriqueSauvegardes.Insert(0, uri.LocalPath);
@@ -608,6 +616,8 @@ namespace WeldaTix.ViewModel
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine("exception: " + ex);
+                repTemp.Delete(true);
+                throw;
             }
 
             //Suppression du dossier temporaire
@@ -680,7 +690,7 @@ namespace WeldaTix.ViewModel
                 {
                     string entryPath = entry.Name;
                     // Vérification anti-Zip Slip
-                    if (entryPath.Contains(".."))
+                    if (entryPath.Contains("..") || Path.IsPathRooted(entryPath))
                         continue;
 
                     // For example, "sub/x.wav" becomes extractTo\sub\x.wav, and its folder is
