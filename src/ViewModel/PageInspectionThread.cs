@@ -831,6 +831,12 @@ namespace WeldaTix.ViewModel
 
             BlockCollection parentCollection = paragraph.ParentCollection;
 
+            if (graphicIndex >= listeGraphiques.Count || graphicIndex >= inspection.Graphes.Count())
+            {
+                parentCollection.Remove(paragraph);
+                return;
+            }
+
             int index =
                 parentCollection.IndexOf(paragraph);
 
@@ -901,6 +907,9 @@ namespace WeldaTix.ViewModel
         // méthode mutualisée
         private void InsertTableAfterPlaceholder(BlockCollection parent, Paragraph placeholder, Table table)
         {
+            if (parent == null)
+                return;
+
             int index = parent.IndexOf(placeholder);
             parent.Insert(index + 1, table);
         }
