@@ -413,6 +413,8 @@ namespace WeldaTix.ViewModel.Rapport.Apercu
                     // DoResetTemplates calls this method again without the flag, so the restore
                     // runs at most once.
                     DoResetTemplates();
+                    // The nested refill has already reattached the preview handler.
+                    return;
                 }
             }
             if (MainViewModel.RapViewModel != null) {
