@@ -352,7 +352,6 @@ namespace WeldaTix.ViewModel.Rapport
             {
                 ChangerImageNumerique(imageIRViewModel.ImageNumVM);
             }
-            Graphes.CollectionChanged += mainViewModel.RapViewModel.RessourceTabViewModel.UpdateBindingGrapheList;
         }
 
         /// <summary>
