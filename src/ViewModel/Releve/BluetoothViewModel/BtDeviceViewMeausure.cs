@@ -178,6 +178,13 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
             
         }
 
+        private static bool IsHumidity(e_MeasureType t)
+        {
+            return t == e_MeasureType.MEASURE_CODE_RELATIVE_HUMIDITY
+                || t == e_MeasureType.MEASURE_CODE_SPECIFIC_HUMIDITY
+                || t == e_MeasureType.MEASURE_CODE_ABSOLUTE_HUMIDITY;
+        }
+
         /// <summary>
         /// param must be a boxed bool, otherwise the cast throws: true applies the reading to the
         /// image parameters and false restores the saved values.
@@ -192,12 +199,13 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
                 foreach(BtDeviceViewMeausure dvm in tabBlueDevice.ListBluetoothMeasure)
                 {
                     if ((dvm.MeasureUse == e_BtMeasureUse.BT_MEAS_INFLUENCE) &&
-                        (dvm.Measure.ident == this.Measure.ident) && (dvm!=this))
+                        ((dvm.Measure.ident == this.Measure.ident) || (IsHumidity(dvm.Measure.ident) && IsHumidity(this.Measure.ident))) && (dvm!=this))
                     {
                         dvm.MeasureUse = e_BtMeasureUse.BT_MEAS_UNUSED;
-                        // When another reading of this type was already applied, the current
-                        // parameter value came from that reading, so the saved value must not be
-                        // overwritten, or switching off would restore the wrong number.
+                        // When another reading of this type, or of another humidity type, was
+                        // already applied, the current parameter value came from that reading, so
+                        // the saved value must not be overwritten, or switching off would restore
+                        // the wrong number.
                         reEntrant = true;
                     }
                 }
