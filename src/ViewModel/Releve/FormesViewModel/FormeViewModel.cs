@@ -1068,7 +1068,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 }
             }
 
-            else
+            else if (videoIRVM != null)
             {
                 // For video, the export is a time series, not a point list: one "frame
                 // index;temperature;" line per value in TemperatureGraphique. ListePoint only
@@ -1157,7 +1157,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
         public virtual void CreateFormeDownStreaming(MouseButtonEventArgs e, FormesTypes typeForme)
         {
-            this.VideoIRVM.FormeCanvasViewModel.UnSelectAll();
+            this.StreamingPlayerVM.FormeCanvasViewModel.UnSelectAll();
         }
 
 
