@@ -83,15 +83,15 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         hautEchec = true;
                         System.Diagnostics.Trace.WriteLine("cas 2 ! ");
                     }
-                    // The right bound uses the current left position, not the new one, and trims
+                    // The right bound uses the new left position, and trims
                     // the width so the shape ends at the canvas edge.
-                    if (Canvas.GetLeft(this.formeVM.FormeVue) + width > formeCanvas.Width)
+                    if (newPointTopLeftForme.X + width > formeCanvas.Width)
                     {
                         this.formeVM.FormeVue.Width = formeCanvas.Width - Canvas.GetLeft(this.formeVM.FormeVue);
                         gaucheEchec = true;
                         System.Diagnostics.Trace.WriteLine("cas 3 ! ");
                     }
-                    if (Canvas.GetTop(this.formeVM.FormeVue) + height > formeCanvas.Height)
+                    if (newPointTopLeftForme.Y + height > formeCanvas.Height)
                     {
                         this.formeVM.FormeVue.Height = formeCanvas.Height - Canvas.GetTop(this.formeVM.FormeVue);
                         hautEchec = true;
