@@ -98,13 +98,13 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     }
                     // Keeps the right edge inside the canvas by trimming the width to the space
                     // left after the current Left.
-                    if (Canvas.GetLeft(formeVM.FormeVue) + width > canvasForme.Width)
+                    if (pointTopLeft.X + width > canvasForme.Width)
                     {
                         formeVM.FormeVue.Width = canvasForme.Width - Canvas.GetLeft(formeVM.FormeVue);
                         largeurValid = true;
                         Trace.WriteLine("cas 3 ! ");
                     }
-                    if (Canvas.GetTop(formeVM.FormeVue) + height > canvasForme.Height)
+                    if (pointTopLeft.Y + height > canvasForme.Height)
                     {
                         formeVM.FormeVue.Height = canvasForme.Height - Canvas.GetTop(formeVM.FormeVue);
                         hauteurValide = true;
