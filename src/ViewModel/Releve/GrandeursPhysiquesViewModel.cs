@@ -106,10 +106,18 @@ namespace WeldaTix.ViewModel.Releve
             get { return materielModel; }
             set
             {
-                // Replacing the model leaves the bound values stale; only MaterielModel is raised
-                // here, so the individual settings are not refreshed on screen.
+                // Replacing the model changes every bound value, so each setting is raised
+                // along with MaterielModel to refresh the screen.
                 materielModel = value;
                 OnPropertyChanged("MaterielModel");
+                OnPropertyChanged("GrandeursPhysiquesModel");
+                OnPropertyChanged("Emissivite");
+                OnPropertyChanged("Humidite");
+                OnPropertyChanged("TempAmbiante");
+                OnPropertyChanged("DistanceEffective");
+                OnPropertyChanged("Transmittance");
+                OnPropertyChanged("TempAtm");
+                OnPropertyChanged("TransHublot");
             }
         }
 
