@@ -398,9 +398,9 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                     CalculCorrelationPositionSauvegardeePositionCalibration(ref positionSauvegardee, positionCalibration, ref intercorrélationCalibration,
                         ref intercorrélationPositionSauvegardee);
 
-                    // With no saved offset its score stays at -1, so the calibration offset is
-                    // taken whenever its score is above -1. On equal scores the saved offset wins.
-                    if (intercorrélationCalibration > intercorrélationPositionSauvegardee)
+                    // With no saved offset the calibration offset is always taken. On equal scores
+                    // the saved offset wins.
+                    if (positionSauvegardee == null || intercorrélationCalibration > intercorrélationPositionSauvegardee)
                     {
                         // Calibration offset is at the reduced scale, so dividing by 0.5 doubles
                         // it before display.
@@ -440,7 +440,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
 
             if (positionSauvegardee != null)
             {
-                intercorrélationPositionSauvegardee = ImagesIntercorrelation.Intercorrelation2Matrices(ref imageNum, ref imageMax, positionSauvegardee, ImagesIntercorrelation.MoyenneMatricielle(ref imageNum), ImagesIntercorrelation.MoyenneMatricielle(ref imageMax));
+                intercorrélationPositionSauvegardee = ImagesIntercorrelation.Intercorrelation2Matrices(ref imageNum, ref imageMax, positionSauvegardee, ImagesIntercorrelation.MoyenneMatricielle(ref imageNum), ImagesIntercorrelation.MoyenneMatricielle(ref imageMax)) / (Fusion.CalculsMatriciels.NormeMatricielle(ref imageNum, moyenne_imageNum) * Fusion.CalculsMatriciels.NormeMatricielle(ref imageMax, moyenne_imageMax));
             }
         }
 
