@@ -618,6 +618,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             if (plotDistributionTemperature != null && (e.PropertyName == "TempMin" || e.PropertyName == "TempMax"))
             {
                 GenererPlotDistributionTemperature();
+                OnPropertyChanged("PlotDistributionTemperature");
             }
         }
 
@@ -901,9 +902,8 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         private Boolean CanDoBornesPaletteAutomatiques()
         {
             // The command is enabled only while the histogram holds both lines and at least one is
-            // off its extreme bar; this reads plotDistributionTemperature[0], so the plot must
-            // have been generated first.
-            if (this.plotDistributionTemperature[0].Annotations.Count == 2)
+            // off its extreme bar; it stays disabled until the plot has been generated.
+            if (this.plotDistributionTemperature != null && this.plotDistributionTemperature[0].Annotations.Count == 2)
             {
                 var lineAnnotationMax = this.plotDistributionTemperature[0].Annotations[1] as LineAnnotation;
                 var lineAnnotationMin = this.plotDistributionTemperature[0].Annotations[0] as LineAnnotation;
