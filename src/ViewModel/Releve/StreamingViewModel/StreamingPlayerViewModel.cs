@@ -530,10 +530,13 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             _streamingPlayerView.IpAddr3.IsEnabled = false;
             _streamingPlayerView.IpAddr4.IsEnabled = false;
 
+            bool fluxOuvert = false;
+            int tentatives = 0;
             try
             {
 
                 _streamingClient.OpenFlux();
+                fluxOuvert = true;
                 ShowPaletteVideo();
                 // Polls every 250 ms until a first image arrives; a failed fetch raises
                 // _timeoutScore, so six failures (about 1.5 s plus fetch time) end the attempt
@@ -542,7 +545,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
                 {
                     GetNextImageFromCamera();
                     System.Threading.Thread.Sleep(250);
-                    if (_timeoutScore > 5)
+                    if (_timeoutScore > 5 || ++tentatives > 5)
                     {
                         // Throw l'exeption
                         throw new Exception(MainViewModel.RmReleve.GetString("ConnexionPerdueAvecLaCamera"));
@@ -552,6 +555,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             {
                 // Any failure, including the loop's own timeout exception, goes through the normal
                 // disconnect path so the IP fields become editable again.
+                if (fluxOuvert) { _streamingClient.CloseFlux(); }
                 DoDisconnectCamera();
                 MessageBox.Show(e.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
                 _isConnectingDisconnecting = true;
