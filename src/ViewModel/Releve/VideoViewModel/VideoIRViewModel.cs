@@ -324,6 +324,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
                     AffichageImageVideo();
                     DisplayMinMaxPoint();
                     ShowPaletteVideo();
+                    _currentImageTotale++;
                     // A full ImageVideoIR is allocated on every seek, so a collection is forced to
                     // release the previous frame buffers quickly.
                     GC.Collect();
@@ -994,7 +995,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
                 {
                     // Walks back over the slots of the current file frame and any repeated gap
                     // slots until it reaches the first slot of the preceding distinct frame.
-                    int trouBlanc = _videoIR.NumImgToPick[_currentImageTotale] - 1;
+                    int trouBlanc = _videoIR.NumImgToPick[_currentImageTotale + 1] - 1;
                     bool end = false;
                     while (!end && _currentImageTotale > 0)
                     {
