@@ -608,9 +608,14 @@ namespace WeldaTix.ViewModel.Souscription
         }
         private async Task SendOtpAndShowVerificationAsync()
         {
-            // If sending fails, the popup still opens, with Error set and verificationId keeping
-            // its earlier value.
+            // If sending fails, the error is shown and the popup does not open.
+            verificationId = null;
             await SendOTPAsync();
+            if (string.IsNullOrEmpty(verificationId))
+            {
+                ShowError(Error);
+                return;
+            }
             OpenEmailVerificationPopup();
         }
         private void OpenEmailVerificationPopup()
