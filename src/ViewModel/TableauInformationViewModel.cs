@@ -122,8 +122,10 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private void Sort(string sortBy, ListSortDirection direction)
         {
-            // MdiChildActive must be non-null here, because its Type is read before any cast.
+            // With no active view there is nothing to sort; its Type is read below before any cast.
             var currentView = this.MainViewModel.RelViewModel.MdiChildActive;
+            if (currentView == null)
+                return;
 
             // Type selects the view kind: 0 image, 1 video, 2 stream. The cast below is still
             // checked, so a view whose Type and class disagree is left unsorted without an error.
