@@ -24,7 +24,7 @@ using static CamReport.Tests.WebApi.WebApiServices;
 namespace CamReport.Tests
 {
     /// <summary>
-    /// AI analysis in the report (issue 11): the request's images, the review popup, the feedback, the card gate,
+    /// AI analysis in the report: the request's images, the review popup, the feedback, the card gate,
     /// against the web API stand-in.
     /// </summary>
     [Collection(WebApiCollection.Name)]

@@ -22,7 +22,7 @@ using static CamReport.Tests.WebApi.WebApiServices;
 namespace CamReport.Tests
 {
     /// <summary>
-    /// Card, subscription and history screens (issue 12): the view models that run without WPF, against the
+    /// Card, subscription and history screens: the view models that run without WPF, against the
     /// web API stand-in.
     /// </summary>
     [Collection(WebApiCollection.Name)]
