@@ -1,5 +1,5 @@
 /* CamReport_PaletteLib_x86: colours of an IR image and of its palette scale (Palette.cs, managed twin
-   Palette.CouleurTemperaturePalette in Palette.3.cs). Pixels are Rgb24: R, G, B at y*stride + 3x. */
+   Palette.CouleurTemperaturePalette in Palette.CouleursEtImages.cs). Pixels are Rgb24: R, G, B at y*stride + 3x. */
 #include "CamReport.h"
 
 /* Size of the colour tables the images are drawn with (Palette.precision). */
