@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace WeldaTix.Model.Helpers.Asycn
+namespace WeldaTix.Model.Helpers.Async
 {
     public static class AsyncHelpers
     {
