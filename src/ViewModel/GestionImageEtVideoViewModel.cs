@@ -1259,8 +1259,8 @@ namespace WeldaTix.ViewModel
                             // Fixed buffer size for one streaming frame without its first 128
                             // bytes. LastImageByte must be no longer than this size plus 128, or
                             // Array.Copy throws.
-                            byte[] headerImgb = new byte[307328];
-                            Array.Copy(streamingIRVM.StreamingClient.LastImageByte, 128, headerImgb, 0, streamingIRVM.StreamingClient.LastImageByte.Length - 128);
+                            byte[] headerImgb = new byte[StreamingClient.TAILLE_IMAGE_OCTETS];
+                            Array.Copy(streamingIRVM.StreamingClient.LastImageByte, ImageStreamingIR.HEADER_SIZE, headerImgb, 0, streamingIRVM.StreamingClient.LastImageByte.Length - ImageStreamingIR.HEADER_SIZE);
                             WeldaTix.Model.Images.Screenshot.ExportImageVideoIR(new Uri(path),
                                 streamingIRVM.StreamingClient.LastImage.CalculerBitmapLive(streamingIRVM.StreamingClient.PaletteInformations),
                                 streamingIRVM.StreamingClient.ChunkInFOByte, streamingIRVM.StreamingClient.DatabaseByte, headerImgb, ((ushort)streamingIRVM.StreamingClient.LastImage.Height), ((ushort)streamingIRVM.StreamingClient.LastImage.Width));
