@@ -1398,7 +1398,7 @@ namespace WeldaTix.ViewModel
                         return false;
                     // The parameter must look like "150%". If it has no '%', IndexOf returns −1
                     // and Substring throws.
-                    double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
+                    double zoomCoef = double.Parse(s.Substring(0, s.IndexOf("%")));
                     ret = imageModelViewModel.CanDoZoom(zoomCoef);
                 }
                 else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
@@ -1406,7 +1406,7 @@ namespace WeldaTix.ViewModel
                     VideoIRModelViewModel videoModelViewModel = mainViewModel.RelViewModel.MdiChildActive as VideoIRModelViewModel;
                     if (videoModelViewModel == null)
                         return false;
-                    double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
+                    double zoomCoef = double.Parse(s.Substring(0, s.IndexOf("%")));
                     ret = videoModelViewModel.CanDoZoom(zoomCoef);
                 }
                 else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
@@ -1414,7 +1414,7 @@ namespace WeldaTix.ViewModel
                     StreamingPlayerModelViewModel videoModelViewModel = mainViewModel.RelViewModel.MdiChildActive as StreamingPlayerModelViewModel;
                     if (videoModelViewModel == null)
                         return false;
-                    double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
+                    double zoomCoef = double.Parse(s.Substring(0, s.IndexOf("%")));
                     ret = videoModelViewModel.CanDoZoom(zoomCoef);
                 }
             }
@@ -1435,7 +1435,6 @@ namespace WeldaTix.ViewModel
                     ImageModelViewModel imageModelViewModel = mainViewModel.RelViewModel.MdiChildActive as ImageModelViewModel;
                     if (imageModelViewModel != null)
                     {
-                        double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
                         imageModelViewModel.MdiChild.WindowState = WindowState.Normal;
                     }
                 }
@@ -1444,7 +1443,6 @@ namespace WeldaTix.ViewModel
                     VideoIRModelViewModel videoModelViewModel = mainViewModel.RelViewModel.MdiChildActive as VideoIRModelViewModel;
                     if (videoModelViewModel != null)
                     {
-                        double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
                         videoModelViewModel.MdiChild.WindowState = WindowState.Normal;
                     }
                 }
@@ -1453,7 +1451,6 @@ namespace WeldaTix.ViewModel
                     StreamingPlayerModelViewModel streamingPlayerModelViewModel = mainViewModel.RelViewModel.MdiChildActive as StreamingPlayerModelViewModel;
                     if (streamingPlayerModelViewModel != null)
                     {
-                        double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
                         streamingPlayerModelViewModel.MdiChild.WindowState = WindowState.Normal;
                     }
                 }
