@@ -749,7 +749,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
                 {
                     // A failed fetch adds 40 to the quality score (35 + 5) and counts one more
                     // consecutive timeout.
-                    _qualityFluxScore += RED_LEVEL_CONNECTION + (int)Math.Round(5.0);
+                    _qualityFluxScore += RED_LEVEL_CONNECTION + 5;
                     _timeoutScore += 1;
                 }
                 else
@@ -789,13 +789,13 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             catch (SocketException)
             {
                 // A socket error counts exactly like a failed fetch: +40 and one more timeout.
-                _qualityFluxScore += RED_LEVEL_CONNECTION + (int)Math.Round(5.0);
+                _qualityFluxScore += RED_LEVEL_CONNECTION + 5;
                 _timeoutScore += 1;
             }
             catch (Exception)
             {
                 // Other errors only add 5 and do not count as timeouts.
-                _qualityFluxScore += (int)Math.Round(5.0);
+                _qualityFluxScore += 5;
             }
 
             //*** Vérification connexion ***//
