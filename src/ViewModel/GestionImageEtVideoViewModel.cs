@@ -445,7 +445,6 @@ namespace WeldaTix.ViewModel
             ImageModelViewModel imageIRVM = IsImageOpen(uri, mainViewModel.RelViewModel.MdiChildren);
             if (imageIRVM == null)
             {
-                imageIRVM = null;
                 //gestion du chargement de l'image
                 try
                 {
