@@ -14,7 +14,7 @@ namespace CamReport.Tests
     public class BibliothequesNativesTests
     {
         [DllImport("CamReport_PaletteLib_x86.dll")]
-        private static extern void calculerCouleurImage(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneSupPalette, float borneInfPalette, [In] Couleur[] paletteCouleur);
+        private static extern void calculerCouleurImage(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneInfPalette, float borneSupPalette, [In] Couleur[] paletteCouleur);
 
         [DllImport("CamReport_PaletteLib_x86.dll")]
         private static extern void calculerCouleurImageAvecIsotherme(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneInfPalette, float borneSupPalette, float isothermeMin, float isothermeMax, byte isothermeOpacity, Couleur isothermeColor, [In] Couleur[] paletteCouleur);

@@ -88,13 +88,8 @@ namespace WeldaTix.Model.Images
         [DllImport("CamReport_PaletteLib_x86.dll")]
         public static extern void calculerCouleurImageAvecIsotherme(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneInfPalette, float borneSupPalette, float isothermeMin, float isothermeMax, byte isothermeOpacity, Couleur isothermeColor, [In] Couleur[] paletteCouleur);
 
-        /// <summary>
-        /// Arguments bind by position only. The names here put the upper palette bound before the
-        /// lower one, but couleurImage passes the lower bound first, as in the other three
-        /// signatures, and the library reads them in that order.
-        /// </summary>
         [DllImport("CamReport_PaletteLib_x86.dll")]
-        public static extern void calculerCouleurImage(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneSupPalette, float borneInfPalette, [In] Couleur[] paletteCouleur);
+        public static extern void calculerCouleurImage(int width, int height, int stride, [In] float[,] temperatures, [In, Out] byte[] pixels, float tempMin, float tempMax, float borneInfPalette, float borneSupPalette, [In] Couleur[] paletteCouleur);
 
         /// <summary>
         /// Here pixels is output-only, so its prior content is not marshalled in. It must still be
