@@ -4,7 +4,7 @@ using System.Text;
 namespace CamReport.Tests
 {
     /// <summary>
-    /// Builds the camera blocks the tests read (layouts: shared spec 02, section 1).
+    /// Builds the camera blocks the tests read, in the layouts ChunkInfo, ChunkData and ChunkImgc parse.
     /// </summary>
     internal static class OctetsIR
     {

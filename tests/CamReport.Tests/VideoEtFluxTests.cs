@@ -24,7 +24,7 @@ namespace CamReport.Tests
         /// </summary>
         private static string EcrireVideo(float[] pixels, int idMin, int idMax, byte[] database)
         {
-            int tailleImage = 128 + 4 * pixels.Length;
+            int tailleImage = ImageVideoIR.HEADER_SIZE + 4 * pixels.Length;
             var fichier = new byte[198 + TailleDatabase + tailleImage];
             Encoding.ASCII.GetBytes(".IRVID").CopyTo(fichier, 0);
             OctetsIR.I32(fichier, 8, 1);
@@ -38,7 +38,7 @@ namespace CamReport.Tests
             OctetsIR.U16(fichier, image + 6, 3);
             OctetsIR.I32(fichier, image + 108, idMin);
             OctetsIR.I32(fichier, image + 112, idMax);
-            for (int i = 0; i < pixels.Length; i++) OctetsIR.F32(fichier, image + 128 + 4 * i, pixels[i]);
+            for (int i = 0; i < pixels.Length; i++) OctetsIR.F32(fichier, image + ImageVideoIR.HEADER_SIZE + 4 * i, pixels[i]);
             string chemin = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vid");
             File.WriteAllBytes(chemin, fichier);
             return chemin;
@@ -123,7 +123,7 @@ namespace CamReport.Tests
 
                 Assert.ThrowsAny<Exception>(() => client.OpenFlux());
                 Assert.Equal(178, client.ChunkInFOByte.Length);
-                Assert.Equal(3500, client.DatabaseByte.Length);
+                Assert.Equal(TailleDatabase, client.DatabaseByte.Length);
                 Assert.Equal("CA1958-SIM", new ChunkInfo(client.ChunkInFOByte, 0, 178, true).IDENT_);
 
                 Assert.True(client.getImage());
@@ -131,9 +131,9 @@ namespace CamReport.Tests
                 Assert.Equal(StreamingClient.TAILLE_IMAGE_OCTETS, client.LastImageByte.Length);
                 byte[] attendue = CameraIR.CameraSimulee.Image(client.LastImage.HeaderImg.AcqNb);
                 int idMax = BitConverter.ToInt32(attendue, 112);
-                Assert.Equal(BitConverter.ToSingle(attendue, 128 + 4 * idMax), client.LastImage.TempMax);
-                Assert.Equal(idMax % 320, client.LastImage.TempMaxPoint.X);
-                Assert.Equal(idMax / 320, client.LastImage.TempMaxPoint.Y);
+                Assert.Equal(BitConverter.ToSingle(attendue, CameraIR.CameraSimulee.TailleEnteteImage + 4 * idMax), client.LastImage.TempMax);
+                Assert.Equal(idMax % CameraIR.CameraSimulee.Largeur, client.LastImage.TempMaxPoint.X);
+                Assert.Equal(idMax / CameraIR.CameraSimulee.Largeur, client.LastImage.TempMaxPoint.Y);
             }
 
             // A camera that never answers the identification ends the opening after the socket's wait.

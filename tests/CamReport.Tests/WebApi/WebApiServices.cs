@@ -46,12 +46,12 @@ namespace CamReport.Tests.WebApi
 
         private static ApiStandIn Start()
         {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            int free = ((IPEndPoint)port.LocalEndpoint).Port;
-            port.Stop();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int freePort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
 
-            var standIn = new ApiStandIn(free);
+            var standIn = new ApiStandIn(freePort);
             standIn.Start();
             Environment.SetEnvironmentVariable("CAMREPORTAI_CENTRAL_API_URL", standIn.BaseUrl);
             Environment.SetEnvironmentVariable("CAMREPORTAI_CONNECTIVITY_HOST", "127.0.0.1");
