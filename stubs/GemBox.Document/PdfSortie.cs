@@ -15,7 +15,7 @@ namespace GemBox.Document
 {
     internal sealed class PdfSortie
     {
-        private const double MargeCellule = 5.4;
+        internal const double MargeCellule = 5.4;
 
         private readonly PdfDocument pdf = new PdfDocument();
         private readonly Dictionary<string, XFont> polices = new Dictionary<string, XFont>();

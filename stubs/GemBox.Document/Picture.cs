@@ -12,7 +12,7 @@ namespace GemBox.Document
 {
     public sealed class Picture : Inline
     {
-        private const long EmuParPoint = 12700;
+        internal const long EmuParPoint = 12700;
 
         private readonly byte[] octets;
         private readonly A.Blip blip;

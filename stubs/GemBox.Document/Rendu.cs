@@ -225,8 +225,8 @@ namespace GemBox.Document
                 return new MorceauRendu
                 {
                     Image = copie.ToArray(),
-                    Largeur = etendue.Cx.Value / 12700.0,
-                    Hauteur = etendue.Cy.Value / 12700.0
+                    Largeur = etendue.Cx.Value / (double)Picture.EmuParPoint,
+                    Hauteur = etendue.Cy.Value / (double)Picture.EmuParPoint
                 };
             }
         }

@@ -120,7 +120,7 @@ namespace GemBox.Document
                     var cellule = new System.Windows.Documents.TableCell
                     {
                         ColumnSpan = cellules[c].Colonnes,
-                        Padding = new Thickness(5.4 * Unite, 0, 5.4 * Unite, 0),
+                        Padding = new Thickness(PdfSortie.MargeCellule * Unite, 0, PdfSortie.MargeCellule * Unite, 0),
                         BorderBrush = Brushes.Black,
                         BorderThickness = new Thickness(
                             (c == 0 ? source.Gauche : source.InterieurV) ? 0.5 : 0,

@@ -90,7 +90,7 @@ namespace Xceed.Wpf.Toolkit
 
         private void Pas(int sens)
         {
-            long valeur = (long)(Value ?? Math.Max(0, Minimum)) + (long)sens;
+            long valeur = (long)(Value ?? Math.Max(0, Minimum)) + sens;
             Value = (int)Math.Max(Minimum, Math.Min(Maximum, valeur));
         }
 
