@@ -387,16 +387,16 @@ namespace WeldaTix.ViewModel
 
                     // Type 0, 1 and 2 pick image, video or stream; with no window open, or any other
                     // Type, all three stay null and only the highlight animation below runs.
-                    if (mainViewModel.RelViewModel.MdiChildActive?.Type == 0)
+                    if (mainViewModel.RelViewModel.MdiChildActive?.Type == MdiChildViewModel._IMAGENUMIR)
                     {
                         popMdiActive = mainViewModel.RelViewModel.MdiChildActive as ImageIRViewModel;
 
                     }
-                    else if (mainViewModel.RelViewModel.MdiChildActive?.Type == 1)
+                    else if (mainViewModel.RelViewModel.MdiChildActive?.Type == MdiChildViewModel._VIDEO)
                     {
                         popVideoActive = mainViewModel.RelViewModel.MdiChildActive as VideoIRViewModel;
                     }
-                    else if (mainViewModel.RelViewModel.MdiChildActive?.Type == 2)
+                    else if (mainViewModel.RelViewModel.MdiChildActive?.Type == MdiChildViewModel._VIDEOSTREAMING)
                     {
                         popStreamActive = mainViewModel.RelViewModel.MdiChildActive as StreamingPlayerViewModel;
                     }

@@ -120,7 +120,7 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private void DoAnnulerEditionForme()
         {
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                 {
@@ -128,7 +128,7 @@ namespace WeldaTix.ViewModel
                     imageIRViewModel.FormeCanvasViewModel.TypeForme = FormesTypes.NoneType;
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                 {
@@ -136,7 +136,7 @@ namespace WeldaTix.ViewModel
                     videoIRViewModel.FormeCanvasViewModel.TypeForme = FormesTypes.NoneType;
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is StreamingPlayerViewModel streamingIRViewModel)
                 {
@@ -156,7 +156,7 @@ namespace WeldaTix.ViewModel
                 this.MainViewModel.RmReleve.GetString("ConfirmationFermetureFormes"),
                 MessageBoxButton.YesNo,
                 MessageBoxImage.Warning);
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 if (result == MessageBoxResult.Yes)
                 {
@@ -173,7 +173,7 @@ namespace WeldaTix.ViewModel
                     imageIRViewModel.NbRectangle = 0;
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
             {
                 if (result == MessageBoxResult.Yes)
                 {
@@ -186,7 +186,7 @@ namespace WeldaTix.ViewModel
                     videoIRViewModel.NbRectangle = 0;
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
             {
                 if (result == MessageBoxResult.Yes)
                 {
@@ -207,17 +207,17 @@ namespace WeldaTix.ViewModel
         {
             if (mainViewModel.RelViewModel.MdiChildActive != null)
             {
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is ImageModelViewModel imageIRViewModel)
                         if (imageIRViewModel.IsFichierIR == true) return true;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is VideoIRModelViewModel videoIRViewModel)
                         if (videoIRViewModel.IsFichierIR == true) return true;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is StreamingPlayerModelViewModel streamingModelViewModel)
                         if (streamingModelViewModel.IsFichierIR == true) return true;
@@ -233,21 +233,21 @@ namespace WeldaTix.ViewModel
         {
             if ((CanGererFormes()))
             {
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                         if (imageIRViewModel.FormeCanvasViewModel != null)
                             if (imageIRViewModel.ListeFormeViewModel != null)
                                 if (imageIRViewModel.ListeFormeViewModel.Count != 0) return true;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                         if (videoIRViewModel.FormeCanvasViewModel != null)
                             if (videoIRViewModel.ListeFormeViewModel != null)
                                 if (videoIRViewModel.ListeFormeViewModel.Count != 0) return true;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is StreamingPlayerViewModel streamingIRViewModel)
                         if (streamingIRViewModel.FormeCanvasViewModel != null)
@@ -265,7 +265,7 @@ namespace WeldaTix.ViewModel
         {
             if ((CanGererFormes()))
             {
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                         foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
@@ -328,7 +328,7 @@ namespace WeldaTix.ViewModel
             bool bVal1 = false;
             if ((CanGererFormes()))
             {
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                         foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
@@ -339,7 +339,7 @@ namespace WeldaTix.ViewModel
                             }
                         }
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                         foreach (FormeViewModel currentFormeViewModel1 in videoIRViewModel.ListeFormeViewModel)
@@ -358,7 +358,7 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private void DoGraphDistribution()
         {
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                     foreach (FormeViewModel currentFormeViewModel1 in imageIRViewModel.ListeFormeViewModel)
@@ -369,7 +369,7 @@ namespace WeldaTix.ViewModel
                         }
                     }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                     foreach (FormeViewModel currentFormeViewModel1 in videoIRViewModel.ListeFormeViewModel)

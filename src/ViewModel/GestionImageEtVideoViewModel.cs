@@ -2207,10 +2207,7 @@ namespace WeldaTix.ViewModel
                 return;
             double paletteWidth = 0;
             double getHeightCommands = 0;
-            // The numbers 0, 1 and 2 here stand for the image, video and streaming types. They
-            // must stay the same as the MdiChildViewModel type constants used elsewhere in this
-            // file.
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0) // image
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR) // image
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageModelViewModel) // image IR et image numérique
                     paletteWidth = (mainViewModel.RelViewModel.MdiChildActive as ImageModelViewModel).IsFichierIR ? (mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreReleveView).gridPalette.Width.Value : 0;
@@ -2222,13 +2219,13 @@ namespace WeldaTix.ViewModel
                     getHeightCommands = Math.Round(fenetreReleveView.PanelControl.Height.Value);
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1) // video
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO) // video
             {
                 VideoPlayerView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as VideoPlayerView;
                 paletteWidth = fenetreReleveView.gridPalette.Width.Value;
                 getHeightCommands = fenetreReleveView.gridPlayer.Height.Value;
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2) // streaming
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING) // streaming
             {
                 StreamingPlayerView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as StreamingPlayerView;
                 paletteWidth = fenetreReleveView.gridPalette.Width.Value;

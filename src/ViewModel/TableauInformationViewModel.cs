@@ -127,9 +127,9 @@ namespace WeldaTix.ViewModel
             if (currentView == null)
                 return;
 
-            // Type selects the view kind: 0 image, 1 video, 2 stream. The cast below is still
+            // Type selects the view kind: image, video or stream. The cast below is still
             // checked, so a view whose Type and class disagree is left unsorted without an error.
-            if (currentView.Type == 0)
+            if (currentView.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 ImageIRViewModel imageIRViewModel = this.MainViewModel.RelViewModel.MdiChildActive as ImageIRViewModel;
 
@@ -195,7 +195,7 @@ namespace WeldaTix.ViewModel
                     }
                 }
             }
-            else if (currentView.Type == 1)
+            else if (currentView.Type == MdiChildViewModel._VIDEO)
             {
                 // Same header names and keys as the image branch. A change to one branch must be
                 // repeated in the video and stream branches.
@@ -256,7 +256,7 @@ namespace WeldaTix.ViewModel
                     }
                 }
             }
-            else if (currentView.Type == 2)
+            else if (currentView.Type == MdiChildViewModel._VIDEOSTREAMING)
             {
                 // Streams are sorted the same way. Because the collection is replaced, zones a
                 // live stream adds to the old collection afterwards do not appear in the sorted

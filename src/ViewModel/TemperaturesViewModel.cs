@@ -79,7 +79,7 @@ namespace WeldaTix.ViewModel
         {
             if (mainViewModel.RelViewModel.MdiChildActive != null)
             {
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
                 {
                     // The test here is on the model view model types, while the actions cast to
                     // the IR view model types, so a child must be both for a command to be enabled
@@ -87,12 +87,12 @@ namespace WeldaTix.ViewModel
                     if (mainViewModel.RelViewModel.MdiChildActive is ImageModelViewModel imageIRViewModel)
                         if (imageIRViewModel.IsFichierIR == true) return true;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is VideoIRModelViewModel videoIRViewModel)
                         if (videoIRViewModel.IsFichierIR == true) return true;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
                 {
                     if (mainViewModel.RelViewModel.MdiChildActive is StreamingPlayerModelViewModel streamingModelViewModel)
                         if (streamingModelViewModel.IsFichierIR == true) return true;
@@ -106,21 +106,21 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private void DoActiveCursor()
         {
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
                 {
                     MainViewModel.RelViewModel.AutorisePointeur = !MainViewModel.RelViewModel.AutorisePointeur;
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is VideoIRViewModel videoIRViewModel)
                 {
                     MainViewModel.RelViewModel.AutorisePointeur = !MainViewModel.RelViewModel.AutorisePointeur;
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is StreamingPlayerViewModel streamingViewModel)
                 {
@@ -135,7 +135,7 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private void DoActiveMinMax()
         {
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0)
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 // Direct cast rather than a pattern test: a Type 0 child that is not an
                 // ImageIRViewModel throws InvalidCastException here.
@@ -148,7 +148,7 @@ namespace WeldaTix.ViewModel
                         ((ImageIRViewModel)mainViewModel.RelViewModel.MdiChildActive).FormeCanvasViewModel.createMinMax();
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1)
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
             {
                 FormeCanvasViewModel? formeCanvasViewModel = ((VideoIRViewModel)mainViewModel.RelViewModel.MdiChildActive).FormeCanvasViewModel;
                 if (formeCanvasViewModel != null)

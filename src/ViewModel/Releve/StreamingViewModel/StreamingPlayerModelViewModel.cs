@@ -93,7 +93,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
 
         public StreamingPlayerModelViewModel(StreamingClient streamingIR, StreamingPlayerView player, MainViewModel mainVM)
         {
-            Type = 2;
+            Type = _VIDEOSTREAMING;
             this._streamingIR = streamingIR;
             this._mainViewModel = mainVM;
             this._player = player;

@@ -229,7 +229,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         public VideoIRModelViewModel(VideoIR videoIR, VideoPlayerView player, MainViewModel mainVM)
         {
             // Type 1 marks a video; 0 marks an image.
-            Type = 1;// 0 = Image
+            Type = _VIDEO;
             _videoIR = videoIR;
             // The tab name is the file name of the local path, so UriVideo must be set before this
             // point.
