@@ -415,8 +415,8 @@ namespace WeldaTix.ViewModel
                     {
                         // Each new stand-alone window is shifted 25 right and 25 down from the
                         // previous one.
-                        offsetHauteur += ZoomIncre;
-                        offsetGauche += ZoomIncre;
+                        offsetHauteur += decalageHautCascade;
+                        offsetGauche += decalageGaucheCascade;
                     }
                     imageModelVM.MdiChild.Position = position;
                 }
@@ -488,8 +488,8 @@ namespace WeldaTix.ViewModel
                 // The cascade offset is increased only after the linked digital image has been
                 // opened. That image is placed next to the IR window rather than at the offset, so
                 // it does not move the cascade forward.
-                offsetHauteur += ZoomIncre;
-                offsetGauche += ZoomIncre;
+                offsetHauteur += decalageHautCascade;
+                offsetGauche += decalageGaucheCascade;
             }
             else
             {
@@ -546,8 +546,8 @@ namespace WeldaTix.ViewModel
                     return;
                 }
                 videoIRVM.MdiChild.Position = new Point(offsetGauche, offsetHauteur);
-                offsetHauteur += ZoomIncre;
-                offsetGauche += ZoomIncre;
+                offsetHauteur += decalageHautCascade;
+                offsetGauche += decalageGaucheCascade;
                 Mouse.OverrideCursor = null;
             }
         }
@@ -678,7 +678,7 @@ namespace WeldaTix.ViewModel
                 mdiChild.SetBinding(MdiChild.TitleProperty, mBinding);
 
                 mdiChild.Closing += (formeViewModel as FormeViewModel).DoFermerGraphique;
-                mdiChild.Position = new Point(offsetGauche + 50, offsetHauteur + 50);
+                mdiChild.Position = new Point(offsetGauche + decalageGaucheCascadeForme, offsetHauteur + decalageHautCascadeForme);
             }
             if (imageFusionneeVM != null)
             {
@@ -770,7 +770,7 @@ namespace WeldaTix.ViewModel
                 mdiChild.SetBinding(MdiChild.TitleProperty, mBinding);
 
                 mdiChild.Closing += (formeViewModel as FormeViewModel).DoFermerGraphique;
-                mdiChild.Position = new Point(offsetGauche + 50, offsetHauteur + 50);
+                mdiChild.Position = new Point(offsetGauche + decalageGaucheCascadeForme, offsetHauteur + decalageHautCascadeForme);
             }
         }
         public void OpenMdiChildStreaming(MdiChildViewModel mdiChildViewModel)
@@ -1101,8 +1101,8 @@ namespace WeldaTix.ViewModel
                     FermerFenetresFormes(imageIRVM);
                     // Closing a window steps the cascade offset back by one increment, but never
                     // below zero.
-                    offsetHauteur = offsetHauteur - ZoomIncre <= 0 ? 0 : offsetHauteur - ZoomIncre;
-                    offsetGauche = offsetGauche - ZoomIncre <= 0 ? 0 : offsetGauche - ZoomIncre;
+                    offsetHauteur = offsetHauteur - decalageHautCascade <= 0 ? 0 : offsetHauteur - decalageHautCascade;
+                    offsetGauche = offsetGauche - decalageGaucheCascade <= 0 ? 0 : offsetGauche - decalageGaucheCascade;
                 }
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
@@ -1112,8 +1112,8 @@ namespace WeldaTix.ViewModel
                 {
                     FermerFenetresAjustementIsothermeVideo(videoIRVM);
                     FermerFenetresFormesVideo(videoIRVM);
-                    offsetHauteur = offsetHauteur - ZoomIncre <= 0 ? 0 : offsetHauteur - ZoomIncre;
-                    offsetGauche = offsetGauche - ZoomIncre <= 0 ? 0 : offsetGauche - ZoomIncre;
+                    offsetHauteur = offsetHauteur - decalageHautCascade <= 0 ? 0 : offsetHauteur - decalageHautCascade;
+                    offsetGauche = offsetGauche - decalageGaucheCascade <= 0 ? 0 : offsetGauche - decalageGaucheCascade;
                 }
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
@@ -1125,8 +1125,8 @@ namespace WeldaTix.ViewModel
                     {
                         streamingPlayerViewModel.DoDisconnectCamera();
                     }
-                    offsetHauteur = offsetHauteur - ZoomIncre <= 0 ? 0 : offsetHauteur - ZoomIncre;
-                    offsetGauche = offsetGauche - ZoomIncre <= 0 ? 0 : offsetGauche - ZoomIncre;
+                    offsetHauteur = offsetHauteur - decalageHautCascade <= 0 ? 0 : offsetHauteur - decalageHautCascade;
+                    offsetGauche = offsetGauche - decalageGaucheCascade <= 0 ? 0 : offsetGauche - decalageGaucheCascade;
                 }
             }
 
