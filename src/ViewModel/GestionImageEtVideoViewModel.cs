@@ -1247,7 +1247,7 @@ namespace WeldaTix.ViewModel
                                 videoIRVM.VideoIR.ImagesVideoIR.CalculerBitmapLive(videoIRVM.VideoIR.PaletteInformations, videoIRVM.TempMinVideo, videoIRVM.TempMaxVideo, videoIRVM.AjustementMin, videoIRVM.AjustementMax),
                                 LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, VideoIR.ChunkInfoSize, 20),
                                 LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, videoIRVM.VideoIR.DatabaseSize, 20 + VideoIR.ChunkInfoSize),
-                                LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol * videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine * 4, videoIRVM.VideoIR.HeaderSize + (videoIRVM.VideoIR.NumImgToPick[videoIRVM.CurrentImageTotale] * videoIRVM.VideoIR.ImageSize) + 128), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol));
+                                LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol * videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine * 4, videoIRVM.VideoIR.HeaderSize + (videoIRVM.VideoIR.NumImgToPick[videoIRVM.CurrentImageTotale] * videoIRVM.VideoIR.ImageSize) + ImageVideoIR.HEADER_SIZE), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol));
                         }
                     }
                     else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)

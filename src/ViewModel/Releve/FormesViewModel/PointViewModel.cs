@@ -19,6 +19,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using Point = System.Windows.Point;
+using WeldaTix.Model.Video;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel
 {
@@ -205,7 +206,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                             // (X 10, Y 5), the offset is 1000 + 128 + 614400 + (5*320 + 10)*4 =
                             // 621968. The arithmetic is in long, so large frame indexes do not
                             // overflow int.
-                            long positionTemp = videoIRVM.VideoIR.HeaderSize + 128 + j * videoIRVM.VideoIR.ImageSize + (ListePoint[i].Y * videoIRVM.VideoIR.ImagesVideoIR.Width + ListePoint[i].X) * 4;
+                            long positionTemp = videoIRVM.VideoIR.HeaderSize + ImageVideoIR.HEADER_SIZE + j * videoIRVM.VideoIR.ImageSize + (ListePoint[i].Y * videoIRVM.VideoIR.ImagesVideoIR.Width + ListePoint[i].X) * 4;
                             // Reads the 4 bytes at that offset straight from the open video stream
                             // and decodes them as a float, which is treated as the Kelvin value of
                             // the pixel in that frame.

@@ -24,6 +24,7 @@ using WeldaTix.ViewModel.Releve.VideoViewModel;
 using WeldaTix.ViewModel.HistoriqueActions;
 using Path = System.IO.Path;
 using WeldaTix.Model;
+using WeldaTix.Model.Video;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel
 {
@@ -507,7 +508,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     
 
                     //calcule du déplacement pour comparer chaque enregistrement
-                    long deb = VideoIRVM.VideoIR.HeaderSize + 128 + i * VideoIRVM.VideoIR.ImageSize;
+                    long deb = VideoIRVM.VideoIR.HeaderSize + ImageVideoIR.HEADER_SIZE + i * VideoIRVM.VideoIR.ImageSize;
 
                     // Each frame starts at HeaderSize + 128 + i * ImageSize in the video file
                     // stream.

@@ -19,6 +19,7 @@ using WeldaTix.ViewModel.HistoriqueActions;
 using WeldaTix.ViewModel.Releve.ImagesViewModel;
 using WeldaTix.ViewModel.Releve.VideoViewModel;
 using WeldaTix.Model;
+using WeldaTix.Model.Video;
 
 namespace WeldaTix.ViewModel.Releve.FormesViewModel
 {
@@ -444,7 +445,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     // Each frame sits after the file header plus a further 128 bytes, at a stride
                     // of ImageSize; frame 2 with a header of 1000 and ImageSize 4096 starts at
                     // 1000 + 128 + 8192 = 9320.
-                    long position = VideoIRVM.VideoIR.HeaderSize + 128 + i * VideoIRVM.VideoIR.ImageSize;
+                    long position = VideoIRVM.VideoIR.HeaderSize + ImageVideoIR.HEADER_SIZE + i * VideoIRVM.VideoIR.ImageSize;
 
                     byte[] tab = LectureFichier.getByteTabFromFileStream(VideoIRVM.VideoIR.FsVideo, frameSize, position);
 
