@@ -26,11 +26,11 @@ namespace WeldaTix.ViewModel.Converter
                 // bounds.
                 double valeur = Double.Parse(value.ToString().Split(new char[] {'m', ' '})[0].ToString().Replace(',', '.'), CultureInfo.InvariantCulture);
                 // The inclusive range [0.01, 1000] matches the clamp limits in DistanceConverter.
-                if (valeur < 0.01)
+                if (valeur < DistanceConverter.DistanceMin)
                 {
                     return new ValidationResult(false, erreur);
                 }
-                else if (valeur > 1000)
+                else if (valeur > DistanceConverter.DistanceMax)
                 {
                     return new ValidationResult(false, erreur);
                 }

@@ -29,11 +29,11 @@ namespace WeldaTix.ViewModel.Converter
                 double valeur = Double.Parse(value.ToString().Split(new char[] {'%', ' '})[0].ToString().Replace(',', '.'), CultureInfo.InvariantCulture);
                 // Both bounds are inclusive: 1 and 100 pass and 0.5 fails. Null or non-numeric
                 // text fails through the catch.
-                if (valeur < 1)
+                if (valeur < HumiditeConverter.HumiditeMin)
                 {
                     return new ValidationResult(false, erreur);
                 }
-                else if (valeur > 100)
+                else if (valeur > HumiditeConverter.HumiditeMax)
                 {
                     return new ValidationResult(false, erreur);
                 }

@@ -167,8 +167,8 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             {
                 // Green below 100 ms with no image error, orange below 500 ms with fewer than 3
                 // errors, red otherwise.
-                if (_timeToDoneImg < 100 && _streamingClient.NbErrorImage == 0) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_green.png")); }
-                else if (_timeToDoneImg < 500 && _streamingClient.NbErrorImage < 3) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_orange.png")); }
+                if (_timeToDoneImg < ORANGE_LEVEL_CADENCE && _streamingClient.NbErrorImage == 0) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_green.png")); }
+                else if (_timeToDoneImg < RED_LEVEL_CADENCE && _streamingClient.NbErrorImage < 3) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_orange.png")); }
                 return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_red.png"));
             } 
         }
