@@ -738,7 +738,7 @@ namespace WeldaTix.Model.Images
                 int tailleChunk = 0;
                 int offsetChunkData = 0;
                 int tailleChunkData = 0;
-                bool okChData = false;
+                bool okChImgc = false;
                 uint[] tableauValeurCRC = CreationTableCRC();
                 ASCIIEncoding encodage = new ASCIIEncoding();
                 #endregion
@@ -776,7 +776,7 @@ namespace WeldaTix.Model.Images
                         case "daTA":
                             offsetChunkData = indice;
                             tailleChunkData = tailleChunk;
-                            if (okChData)
+                            if (okChImgc)
                             {
                                 chunkData = new ChunkData(tabFich, indice, ChunkImgc, tailleChunk);
                             }
@@ -793,7 +793,7 @@ namespace WeldaTix.Model.Images
                             {
                                 chunkData = new ChunkData(tabFich, offsetChunkData, ChunkImgc, tailleChunkData);
                             }
-                            okChData = true;
+                            okChImgc = true;
                             break;
                     }
                     #endregion

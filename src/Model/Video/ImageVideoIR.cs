@@ -152,21 +152,21 @@ namespace WeldaTix.Model.Video {
             try { 
                 //Premiere image :
                 byte[] tabtaille = LectureFichier.getByteTabFromFileStream(fs, 8, 12);
-                int basImage = 20 + LectureFichier.ValeurChamp(tabtaille, 0, 4, true) + VideoIR.ChunkInfoSize;
-                int hautImage = LectureFichier.ValeurChamp(tabtaille, 4, 4, true);
-                byte[] buffer = LectureFichier.getByteTabFromFileStream(fs, hautImage, basImage);
+                int debutImage = 20 + LectureFichier.ValeurChamp(tabtaille, 0, 4, true) + VideoIR.ChunkInfoSize;
+                int tailleImage = LectureFichier.ValeurChamp(tabtaille, 4, 4, true);
+                byte[] buffer = LectureFichier.getByteTabFromFileStream(fs, tailleImage, debutImage);
                 int haut = LectureFichier.ValeurChamp(buffer, 4, 2, true);
                 int larg = LectureFichier.ValeurChamp(buffer, 6, 2, true);
                 VerifierDimensions(haut, larg, buffer.Length);
                 float[,] donnees = new float[haut, larg];
                 TbPixels(donnees, buffer, haut, larg, HEADER_SIZE, buffer.Length);
                 //Calcul des valeurs min et max:
-                int maxx = LectureFichier.ValeurChamp(buffer, 108, 4, true);
-                int maxy = LectureFichier.ValeurChamp(buffer, 112, 4, true);
-                int yminX = maxx % larg;
-                int ymaxX = maxy % larg;
-                float pixelMin = (donnees[(maxx - yminX) / larg, yminX]);
-                float pixelMax = (donnees[(maxy - ymaxX) / larg, ymaxX]);
+                int indexMin = LectureFichier.ValeurChamp(buffer, 108, 4, true);
+                int indexMax = LectureFichier.ValeurChamp(buffer, 112, 4, true);
+                int colonneMin = indexMin % larg;
+                int colonneMax = indexMax % larg;
+                float pixelMin = (donnees[(indexMin - colonneMin) / larg, colonneMin]);
+                float pixelMax = (donnees[(indexMax - colonneMax) / larg, colonneMax]);
                 //Calcul Bitmap
                 int stride = (larg * 3) + (larg % 4);
                 byte[] tout = new byte[stride * haut];

@@ -68,13 +68,13 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
                 double newLeft;
                 double newTop;
-                bool isNotVertical = false;
+                bool isVertical = false;
 
                 // Equal X means a vertical segment, where the slope cannot be computed; only Y
                 // follows the drag there.
                 if (p1.X == p2.X)
                 {
-                    isNotVertical = true;
+                    isVertical = true;
                     coorMin = p1;
                     coorMax = p2;
                 }
@@ -90,7 +90,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     coorMax = p1;
                 }
                 
-                if (!isNotVertical)
+                if (!isVertical)
                 {
                     // Slope and y-intercept of the line: y = pente*x + ord0.
                     double pente = (coorMax.Y - coorMin.Y) / (coorMax.X - coorMin.X);

@@ -66,12 +66,12 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 
                 double newLeft;
                 double newTop;
-                bool isNotVertical = false;
+                bool isVertical = false;
 
                 // A vertical segment has no slope; X is then kept as it is.
                 if (p1.X == p2.X)
                 {
-                    isNotVertical = true;
+                    isVertical = true;
                     coorMin = p1;
                     coorMax = p2;
                 }
@@ -87,7 +87,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     coorMax = p1;
                 }
 
-                if (!isNotVertical)
+                if (!isVertical)
                 {
                     // Line through the two ends: y = pente*x + ord0.
                     double pente = (coorMax.Y - coorMin.Y) / (coorMax.X - coorMin.X);

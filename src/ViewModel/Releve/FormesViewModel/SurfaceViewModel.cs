@@ -461,17 +461,16 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         }
                     }
 
-                    MinMaxMoyForme(temp, ref tMin, ref tMax, ref tMoy, ListePoint.Count);
+                    MinMaxMoyForme(temp, ref tMax, ref tMin, ref tMoy, ListePoint.Count);
 
-                    // The Max box plots tMin and the Min box plots tMax, crossed relative to their
-                    // names; neither box checked plots the mean.
+                    // Neither box checked plots the mean.
                     if (IsChecked_CheckBoxMax)
                     {
-                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMin, ref temperature);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMax, ref temperature);
                     }
                     else if (IsChecked_CheckBoxMin)
                     {
-                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMax, ref temperature);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref tMin, ref temperature);
                     }
                     else
                     {

@@ -1111,8 +1111,8 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         {
             formeCanvasViewModel.FormeCanvas.UpdateLayout();
             formeCanvasViewModel.UnSelectAll();
-            double w = TemperaturesActuelles.GetLength(0);
-            double h = TemperaturesActuelles.GetLength(1);
+            double h = TemperaturesActuelles.GetLength(0);
+            double w = TemperaturesActuelles.GetLength(1);
             double heightMargin = ((FenetreReleveView)this.MdiChild.Content).GridImageFormes.RenderSize.Height;
             double widthMargin = ((FenetreReleveView)this.MdiChild.Content).GridImageFormes.RenderSize.Width;
             // A zero render size, for example before layout, is replaced by 1 to avoid dividing by
@@ -1127,13 +1127,13 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             }
             // The scale is the temperature array size over the rendered size, multiplied by 5 so
             // the report snapshot has more pixels than the image itself.
-            double screenshotResolutionScaleWidth = w / heightMargin;
-            double screenshotResolutionScaleHeight = h / widthMargin;
+            double screenshotResolutionScaleHeight = h / heightMargin;
+            double screenshotResolutionScaleWidth = w / widthMargin;
             screenshotResolutionScaleWidth = screenshotResolutionScaleWidth * 5;
             screenshotResolutionScaleHeight = screenshotResolutionScaleHeight * 5;
             // Clearing the refresh flag afterwards marks the snapshot as up to date; every setter
             // that changes the look of the image sets it again.
-            ScreenshotImageFormes = Screenshot.SnapShotToBitmap(((FenetreReleveView)this.MdiChild.Content).GridImageFormes, screenshotResolutionScaleHeight, screenshotResolutionScaleWidth);
+            ScreenshotImageFormes = Screenshot.SnapShotToBitmap(((FenetreReleveView)this.MdiChild.Content).GridImageFormes, screenshotResolutionScaleWidth, screenshotResolutionScaleHeight);
             ScreenshotImageFormesRefresh = false;
         }
 
