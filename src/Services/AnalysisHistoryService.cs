@@ -24,12 +24,12 @@ namespace WeldaTix.Services
         public async Task<Result<AnalysisHistory>> GetAnalysisHistoryByCard(Guid serialNumber, int offset)
         {
             // Offset is passed as a query parameter for paging through the history.
-            AnalysisHistory getCardData =
+            AnalysisHistory history =
                 await httpService.GetAsync<AnalysisHistory>($"/api/v1/cards/{serialNumber}/analyses?offset={offset}");
             // A null result means an empty body; HTTP and network failures throw
             // HttpServiceException instead of returning Fail.
-            return getCardData != null
-                ? Result<AnalysisHistory>.Success(getCardData)
+            return history != null
+                ? Result<AnalysisHistory>.Success(history)
                 : Result<AnalysisHistory>.Fail("Failed to deserialize card data.");
         }
 

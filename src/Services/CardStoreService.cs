@@ -43,9 +43,9 @@ namespace WeldaTix.Services
 
         public async Task<Result<FreemiumModel>> GetByFreemiumByCameraId(string cameraId)
         {
-            var cardModel = await httpService.GetAsync<FreemiumModel>("/api/v1/freemiums/" + cameraId);
+            var freemium = await httpService.GetAsync<FreemiumModel>("/api/v1/freemiums/" + cameraId);
 
-            return cardModel != null ? Result<FreemiumModel>.Success(cardModel) : Result<FreemiumModel>.Fail(cardNotFound);
+            return freemium != null ? Result<FreemiumModel>.Success(freemium) : Result<FreemiumModel>.Fail(cardNotFound);
         }
 
 

@@ -2213,23 +2213,23 @@ namespace WeldaTix.ViewModel
                     paletteWidth = (mainViewModel.RelViewModel.MdiChildActive as ImageModelViewModel).IsFichierIR ? (mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreReleveView).gridPalette.Width.Value : 0;
                 else // image fusionnée
                 {
-                    FenetreImageFusionneeView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreImageFusionneeView;
-                    if (fenetreReleveView == null)
+                    FenetreImageFusionneeView fenetreImageFusionneeView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreImageFusionneeView;
+                    if (fenetreImageFusionneeView == null)
                         return;
-                    getHeightCommands = Math.Round(fenetreReleveView.PanelControl.Height.Value);
+                    getHeightCommands = Math.Round(fenetreImageFusionneeView.PanelControl.Height.Value);
                 }
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO) // video
             {
-                VideoPlayerView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as VideoPlayerView;
-                paletteWidth = fenetreReleveView.gridPalette.Width.Value;
-                getHeightCommands = fenetreReleveView.gridPlayer.Height.Value;
+                VideoPlayerView videoPlayerView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as VideoPlayerView;
+                paletteWidth = videoPlayerView.gridPalette.Width.Value;
+                getHeightCommands = videoPlayerView.gridPlayer.Height.Value;
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING) // streaming
             {
-                StreamingPlayerView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as StreamingPlayerView;
-                paletteWidth = fenetreReleveView.gridPalette.Width.Value;
-                getHeightCommands = fenetreReleveView.BandeauStreamingInformations.Height.Value;
+                StreamingPlayerView streamingPlayerView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as StreamingPlayerView;
+                paletteWidth = streamingPlayerView.gridPalette.Width.Value;
+                getHeightCommands = streamingPlayerView.BandeauStreamingInformations.Height.Value;
             }
             if (sizeInfo.WidthChanged)
             {

@@ -66,9 +66,9 @@ namespace WeldaTix.ViewModel
                 // Reads the file into the existing dictionary. If the file is missing or any read
                 // fails, the catch swaps in a fresh empty dictionary, which also throws away any
                 // entries added before the failure.
-                using (XmlReader outputFile = XmlReader.Create(App.DataDirectory.LocalPath + "correspondanceNoSerieCameraPosition.xml"))
+                using (XmlReader inputFile = XmlReader.Create(App.DataDirectory.LocalPath + "correspondanceNoSerieCameraPosition.xml"))
                 {
-                    correspondanceNoSerieCameraPosition.ReadXml(outputFile);
+                    correspondanceNoSerieCameraPosition.ReadXml(inputFile);
                     
                 }
             }

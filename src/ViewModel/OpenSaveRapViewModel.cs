@@ -232,12 +232,12 @@ namespace WeldaTix.ViewModel
                         //on enlève la dernière extension du nom de l'image
                         string nomImageCouranteSansExtension = nomImageCouranteAvecExtension.Substring(0, nomImageCouranteAvecExtension.Length - Path.GetExtension(nomImageCouranteAvecExtension).Length);
                         //on ajout ".wav" au nom de l'image
-                        Uri uriImageVers = new Uri(uriFichierExtrait, nomImageCouranteSansExtension + MainViewModel.RmRapport.GetString(".wav"));
+                        Uri uriWav = new Uri(uriFichierExtrait, nomImageCouranteSansExtension + MainViewModel.RmRapport.GetString(".wav"));
                         //Si le wav de ce chemin existe, on stock son emplacement pour le lancer lorsque l'image est visionnée
-                        if (File.Exists(uriImageVers.LocalPath) == true)
+                        if (File.Exists(uriWav.LocalPath) == true)
                         {
                             //WavPath nouvelle variable de ImageIRVM
-                            ((ImageIRViewModel)child).WavPath = uriImageVers.LocalPath;
+                            ((ImageIRViewModel)child).WavPath = uriWav.LocalPath;
 
                         }
 
@@ -556,14 +556,14 @@ namespace WeldaTix.ViewModel
         /// <param name="fileName">Emplacement du document à sauvegarder</param>
         private void EnregistrerWorkspace(string fileName)
         {
-            int i = 0;
+            bool videoOuverte = false;
             //definition du chemin du document rap à sauvegarder
             Uri uriFilename = new Uri(fileName);
             //repertoire temporaire de traitement du compresseur
             Uri uriRepertoire = new Uri(uriFilename, ".");
             // GetFileName keeps the extension, e.g. "autoSave.rap". The autosave checks below rely
             // on that.
-            string nomFichierSansExtention = Path.GetFileName(uriFilename.LocalPath);
+            string nomFichier = Path.GetFileName(uriFilename.LocalPath);
             Uri repertoirexSerialisation = new Uri(uriRepertoire.OriginalString);
             repertoirexSerialisation = new Uri(repertoirexSerialisation, repertoireExtractionSerialisationNom + "/");
 
@@ -588,20 +588,20 @@ namespace WeldaTix.ViewModel
                     if (child is ImageIRViewModel && ((ImageIRViewModel)child).CanDoLecteurAudio())
                     {
                         //on stock le chemin du wav associé à l'image en cours
-                        Uri uriImageVers = new Uri(repertoirexSerialisation, ((ImageIRViewModel)child).Uri.LocalPath.Substring(0, ((ImageIRViewModel)child).Uri.LocalPath.Length - Path.GetExtension(((ImageIRViewModel)child).Uri.LocalPath).Length) + ".wav");
+                        Uri uriWav = new Uri(repertoirexSerialisation, ((ImageIRViewModel)child).Uri.LocalPath.Substring(0, ((ImageIRViewModel)child).Uri.LocalPath.Length - Path.GetExtension(((ImageIRViewModel)child).Uri.LocalPath).Length) + ".wav");
 
                         //Copie du fichier wav dans le dossier repertoire d'enregistrement
-                        File.Copy(uriImageVers.LocalPath, new Uri(repertoirexSerialisation, System.IO.Path.GetFileName(uriImageVers.LocalPath)).LocalPath, true);
+                        File.Copy(uriWav.LocalPath, new Uri(repertoirexSerialisation, System.IO.Path.GetFileName(uriWav.LocalPath)).LocalPath, true);
                     }
                 }
                 else if (child.Type == MdiChildViewModel.TypeViewModel.Video)
                 {
                     // Any open video sets the flag. Videos are not written into the archive.
-                    i = 1;
+                    videoOuverte = true;
                 }
             }
             // The warning is kept out of autosaves, so the timer never raises a dialog.
-            if (i == 1 && nomFichierSansExtention.Contains("autoSave.rap") == false) 
+            if (videoOuverte && nomFichier.Contains("autoSave.rap") == false) 
             {
                 MessageBox.Show(MainViewModel.RmRapport.GetString("VideoImpossibleEnregistrer"));
             }
@@ -622,7 +622,7 @@ namespace WeldaTix.ViewModel
 
             //Suppression du dossier temporaire
             repTemp.Delete(true);
-            if (nomFichierSansExtention.Contains("autoSave.rap") == false)
+            if (nomFichier.Contains("autoSave.rap") == false)
             {
                 mainViewModel.StatusBarViewModel.AfficherMessageTemporaire(MainViewModel.RmRapport.GetString("SauvegardeEffectuéeALEmplacement") + fileName, 2);
             }

@@ -44,9 +44,9 @@ namespace WeldaTix.ViewModel
             this.MainViewModel = mainViewModel;
             // GridViewColumnHeader derives from ButtonBase, so its Click event bubbles up to the
             // ListView. One handler registered for Button.ClickEvent catches the clicks of every
-            // column header. Clicks on real buttons inside rows also reach MyHandlerFunc, where
+            // column header. Clicks on real buttons inside rows also reach TrierSurClicEnTete, where
             // the cast to GridViewColumnHeader filters them out.
-            this.MainViewModel.MainWindow.Releve.TableauInformations.listeTableauInformations.AddHandler(System.Windows.Controls.Button.ClickEvent, new RoutedEventHandler(MyHandlerFunc));
+            this.MainViewModel.MainWindow.Releve.TableauInformations.listeTableauInformations.AddHandler(System.Windows.Controls.Button.ClickEvent, new RoutedEventHandler(TrierSurClicEnTete));
             // MouseDoubleClick fires for a double-click anywhere in the ListView, including its
             // headers and empty space. FocusForme therefore acts on the current selection rather
             // than on the element under the mouse.
@@ -74,7 +74,7 @@ namespace WeldaTix.ViewModel
             }
         }
 
-        private void MyHandlerFunc(object sender, RoutedEventArgs e)
+        private void TrierSurClicEnTete(object sender, RoutedEventArgs e)
         {
             // OriginalSource is used instead of sender because sender is always the ListView here.
             GridViewColumnHeader headerClicked = e.OriginalSource as GridViewColumnHeader;

@@ -39,7 +39,7 @@ public sealed class AnalysisImageLoader : IImageLoader
             token.ThrowIfCancellationRequested();
 
             var bitmap = CreateBitmap(bytes);
-            return CreateExplorerImageViewModel(name, bitmap);
+            return CreateDisplayImage(name, bitmap);
         }
         catch (OperationCanceledException)
         {
@@ -68,7 +68,7 @@ public sealed class AnalysisImageLoader : IImageLoader
         return image;
     }
     
-    private static DisplayImage CreateExplorerImageViewModel(string name, BitmapImage bitmap)
+    private static DisplayImage CreateDisplayImage(string name, BitmapImage bitmap)
     {
         return new DisplayImage(name, bitmap);
     }

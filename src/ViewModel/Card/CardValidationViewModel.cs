@@ -307,9 +307,9 @@ namespace WeldaTix.ViewModel.Card
 
         #region Constructor
 
-        public CardValidationViewModel(MainViewModel mainWindow, ICardStoreManager CardManager, IUserInteraction userInteraction)
+        public CardValidationViewModel(MainViewModel mainViewModel, ICardStoreManager CardManager, IUserInteraction userInteraction)
         {
-            mainViewModel = mainWindow;
+            this.mainViewModel = mainViewModel;
             cardManager = CardManager;
             this.userInteraction = userInteraction;
             freemiumDiscoveryViewModel = new FreemiumDiscoveryViewModel();

@@ -210,7 +210,7 @@ namespace WeldaTix.ViewModel.Card
             {
                 // On failure the flow stays on this screen with the error shown; the card is not
                 // activated.
-                HandleErrorAsync(result.Message); 
+                HandleError(result.Message); 
             }
             else
             {
@@ -229,14 +229,14 @@ namespace WeldaTix.ViewModel.Card
                 }
                 catch (Exception ex)
                 {
-                    HandleErrorAsync(ex.Message);
+                    HandleError(ex.Message);
                     return;
                 }
                 GoToNextStep();
             }
         }
 
-        private void HandleErrorAsync(string message)
+        private void HandleError(string message)
         {
             IsCodeValid = false;
             Error = message ?? somethingWrongTryLater;

@@ -191,7 +191,7 @@ namespace WeldaTix.ViewModel.Card
         /// Constructeur du ViewModel principal de carte.
         /// Initialise les ViewModels enfants et souscrit aux événements.
         /// </summary>
-        public MainCardViewModel(MainViewModel mainWindow, ICardStoreManager cardStoreManager, IActiveCardManager activeCardManager, IUserInteraction userInteraction, IOTPVerificationUseCase otpVerificationUseCase)
+        public MainCardViewModel(MainViewModel mainViewModel, ICardStoreManager cardStoreManager, IActiveCardManager activeCardManager, IUserInteraction userInteraction, IOTPVerificationUseCase otpVerificationUseCase)
         {
             this.userInteraction = userInteraction;
             this.cardStoreManager = cardStoreManager;
@@ -201,7 +201,7 @@ namespace WeldaTix.ViewModel.Card
 
             // Child view models are created once, here, and share the same store, active-card and
             // interaction services as this view model.
-            cardValidationViewModel = new CardValidationViewModel(mainWindow, cardStoreManager, userInteraction);
+            cardValidationViewModel = new CardValidationViewModel(mainViewModel, cardStoreManager, userInteraction);
             userFormViewModel = new UserFormViewModel(otpVerificationUseCase, userInteraction);
             cardConfirmationViewModel = new CardConfirmationViewModel(cardStoreManager, activeCardManager);
             // Both confirmation steps close the window on NextStep as well as on ClosePopup.
@@ -355,7 +355,7 @@ namespace WeldaTix.ViewModel.Card
             // A new card sets FreemiumComfirmed and focuses the new-card confirmation, while an
             // existing card sets CardConfirmed and focuses the regular one. Both clear
             // IsConfirmedHidden.
-            if (IsCardConfirmed())
+            if (IsConfirmationPending())
             {
                 if (isCardNew)
                 {
@@ -391,7 +391,7 @@ namespace WeldaTix.ViewModel.Card
         /// True only while CardConfirmed is still false, so the confirmation is shown once and
         /// later NextRequested events do nothing.
         /// </summary>
-        private bool IsCardConfirmed()
+        private bool IsConfirmationPending()
         {
             return !CardConfirmed;
         }

@@ -609,7 +609,7 @@ namespace WeldaTix.ViewModel.Card
             get
             {
                 if (termsAndConditionsCommand == null)
-                    termsAndConditionsCommand = new CommunityToolkit.Mvvm.Input.RelayCommand<Window>(ShowPrivacyPolicy);
+                    termsAndConditionsCommand = new CommunityToolkit.Mvvm.Input.RelayCommand<Window>(ShowTermsAndConditions);
                 return termsAndConditionsCommand;
             }
         }
@@ -822,7 +822,7 @@ namespace WeldaTix.ViewModel.Card
         /// Opens the bundled terms PDF in a non-modal viewer window centred on the given owner
         /// window.
         /// </summary>
-        private void ShowPrivacyPolicy(Window? owner)
+        private void ShowTermsAndConditions(Window? owner)
         {
 
             var pdfPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages", "Privacy policy", "TermsAndConditionsOfUse.pdf");

@@ -48,15 +48,15 @@ namespace WeldaTix.ViewModel.PopupDialogs
 
         private ICommand? _close;
 
-        public YesNoDialogViewModel(string title, string text, string yesText, string noText, Action<bool>? actionbool, bool warning = false)
+        public YesNoDialogViewModel(string title, string text, string yesText, string noText, Action<bool>? action, bool warning = false)
         {
-            // The callback is required. The exception names "action", not the parameter name.
-            if (actionbool == null)
+            // The callback is required.
+            if (action == null)
             {
                 throw new ArgumentNullException("action");
             }
 
-            this.action = actionbool;
+            this.action = action;
             this.MessageTitle = title;
             this.MessageText = text;
             this.IsWarning = warning;

@@ -444,9 +444,9 @@ namespace WeldaTix.ViewModel.Rapport
 
             if (imageIRViewModel.ListeFormeViewModel.Count > 0)
             {
-                TableauViewModel graphesTableauRapportVM = new TableauFormesViewModel(mainViewModel, imageIRViewModel.ListeFormeViewModel);
-                graphesTableauRapportVM.AfficheTableau();
-                ListeTableauVM.Add(graphesTableauRapportVM);
+                TableauViewModel formesTableauRapportVM = new TableauFormesViewModel(mainViewModel, imageIRViewModel.ListeFormeViewModel);
+                formesTableauRapportVM.AfficheTableau();
+                ListeTableauVM.Add(formesTableauRapportVM);
             }
 
             if (imageIRViewModel.TabBluetooth.Visibility)

@@ -79,7 +79,7 @@ namespace WeldaTix.ViewModel.Rapport
         /// Writes the history back to the same file it was read from. Write failures are swallowed,
         /// so the history may be lost without any message.
         /// </summary>
-        private void sauvegardeListesAutoCompletion()
+        private void sauvegarderHistoriqueSauvegardes()
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ObservableNoDoublonWithRemplacementCollection<string>));
             try
@@ -92,7 +92,7 @@ namespace WeldaTix.ViewModel.Rapport
 
         private void MainWindows_Closing(object sender, CancelEventArgs e)
         {
-            sauvegardeListesAutoCompletion();
+            sauvegarderHistoriqueSauvegardes();
         }
 
         private void DoOuvrir()

@@ -706,7 +706,7 @@ namespace WeldaTix.ViewModel.Souscription
 
             if (!response.IsSuccess)
             {
-                HandleErrorAsync(response.Message);
+                HandleError(response.Message);
                 return;
             }
             // On success the response message is taken as the verification id passed on to the
@@ -723,7 +723,7 @@ namespace WeldaTix.ViewModel.Souscription
                 Culture = culture
             };
         }
-        private void HandleErrorAsync( string message)
+        private void HandleError( string message)
         {
             IsCodeValid = false;
             // A null message falls back to the generic text; unlike ShowError, an empty message is

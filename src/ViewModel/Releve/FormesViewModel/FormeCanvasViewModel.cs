@@ -152,10 +152,10 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
             this.videoIRViewModel = videoIRViewModel;
         }
 
-        public FormeCanvasViewModel(StreamingPlayerViewModel videoIRViewModel)
+        public FormeCanvasViewModel(StreamingPlayerViewModel streamingPlayerViewModel)
         {
             typeForme = FormesTypes.NoneType;
-            streamingIRViewModel = videoIRViewModel;
+            streamingIRViewModel = streamingPlayerViewModel;
         }
 
         public void createMinMax()
