@@ -290,7 +290,7 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private bool CanDoHistogramme()
         {
-            bool bVal1 = false;
+            bool surfaceVisible = false;
             if ((CanGererFormes()))
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel imageIRViewModel)
@@ -298,11 +298,11 @@ namespace WeldaTix.ViewModel
                     {
                         if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                         {
-                            if (currentFormeViewModel1 is SurfaceViewModel currentSurface1) bVal1 = true;
+                            if (currentFormeViewModel1 is SurfaceViewModel currentSurface1) surfaceVisible = true;
                         }
                     }
             }
-            return bVal1;
+            return surfaceVisible;
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private bool CanDoGraphDistribution()
         {
-            bool bVal1 = false;
+            bool formeVisible = false;
             if ((CanGererFormes()))
             {
                 if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
@@ -335,7 +335,7 @@ namespace WeldaTix.ViewModel
                         {
                             if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                             {
-                                if (currentFormeViewModel1 is PolylineViewModel currentLine1) bVal1 = true;
+                                if (currentFormeViewModel1 is PolylineViewModel currentLine1) formeVisible = true;
                             }
                         }
                 }
@@ -346,12 +346,12 @@ namespace WeldaTix.ViewModel
                         {
                             if (currentFormeViewModel1.EditableVisible == Visibility.Visible)
                             {
-                                bVal1 = true;
+                                formeVisible = true;
                             }
                         }
                 }
             }
-            return bVal1;
+            return formeVisible;
         }
         /// <summary>
         /// For video, the graph is dispatched on the shape's name, not only its class.

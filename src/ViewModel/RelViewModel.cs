@@ -437,26 +437,26 @@ namespace WeldaTix.ViewModel
             if (fenetre != null)
             {
                 string message = this.MainViewModel.RmReleve.GetString("VoulezVousFermerLaFenetre") + " \"" + fenetre.Nom + "\"?\r";
-                bool check_1 = fenetre.ListeFormeViewModel.Count > 0;
+                bool contientFormes = fenetre.ListeFormeViewModel.Count > 0;
 
-                if (check_1)
+                if (contientFormes)
                 {
                     message += this.MainViewModel.RmReleve.GetString("ToutesFormesAjoutesEtDonneesModifieesSerontPerdus");
                 }
 
-                bool check_2 = false;
+                bool utiliseeDansRapport = false;
 
-                // The loop does not stop at the first match; check_2 ends true if any inspection
+                // The loop does not stop at the first match; utiliseeDansRapport ends true if any inspection
                 // of the report points to this very window instance.
                 foreach (InspectionViewModel inspection in mainViewModel.RapViewModel.ListeInspectionViewModel)
                 {
                     if (inspection.ImageIRViewModel == fenetre)
                     {
-                        check_2 = true;
+                        utiliseeDansRapport = true;
                     }
                 }
 
-                if (check_2)
+                if (utiliseeDansRapport)
                 {
                     message += this.MainViewModel.RmReleve.GetString("AvertissementImageEditeModeRapport");
                 }
@@ -464,7 +464,7 @@ namespace WeldaTix.ViewModel
                 // The confirmation dialog is shown only when something would be lost (added shapes
                 // or a link to a report inspection); a plain image with neither closes without
                 // asking.
-                if ((check_1 || check_2) && (MessageBox.Show(mainViewModel.MainWindow, message, this.MainViewModel.RmReleve.GetString("ConfirmationDeFermeture"), MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No))
+                if ((contientFormes || utiliseeDansRapport) && (MessageBox.Show(mainViewModel.MainWindow, message, this.MainViewModel.RmReleve.GetString("ConfirmationDeFermeture"), MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No))
                 {
                     // evennement is null when called from the FermerActive command, and is a
                     // ClosingEventArgs when called from a window closing event; only in that case

@@ -75,24 +75,24 @@ namespace WeldaTix.ViewModel
 
             //Ajout d'un header pour chaques colonnes
             //Création d'un textbox
-            TextBox textBox11 = new TextBox();
-            textBox11.Text = MainViewModel.RmRapport.GetString("FormePropriété");
-            textBox11.Background = Brushes.Gainsboro;
-            textBox11.FontWeight = FontWeights.Bold;
-            textBox11.IsReadOnly = true;
+            TextBox textBoxPropriete = new TextBox();
+            textBoxPropriete.Text = MainViewModel.RmRapport.GetString("FormePropriété");
+            textBoxPropriete.Background = Brushes.Gainsboro;
+            textBoxPropriete.FontWeight = FontWeights.Bold;
+            textBoxPropriete.IsReadOnly = true;
 
             //Création d'un border
-            Border border11 = new Border();
-            border11.BorderThickness = new Thickness(1);
-            border11.BorderBrush = Brushes.Black;
+            Border borderPropriete = new Border();
+            borderPropriete.BorderThickness = new Thickness(1);
+            borderPropriete.BorderBrush = Brushes.Black;
 
             //Mise en place de lignes et colonnes
-            Grid.SetRow(border11, 0);
-            Grid.SetColumn(border11, 0);
-            border11.Child = textBox11;
+            Grid.SetRow(borderPropriete, 0);
+            Grid.SetColumn(borderPropriete, 0);
+            borderPropriete.Child = textBoxPropriete;
 
             //Mise en place de la colonne correspondante sur la grille du tableau
-            GridTableau.Children.Add(border11);
+            GridTableau.Children.Add(borderPropriete);
 
             // --------------
             //Colonne 2 : Valeur
@@ -117,7 +117,7 @@ namespace WeldaTix.ViewModel
 
             // --------------
             // Colonne 3 : regroupe Aucune, Min, Moy, Max
-            StackPanel stackPanel12 = new StackPanel
+            StackPanel stackPanelTemperatures = new StackPanel
             {
                 Background = Brushes.Gainsboro,
                 Orientation = Orientation.Horizontal,
@@ -177,26 +177,26 @@ namespace WeldaTix.ViewModel
             checkBoxMax.SetBinding(CheckBox.IsCheckedProperty, binding);
 
             // Ajouter les checkboxes
-            stackPanel12.Children.Add(checkBoxAucune);
-            stackPanel12.Children.Add(checkBoxMin);
-            stackPanel12.Children.Add(checkBoxMoy);
-            stackPanel12.Children.Add(checkBoxMax);
+            stackPanelTemperatures.Children.Add(checkBoxAucune);
+            stackPanelTemperatures.Children.Add(checkBoxMin);
+            stackPanelTemperatures.Children.Add(checkBoxMoy);
+            stackPanelTemperatures.Children.Add(checkBoxMax);
 
             // Création du border
-            Border border12 = new Border
+            Border borderTemperatures = new Border
             {
                 Background = Brushes.Gainsboro,
                 BorderThickness = new Thickness(1),
                 BorderBrush = Brushes.Black,
-                Child = stackPanel12
+                Child = stackPanelTemperatures
             };
 
             // Mise en place de la ligne et de la colonne
-            Grid.SetRow(border12, 0);
-            Grid.SetColumn(border12, 2);
+            Grid.SetRow(borderTemperatures, 0);
+            Grid.SetColumn(borderTemperatures, 2);
 
             // Ajout du border à la grille principale
-            GridTableau.Children.Add(border12);
+            GridTableau.Children.Add(borderTemperatures);
 
 
             //Ligne 2...+ les valeurs du tableau

@@ -185,7 +185,7 @@ namespace WeldaTix.ViewModel.Rapport
             mainViewModel.MainWindow.Rapport.RapportRessources.listeInspections.Drop += new DragEventHandler(doDropInspections);
             mainViewModel.MainWindow.Rapport.RapportRessources.listeImagesOuvertes.Drop += new DragEventHandler(doDropImagesIROuvertes);
             mainViewModel.MainWindow.Rapport.RapportRessources.ApercuImageHitTestable.MouseLeftButtonDown += new MouseButtonEventHandler(DoEditerReleve);
-            mainViewModel.MainWindow.Rapport.RapportAnalyse.RapportAnalyseImage.ImageIRHitTestable.MouseLeftButtonDown += new MouseButtonEventHandler(DoEditerReleve2);
+            mainViewModel.MainWindow.Rapport.RapportAnalyse.RapportAnalyseImage.ImageIRHitTestable.MouseLeftButtonDown += new MouseButtonEventHandler(DoEditerReleveInspectionActive);
 
             CultureManager.UICultureChanged += OnLanguageChanged;
             // Fills the cached texts once now; OnLanguageChanged refills them whenever the UI
@@ -695,11 +695,11 @@ namespace WeldaTix.ViewModel.Rapport
         {
             UIElement inspectionUI = null;
             UIElement uiElement = null;
-            foreach (ExplorerImageIR explorerImageIR2 in mainViewModel.MainWindow.Rapport.RapportRessources.spImagesOuvertes.Items)
+            foreach (ExplorerImageIR explorerImageOuverte in mainViewModel.MainWindow.Rapport.RapportRessources.spImagesOuvertes.Items)
             {
-                if (explorerImageIR2.imageExplorer.Tag.ToString().Equals(path))
+                if (explorerImageOuverte.imageExplorer.Tag.ToString().Equals(path))
                 {
-                    inspectionUI = explorerImageIR2;
+                    inspectionUI = explorerImageOuverte;
                     break;
                 }
             }
@@ -1083,7 +1083,7 @@ namespace WeldaTix.ViewModel.Rapport
         /// Unlike DoEditerReleve, this finds the image through the active inspection, not the
         /// selected path.
         /// </summary>
-        public void DoEditerReleve2(object sender, MouseButtonEventArgs e)
+        public void DoEditerReleveInspectionActive(object sender, MouseButtonEventArgs e)
         {
             if (e.ClickCount == 2)
             {

@@ -48,7 +48,7 @@ namespace WeldaTix.Model.Images.Chunk
 
         public ChunkInfo(byte[] tab, int offset, int longueurChunk, bool encodage)
         {
-            ASCIIEncoding mise = new ASCIIEncoding();
+            ASCIIEncoding ascii = new ASCIIEncoding();
             string buffer;
 
             // Splits the block into zero-terminated ASCII entries. Text after the last zero byte
@@ -58,7 +58,7 @@ namespace WeldaTix.Model.Images.Chunk
             {
                 if (tab[offset + i] == 0)
                 {
-                    buffer = mise.GetString(tab, offset + index, i - index);
+                    buffer = ascii.GetString(tab, offset + index, i - index);
                     // Consecutive zero bytes produce empty entries, which are skipped.
                     if (buffer.Length != 0)
                     {

@@ -44,10 +44,10 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         // Handle half-size scales with the smaller frame side: a resource of 10 on
                         // a 640x480 frame gives 10*480/200 = 24.
                         double thumbwidth = (double)Application.Current.Resources["HauteurLargeurThumbResize"] * Math.Min(formeVM.VideoIRVM.VideoIR.ImagesVideoIR.Width, formeVM.VideoIRVM.VideoIR.ImagesVideoIR.Height) / 200;
-                        // Stay true only while every point is inside horizontally (droite) or
-                        // vertically (bas); one point outside triggers the second pass.
-                        bool droite = true;
-                        bool bas = true;
+                        // Stay true only while every point is inside horizontally (insideX) or
+                        // vertically (insideY); one point outside triggers the second pass.
+                        bool insideX = true;
+                        bool insideY = true;
                         // First pass: shift every point by this step's delta and note the furthest
                         // overshoot past each canvas edge.
                         for (int i = 0; i < listPoint.Count; i++)
@@ -63,7 +63,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                                 {
                                     distanceXPositif = listPoint[i].X - canvasViewModel.FormeCanvas.ActualWidth;
                                 }
-                                droite = false;
+                                insideX = false;
                             }
                             else if (listPoint[i].X < 0)
                             {
@@ -73,7 +73,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                                 {
                                     distanceXNegatif = listPoint[i].X;
                                 }
-                                droite = false;
+                                insideX = false;
                             }
 
                             if (listPoint[i].Y > canvasViewModel.FormeCanvas.ActualHeight)
@@ -82,7 +82,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                                 {
                                     distanceYPositif = listPoint[i].Y - canvasViewModel.FormeCanvas.ActualHeight;
                                 }
-                                bas = false;
+                                insideY = false;
                             }
                             else if (listPoint[i].Y < 0)
                             {
@@ -90,7 +90,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                                 {
                                     distanceYNegatif = listPoint[i].Y;
                                 }
-                                bas = false;
+                                insideY = false;
                             }
 
 
@@ -99,7 +99,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
                         // Second pass: pull all points back by the same amount so the shape keeps
                         // its form. A point 5 past the right edge moves every point 5 to the left.
-                        if (!droite || !bas)
+                        if (!insideX || !insideY)
                         {
                             // Handles are moved again so they stay on the corrected points.
                             for (int i = 0; i < listPoint.Count; i++)

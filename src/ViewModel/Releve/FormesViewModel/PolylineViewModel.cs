@@ -479,10 +479,10 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
             // These accumulators persist across frames and are rewritten by MinMaxMoyForme on each
             // pass.
-            float maksnb = 0;
-            float minsnb = 0;
+            float maximum = 0;
+            float minimum = 0;
             float moyenne = 0;
-            float tempini = 0;
+            float temperature = 0;
             // tab is reused across frames. A point outside the image keeps the value from an
             // earlier frame (0 on the first frame).
             float[] tab = new float[ListePoint.Count];
@@ -532,7 +532,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
                     // Max, min and mean over every sampled point of this frame. Only one of them
                     // is plotted, chosen by the checkboxes below.
-                    MinMaxMoyForme(tab, ref maksnb, ref minsnb, ref moyenne, ListePoint.Count);
+                    MinMaxMoyForme(tab, ref maximum, ref minimum, ref moyenne, ListePoint.Count);
 
 
 
@@ -541,13 +541,13 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     if (IsChecked_CheckBoxMax)
                     {
                         //convert tab[k] en valeur de temperature 
-                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref maksnb, ref tempini);
-                        Temperature temp = new Temperature((decimal)tempini);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref maximum, ref temperature);
+                        Temperature temp = new Temperature((decimal)temperature);
                         
 
                         // The value converted from the raw reading is kept per frame index, before
                         // any change of display unit.
-                        videoIRVM.TemperatureGraphique[i] = tempini;
+                        videoIRVM.TemperatureGraphique[i] = temperature;
 
 
                         if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)
@@ -567,11 +567,11 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     else if (IsChecked_CheckBoxMin)
                     {
                         //convert tab[k] en valeur de temperature 
-                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref minsnb, ref tempini);
-                        Temperature temp = new Temperature((decimal)tempini);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref minimum, ref temperature);
+                        Temperature temp = new Temperature((decimal)temperature);
 
                         
-                        videoIRVM.TemperatureGraphique[i] = tempini;                        
+                        videoIRVM.TemperatureGraphique[i] = temperature;                        
 
 
 
@@ -594,12 +594,12 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     {
 
                         //convert tab[k] en valeur de temperature 
-                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref moyenne, ref tempini);
-                        Temperature temp = new Temperature((decimal)tempini);
+                        WeldaTix.Model.Images.GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles.GrandeursPhysiquesModel, ref moyenne, ref temperature);
+                        Temperature temp = new Temperature((decimal)temperature);
 
                         //sauvegarde pour la sauvegarde de la moyenne de temperatures
                         
-                        videoIRVM.TemperatureGraphique[i] = tempini;                        
+                        videoIRVM.TemperatureGraphique[i] = temperature;                        
 
                         
                         if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)

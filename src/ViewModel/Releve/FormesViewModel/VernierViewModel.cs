@@ -69,13 +69,13 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
         #endregion
 
         #region Constructeur
-        public VernierViewModel(Point pointVernier, Point x1, Point x2,Canvas canvasLigne, PolylineViewModel polyligneViewModel)
+        public VernierViewModel(Point pointVernier, Point p1, Point p2,Canvas canvasLigne, PolylineViewModel polyligneViewModel)
         {
             PolyligneViewModel = polyligneViewModel;
             CoordoneVernier = pointVernier;
             CanvasLigne = canvasLigne;
-            P1 = x1;
-            P2 = x2;
+            P1 = p1;
+            P2 = p2;
             VernierVue = new VernierContentControlView();
             VernierVue.DataContext = this;
             // Runs last because the percentage is computed from P1, P2 and CoordoneVernier, and

@@ -697,23 +697,23 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
         public void CalculCoordonnees(object sender, MouseEventArgs e)
         {
             // Mettre dans la position actuelle de l'image la température actuelle
-            int index1, index2;
-            index1 = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).X;
-            index2 = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).Y;
+            int positionX, positionY;
+            positionX = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).X;
+            positionY = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).Y;
 
             var tempConvert = new TemperatureConverter();
 
             // Chargement du pointeur et des couleurs
-            if (index2 < _streamingClient.LastImage.HeaderImg.NbLine && index1 < _streamingClient.LastImage.HeaderImg.NbCol && index1 >= 0 && index2 >= 0)
+            if (positionY < _streamingClient.LastImage.HeaderImg.NbLine && positionX < _streamingClient.LastImage.HeaderImg.NbCol && positionX >= 0 && positionY >= 0)
             {
-                if (index2 < _streamingClient.LastImage.Donnees.GetLength(0) && index1 < _streamingClient.LastImage.Donnees.GetLength(1))
+                if (positionY < _streamingClient.LastImage.Donnees.GetLength(0) && positionX < _streamingClient.LastImage.Donnees.GetLength(1))
                 {
                     float valeurRetournee = 0;
                     // Donnees is indexed [line, column], hence [Y, X]; the raw value goes through
                     // the same 1958 conversion as the min/max display.
-                    GrandeursPhysiques.CalculerValeurTemperature1958(_streamingClient.GrandeursPhysiquesActuelles, ref _streamingClient.LastImage.Donnees[index2, index1], ref valeurRetournee);
+                    GrandeursPhysiques.CalculerValeurTemperature1958(_streamingClient.GrandeursPhysiquesActuelles, ref _streamingClient.LastImage.Donnees[positionY, positionX], ref valeurRetournee);
                     // Example: cursor at X=12, Y=40 gives text like "23.50 [12, 40] ".
-                    Pointeur = $"{tempConvert.Convert(valeurRetournee, null, 2, System.Globalization.CultureInfo.InvariantCulture)}" + " [" + index1 + ", " + index2 + "] ";
+                    Pointeur = $"{tempConvert.Convert(valeurRetournee, null, 2, System.Globalization.CultureInfo.InvariantCulture)}" + " [" + positionX + ", " + positionY + "] ";
                 }
                 else
                 {

@@ -1185,15 +1185,15 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         {
             int posX = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).X;
             int posY = (int) Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).Y;
-            var tempConvertver = new TemperatureConverter();
+            var temperatureConverter = new TemperatureConverter();
             if (posY < _videoIR.ImagesVideoIR.Height && posX < _videoIR.ImagesVideoIR.Width && posX >= 0 && posY >= 0)
             {
-                float tempConvert = 0;
+                float temperatureConvertie = 0;
                 // The pixel is read from TemperaturesAffiches with rows indexed by Y and columns
                 // by X, so the bounds check tests Y against Height and X against Width; swapping
                 // them would throw on non-square images.
-                GrandeursPhysiques.CalculerValeurTemperature1958(_videoIR.GrandeursPhysiquesActuelles,ref _videoIR.ImagesVideoIR.TemperaturesAffiches[posY, posX], ref tempConvert);
-                Pointeur = $"{tempConvertver.Convert(tempConvert, null, 2, CultureInfo.InvariantCulture)?.ToString()} [{posX.ToString()}, {posY.ToString()}] ";
+                GrandeursPhysiques.CalculerValeurTemperature1958(_videoIR.GrandeursPhysiquesActuelles,ref _videoIR.ImagesVideoIR.TemperaturesAffiches[posY, posX], ref temperatureConvertie);
+                Pointeur = $"{temperatureConverter.Convert(temperatureConvertie, null, 2, CultureInfo.InvariantCulture)?.ToString()} [{posX.ToString()}, {posY.ToString()}] ";
             }
             else { Pointeur = ""; }
         }
