@@ -677,7 +677,7 @@ namespace WeldaTix.ViewModel
                 }
                 mdiChild.SetBinding(MdiChild.TitleProperty, mBinding);
 
-                mdiChild.Closing += (formeViewModel as FormeViewModel).DoFermerGraphique;
+                mdiChild.Closing += formeViewModel.DoFermerGraphique;
                 mdiChild.Position = new Point(offsetGauche + decalageGaucheCascadeForme, offsetHauteur + decalageHautCascadeForme);
             }
             if (imageFusionneeVM != null)
@@ -769,7 +769,7 @@ namespace WeldaTix.ViewModel
 
                 mdiChild.SetBinding(MdiChild.TitleProperty, mBinding);
 
-                mdiChild.Closing += (formeViewModel as FormeViewModel).DoFermerGraphique;
+                mdiChild.Closing += formeViewModel.DoFermerGraphique;
                 mdiChild.Position = new Point(offsetGauche + decalageGaucheCascadeForme, offsetHauteur + decalageHautCascadeForme);
             }
         }
@@ -918,7 +918,7 @@ namespace WeldaTix.ViewModel
             videoIRVM.FormeCanvasViewModel.FormeCanvas = videoPlayerView.MyFormeCanvasView;
 
             videoPlayerView.SelectionPalette.SelectedIndex = (int)videoIRVM.VideoIR.PaletteInformations.paletteCouleur;
-            contenuMdiChild = (UIElement)videoPlayerView;
+            contenuMdiChild = videoPlayerView;
 
             // Dimensions analyse 
             double coef = 1;
@@ -979,7 +979,7 @@ namespace WeldaTix.ViewModel
             // Link Canvas
             streamingIRVM.FormeCanvasViewModel.FormeCanvas = streamingPlayerView.MyFormeCanvasView;
 
-            contenuMdiChild = (UIElement)streamingPlayerView;
+            contenuMdiChild = streamingPlayerView;
 
             // Dimensions analyse 
             double coef = 1;
@@ -2067,21 +2067,13 @@ namespace WeldaTix.ViewModel
             if (sender is FenetreIsothermeView fenetreIsotherme)
             {
                 // The image or video branch is picked from the window's DataContext.
-                if (fenetreIsotherme.DataContext is ImageIRViewModel)
+                if (fenetreIsotherme.DataContext is ImageIRViewModel imageIRVM)
                 {
-                    ImageIRViewModel imageIRVM = fenetreIsotherme.DataContext as ImageIRViewModel;
-                    if (imageIRVM != null)
-                    {
-                        imageIRVM.FenetreIsotherme = null;
-                    }
+                    imageIRVM.FenetreIsotherme = null;
                 }
-                else if (fenetreIsotherme.DataContext is VideoIRViewModel)
+                else if (fenetreIsotherme.DataContext is VideoIRViewModel videoIRVM)
                 {
-                    VideoIRViewModel videoIRVM = fenetreIsotherme.DataContext as VideoIRViewModel;
-                    if (videoIRVM != null)
-                    {
-                        videoIRVM.FenetreIsotherme = null;
-                    }
+                    videoIRVM.FenetreIsotherme = null;
                 }
             }
         }
@@ -2095,21 +2087,13 @@ namespace WeldaTix.ViewModel
             {
                 // The branch is picked from each child's own kind, so windows of images and
                 // videos are all closed.
-                if (mdiChildViewModel is ImageIRViewModel)
+                if (mdiChildViewModel is ImageIRViewModel imageIRVM)
                 {
-                    ImageIRViewModel imageIRVM = mdiChildViewModel as ImageIRViewModel;
-                    if (imageIRVM != null)
-                    {
-                        FermerFenetresAjustementIsotherme(imageIRVM);
-                    }
+                    FermerFenetresAjustementIsotherme(imageIRVM);
                 }
-                else if (mdiChildViewModel is VideoIRViewModel)
+                else if (mdiChildViewModel is VideoIRViewModel videoIRVM)
                 {
-                    VideoIRViewModel videoIRVM = mdiChildViewModel as VideoIRViewModel;
-                    if (videoIRVM != null)
-                    {
-                        FermerFenetresAjustementIsothermeVideo(videoIRVM);
-                    }
+                    FermerFenetresAjustementIsothermeVideo(videoIRVM);
                 }
             }
         }

@@ -855,16 +855,16 @@ namespace WeldaTix.Model.Images
             // A gain of 1 with an offset of 0 falls back to a fixed range of -20 to 250 °C.
             if ((chunkImgc.OffsetB == 0) && (chunkImgc.GainA == 1))
             {
-                tempMinCamera = (float)-20;
-                tempMaxCamera = (float)250;
+                tempMinCamera = -20;
+                tempMaxCamera = 250;
             }
             else
             {
                 // Otherwise the range is the temperature at raw readings 0 and 65535, computed as
                 // (raw - OffsetB) / GainA. Example: GainA 100 and OffsetB 2000 give -20 and about
                 // 635.
-                tempMinCamera = (float)((0 - chunkImgc.OffsetB) / chunkImgc.GainA);
-                tempMaxCamera = (float)((65535 - chunkImgc.OffsetB) / chunkImgc.GainA);
+                tempMinCamera = (0 - chunkImgc.OffsetB) / chunkImgc.GainA;
+                tempMaxCamera = (65535 - chunkImgc.OffsetB) / chunkImgc.GainA;
             }
             #endregion
             #region CALCUL TABLEAU TEMPÉRATURES EN °C
@@ -1205,8 +1205,8 @@ namespace WeldaTix.Model.Images
             #region TEMPERATURES
             // The statistics come from the displayed array, so shape temperatures count. The array
             // must hold at least one element.
-            tempMax = (float)temperaturesAffiches[0, 0];
-            tempMin = (float)temperaturesAffiches[0, 0];
+            tempMax = temperaturesAffiches[0, 0];
+            tempMin = temperaturesAffiches[0, 0];
             tempMoy = 0;
             for (int i = 0; i < temperaturesAffiches.GetLength(0); ++i)
             {
@@ -1217,7 +1217,7 @@ namespace WeldaTix.Model.Images
                     if (tempMax < temperaturesAffiches[i, j])
                     {
                         #region TEM MAX
-                        tempMax = (float)temperaturesAffiches[i, j];
+                        tempMax = temperaturesAffiches[i, j];
                         tempMaxPoint.X = j;
                         tempMaxPoint.Y = i;
                         #endregion
@@ -1225,7 +1225,7 @@ namespace WeldaTix.Model.Images
                     if (tempMin > temperaturesAffiches[i, j])
                     {
                         #region TEM MIN
-                        tempMin = (float)temperaturesAffiches[i, j];
+                        tempMin = temperaturesAffiches[i, j];
                         tempMinPoint.X = j;
                         tempMinPoint.Y = i;
                         #endregion
@@ -1265,8 +1265,8 @@ namespace WeldaTix.Model.Images
             // Shifts each value by the difference from the previous correction, so corrections do
             // not accumulate. Example: going from 2 to 5 adds 3 to every pixel. tempCorrection is
             // only updated at the end, after every use of the old value.
-            tempMax = (float)temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
-            tempMin = (float)temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
+            tempMax = temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
+            tempMin = temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
             tempMoy = 0;
             for (int i = 0; i < temperaturesActuelles.GetLength(0); ++i)
             {
@@ -1280,13 +1280,13 @@ namespace WeldaTix.Model.Images
                     #region NOUVELLE TEST TEMPERATURE MAX ET MIN:
                     if (tempMax < temperaturesActuelles[i, j])
                     {
-                        tempMax = (float)temperaturesActuelles[i, j];
+                        tempMax = temperaturesActuelles[i, j];
                         tempMaxPoint.X = j;
                         tempMaxPoint.Y = i;
                     }
                     if (tempMin > temperaturesActuelles[i, j])
                     {
-                        tempMin = (float)temperaturesActuelles[i, j];
+                        tempMin = temperaturesActuelles[i, j];
                         tempMinPoint.X = j;
                         tempMinPoint.Y = i;
                     }
@@ -1312,8 +1312,8 @@ namespace WeldaTix.Model.Images
 
             #region CALCUL MAXIMUM ET MINIMUM POUR AFFICHAGE
             // The palette bounds are reset to the full new range.
-            ajustementMin = (float)tempMin;
-            ajustementMax = (float)tempMax;
+            ajustementMin = tempMin;
+            ajustementMax = tempMax;
             #endregion
 
             this.tempCorrection = newCorrection;

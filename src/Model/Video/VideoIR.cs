@@ -167,7 +167,7 @@ namespace WeldaTix.Model.Video {
         {
             get
             {
-                float _isothermeMin = (float)_paletteInformations.isothermeMin.Value;
+                float _isothermeMin = _paletteInformations.isothermeMin.Value;
                 float _marche = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref _isothermeMin,
                     ref _marche);
@@ -179,7 +179,7 @@ namespace WeldaTix.Model.Video {
         {
             get
             {
-                float _isothermeMax = (float)_paletteInformations.isothermeMax.Value;
+                float _isothermeMax = _paletteInformations.isothermeMax.Value;
                 float _marche = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref _isothermeMax,
                     ref _marche);

@@ -23,7 +23,7 @@ public sealed class ApiEnvironmentContext
     public ApiEnvironmentContext(string type, string explicitUrl)
     {
         // No explicit URL means production, whatever type is passed in.
-        IsProd = string.IsNullOrWhiteSpace(explicitUrl) ? true : false;  // explicitUrl vide -> prod toujours
+        IsProd = string.IsNullOrWhiteSpace(explicitUrl);  // explicitUrl vide -> prod toujours
   
         this.type = type;
         

@@ -387,8 +387,8 @@ namespace WeldaTix.Model.Images.Chunk
                 // This must run after the 2-byte read above and after the copy into
                 // envAtmospheriqueTemp. Otherwise the float value would be replaced by the
                 // count-based one.
-                envReflectedAmbientTemp = (float)LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["envReflectedAmbientTemp"], 4, encodage_info);
-                envAtmospheriqueTemp = (float)LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["envAtmosphericTemp"], 4, encodage_info);
+                envReflectedAmbientTemp = LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["envReflectedAmbientTemp"], 4, encodage_info);
+                envAtmospheriqueTemp = LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["envAtmosphericTemp"], 4, encodage_info);
             }
 
 
@@ -434,8 +434,8 @@ namespace WeldaTix.Model.Images.Chunk
             // other layout they are single raw bytes with no gain or offset applied.
             if(origin == 1)
             {
-                tempMaxImage = (float)LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["acqMax"], 4, encodage_info);
-                tempMinImage = (float)LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["acqMin"], 4, encodage_info);
+                tempMaxImage = LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["acqMax"], 4, encodage_info);
+                tempMinImage = LectureFichier.ValeurChampFloat(tab, offset + dictionnaireOffset["acqMin"], 4, encodage_info);
             }
             else
             {

@@ -1318,7 +1318,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
         {
             // Surfaces produce histograms for images and a distribution for video or streams.
             // Polylines always produce a temperature distribution.
-            if ((this as SurfaceViewModel) is SurfaceViewModel surface)
+            if (this is SurfaceViewModel surface)
             {
                 if (modelGraphiqueForme != null && ImageIR != null)
                 {
@@ -1342,7 +1342,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 }
             }
 
-            else if ((this as PolylineViewModel) is PolylineViewModel polyligne)
+            else if (this is PolylineViewModel polyligne)
             {
                 if (modelGraphiqueForme != null)
                 {

@@ -408,7 +408,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
 
                         //Unitée de base celsuis, en fonctions du parametre du logiciel on affiche le graphe en celsius/kelvin/fahrenheit
-                        if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)
+                        if (((App)Application.Current).TemperatureUnit == TemperatureUnitEnum.C)
                         {
                             seriePoint.Points.Add(new DataPoint(i, (double)temperature.Celsius));
                         }
@@ -550,7 +550,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         videoIRVM.TemperatureGraphique[i] = temperature;
 
 
-                        if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)
+                        if (((App)Application.Current).TemperatureUnit == TemperatureUnitEnum.C)
                         {
                             seriePoint.Points.Add(new DataPoint(i, (double)temp.Celsius));
                         }
@@ -576,7 +576,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
 
                         
-                        if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)
+                        if (((App)Application.Current).TemperatureUnit == TemperatureUnitEnum.C)
                         {
                             seriePoint.Points.Add(new DataPoint(i, (double)temp.Celsius));
                         }
@@ -602,7 +602,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                         videoIRVM.TemperatureGraphique[i] = temperature;                        
 
                         
-                        if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)
+                        if (((App)Application.Current).TemperatureUnit == TemperatureUnitEnum.C)
                         {
                             seriePoint.Points.Add(new DataPoint(i, (double)temp.Celsius));
                         }
@@ -806,7 +806,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
 
                         //Unitée de base celsuis, en fonctions du parametre du logiciel on affiche le graphe en celsius/kelvin/fahrenheit
-                        if ((int)((App)Application.Current).TemperatureUnit == (int)TemperatureUnitEnum.C)
+                        if (((App)Application.Current).TemperatureUnit == TemperatureUnitEnum.C)
                         {
                             seriePoint.Points.Add(new DataPoint(i, (double)temperature.Celsius));
                         }

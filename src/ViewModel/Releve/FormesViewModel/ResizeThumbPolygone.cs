@@ -22,7 +22,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
             if (polygoneVM != null)
             {
-                var formeCanvasViewModel = (this.formeVM.ImageIR.FormeCanvasViewModel as FormeCanvasViewModel);
+                var formeCanvasViewModel = this.formeVM.ImageIR.FormeCanvasViewModel;
                 if (formeCanvasViewModel != null)
                 {
                     this.pointsPolygone = polygoneVM.PolygonePoints;

@@ -25,12 +25,12 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 FormeCanvasViewModel formeCanvasViewModel;
                 if (this.formeVM.ImageIR !=null)
                 {
-                    formeCanvasViewModel = (this.formeVM.ImageIR.FormeCanvasViewModel as FormeCanvasViewModel);
+                    formeCanvasViewModel = this.formeVM.ImageIR.FormeCanvasViewModel;
 
                 }
                 else
                 {
-                    formeCanvasViewModel = (this.formeVM.VideoIRVM.FormeCanvasViewModel as FormeCanvasViewModel);
+                    formeCanvasViewModel = this.formeVM.VideoIRVM.FormeCanvasViewModel;
 
                 }
                 if (formeCanvasViewModel != null)

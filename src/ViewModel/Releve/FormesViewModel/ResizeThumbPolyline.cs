@@ -25,7 +25,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
             var hauteurLargeurVernier = (double)Application.Current.Resources["HauteurLargeurVernier"] * Math.Min(formeVM.ImageIR.ApercuImage.Width, formeVM.ImageIR.ApercuImage.Height) / 200;
             if (polylineVM != null)
             {
-                var formeCanvasViewModel = (this.formeVM.ImageIR.FormeCanvasViewModel as FormeCanvasViewModel);
+                var formeCanvasViewModel = this.formeVM.ImageIR.FormeCanvasViewModel;
                 if (formeCanvasViewModel != null)
                 {
                     this.pointsPolyligne = polylineVM.PolylinePoints;

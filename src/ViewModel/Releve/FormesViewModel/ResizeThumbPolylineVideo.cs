@@ -26,7 +26,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
             if (polylineVM != null)
             {
-                var formeCanvasViewModel = (this.formeVM.VideoIRVM.FormeCanvasViewModel as FormeCanvasViewModel);
+                var formeCanvasViewModel = this.formeVM.VideoIRVM.FormeCanvasViewModel;
                 if (formeCanvasViewModel != null)
                 {
                     this.pointsPolyligne = polylineVM.PolylinePoints;

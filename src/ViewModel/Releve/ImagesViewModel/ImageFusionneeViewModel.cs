@@ -404,11 +404,11 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                     {
                         // Calibration offset is at the reduced scale, so dividing by 0.5 doubles
                         // it before display.
-                        PositionImgIRTopLeft = new Point((double)positionCalibration.X / (double)cooefficientTailleMatrice, (double)positionCalibration.Y / (double)cooefficientTailleMatrice);
+                        PositionImgIRTopLeft = new Point((double)positionCalibration.X / cooefficientTailleMatrice, (double)positionCalibration.Y / cooefficientTailleMatrice);
                     }
                     else
                     {
-                        PositionImgIRTopLeft = new Point((double)positionSauvegardee.X / (double)cooefficientTailleMatrice, (double)positionSauvegardee.Y / (double)cooefficientTailleMatrice);
+                        PositionImgIRTopLeft = new Point((double)positionSauvegardee.X / cooefficientTailleMatrice, (double)positionSauvegardee.Y / cooefficientTailleMatrice);
                     }
                 }
             };
@@ -483,7 +483,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                              // Runs on the UI thread, because it changes bound properties and the
                              // progress bar.
                              CanPositionnerAutomatiquement = true;
-                             PositionImgIRTopLeft = new Point((double)position.X / (double)cooefficientTailleMatrice, (double)position.Y / (double)cooefficientTailleMatrice);
+                             PositionImgIRTopLeft = new Point((double)position.X / cooefficientTailleMatrice, (double)position.Y / cooefficientTailleMatrice);
                              // Display size of the IR image uses the same visible/IR ratio as the
                              // correlation, so the returned offset matches what is drawn.
                              LargeurImageIR = ImageIR.ApercuImage.PixelWidth * ImageIR.ChunkData.AdjRationVisibleIr;

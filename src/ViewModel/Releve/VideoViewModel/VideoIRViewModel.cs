@@ -1243,7 +1243,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
             VideoIR.Formes.Remove(formeVM.FormeModel);
             foreach (InspectionViewModel inspectionVM in MainViewModel.RapViewModel.ListeInspectionViewModel)
             {
-                if (inspectionVM.ImageIRViewModel == formeVM.ImageIR) { inspectionVM.Graphes.Remove((FormeViewModel)formeVM); }
+                if (inspectionVM.ImageIRViewModel == formeVM.ImageIR) { inspectionVM.Graphes.Remove(formeVM); }
             }
         }
 
