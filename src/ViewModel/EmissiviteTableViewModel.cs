@@ -379,7 +379,7 @@ namespace WeldaTix.ViewModel
                     // invariant culture is used, so "0,16" and "0.16" both read as 0.16 whatever
                     // the machine locale. A value with no digits before '-' would make float.Parse
                     // throw.
-                    float valeurEmissivite = float.Parse(valeurEmissiviteStr.Split('-')[0].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+                    float valeurEmissivite = float.Parse(valeurEmissiviteStr.Split('-')[0].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
 
                     ImageIRViewModel popMdiActive = null;
                     VideoIRViewModel popVideoActive = null;
@@ -409,7 +409,7 @@ namespace WeldaTix.ViewModel
                             // For a range the two ends are averaged in any order, e.g. "0,44-0,36"
                             // gives (0.44 + 0.36) / 2 = 0.40. Ranges may be written high-low as
                             // well as low-high.
-                            float valeurEmissivite2 = float.Parse(valeurEmissiviteStr.Split('-')[1].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+                            float valeurEmissivite2 = float.Parse(valeurEmissiviteStr.Split('-')[1].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
 
                             // ToString() here uses the current culture, so the text written to the
                             // field may hold ',' or '.' depending on the machine.
@@ -500,13 +500,13 @@ namespace WeldaTix.ViewModel
                         string valeurEmissiviteStr = ((TableEmissiviteItem)tableEmissiviteView.DataGridTableEmissivite.SelectedCells[0].Item).Valeur;
                         // Same parsing as the double-click handler: the first end of a range, with
                         // ',' or '.' as separator, read in the invariant culture.
-                        float valeurEmissivite = float.Parse(valeurEmissiviteStr.Split('-')[0].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+                        float valeurEmissivite = float.Parse(valeurEmissiviteStr.Split('-')[0].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                         //Si la donnée de la ligne est au format 0.xx-0.xx prend la moyenne.
                         if (mainViewModel.RelViewModel.MdiChildActive is ImageIRViewModel)
                         {
                             if (valeurEmissiviteStr.Split('-').Length > 1)
                             {
-                                float valeurEmissivite2 = float.Parse(valeurEmissiviteStr.Split('-')[1].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+                                float valeurEmissivite2 = float.Parse(valeurEmissiviteStr.Split('-')[1].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
 
                                 this.MainViewModel.MainWindow.Releve.GrandeurPhysiqueReleveView.ChampEmissivite.Text = ((valeurEmissivite + valeurEmissivite2) / 2).ToString();
                             }

@@ -326,7 +326,6 @@ namespace WeldaTix.ViewModel
                     { // les videos ne peuvent pas etre chargées dans le rapport
                         //Charger l'image dans l'explorateur
                         BitmapSource thumbnailVideo;
-                        BitmapImage bitmapImageColorimetrie = new BitmapImage();
 
                         ImageVideoIR.CalculerBitmapPreview(ImageUri, infopalette, out thumbnailVideo);
 
@@ -342,9 +341,6 @@ namespace WeldaTix.ViewModel
                         }
 
 
-                        Image img = new Image();
-                        img.Source = bitmapImageColorimetrie;
-                    
                         videoPreview.explorerImg.MouseLeftButtonDown += new MouseButtonEventHandler(doDragImageExplorer);
 
                         this.mainViewModel.MainWindow.Releve.ExporerReleveView.spExplorer.Children.Add(videoPreview);

@@ -494,8 +494,6 @@ namespace WeldaTix.ViewModel
             else
             {
                 // on ouvre l'image numérique associé à l'image IR
-                // on recupere l'extension du fichier IR (doit être de type .fir.irb)
-                string extension = System.IO.Path.GetExtension(uri.LocalPath);
                 // on recupere l'image numérique associé
                 string path = GetLocalPathImageNum(uri, ImageModel.ExtensionImageNum);
                 Uri uriImageNum = new Uri(path);

@@ -215,8 +215,6 @@ namespace WeldaTix.ViewModel
                 /////////////
                 //////////
                 ///AUDIO Pour chaque image IR je cherche si le wav du même nom est disponible
-                //création d'une variable int
-                int typeFichier = 0;
                 //variable pour stocker l'emplacement du rapport extrait
                 Uri uriFichierExtrait = new Uri(App.DataDirectory.LocalPath + repertoireExtractionDeSerialisationNom + "/");
                 //Les images sont désignées par "image.IR.img" mais les audio uniquement par "image.wav" : on retire la dernière extension de l'image pour la comparaison.
@@ -225,7 +223,6 @@ namespace WeldaTix.ViewModel
                     //Comme le type d'image IR est different de imageModel on test si l'image est du type IR pour recuperer l'emplacement de ces images IR
                     if (child is ImageIRViewModel)
                     {
-                        typeFichier = Math.Max(typeFichier, ((ImageIRViewModel)child).ListeFormeViewModel.Count);
                       
                         //On extrait chaque noms de fichiers des images
                         string nomImageCouranteAvecExtension = Path.GetFileName(((ImageIRViewModel)child).Uri.LocalPath);

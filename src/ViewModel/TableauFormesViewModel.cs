@@ -216,22 +216,20 @@ namespace WeldaTix.ViewModel
                     //Pour les propiétés de températures on utilise des checkbox pour savoir celle à afficher
                     if (currentForme.Nom.StartsWith("Pt") && ligne.Path == "TempMin")
                     {
-                        // The format strings contain no placeholder, so j is ignored and every row
-                        // binds the same property name.
-                        createCheckBoxCelulle2(string.Format("IsChecked_CheckBoxMoy", j), MainViewModel.RmReleve.GetString("Temperature"), Currentrow, currentForme);
+                        createCheckBoxCelulle2("IsChecked_CheckBoxMoy", MainViewModel.RmReleve.GetString("Temperature"), Currentrow, currentForme);
                     }
                     else
                     {
                         switch (ligne.Path)
                         {
                             case "TempMin":
-                                createCheckBoxCelulle2(string.Format("IsChecked_CheckBoxMin", j), MainViewModel.RmReleve.GetString("Min"), Currentrow, currentForme);
+                                createCheckBoxCelulle2("IsChecked_CheckBoxMin", MainViewModel.RmReleve.GetString("Min"), Currentrow, currentForme);
                                 break;
                             case "TempMax":
-                                createCheckBoxCelulle2(string.Format("IsChecked_CheckBoxMax", j), MainViewModel.RmReleve.GetString("Max"), Currentrow, currentForme);
+                                createCheckBoxCelulle2("IsChecked_CheckBoxMax", MainViewModel.RmReleve.GetString("Max"), Currentrow, currentForme);
                                 break;
                             case "TempMoy":
-                                createCheckBoxCelulle2(string.Format("IsChecked_CheckBoxMoy", j), MainViewModel.RmReleve.GetString("Moy"), Currentrow, currentForme);
+                                createCheckBoxCelulle2("IsChecked_CheckBoxMoy", MainViewModel.RmReleve.GetString("Moy"), Currentrow, currentForme);
                                 break;
                             default:
                                 // Non-temperature rows get an empty third cell, so every row fills

@@ -420,13 +420,10 @@ internal class GrandeursPhysiques
     float emissivite = GrandeursInitiales.Emissivite;
     float tempAmbReflect = GrandeursInitiales.TempAmbiantReflect;
     float transmittance = GrandeursInitiales.Transmittance;
-    // tempAtm is read but does not enter the formula.
-    float tempAtm = GrandeursInitiales.tempAtm;
 
     float emissiviteNew = GrandeursNouvelles.Emissivite;
     float tempAmbReflectNew = GrandeursNouvelles.TempAmbiantReflect;
     float transmittanceNew = GrandeursNouvelles.Transmittance;
-    float tempAtmNew = GrandeursNouvelles.tempAtm;
     // f(x) := ((emissivité * transmittance * x ^ 4) + (1 - emissivité * transmittance) *
     //          temperatureAmbiante ^ 4 - (1 - EmissiviteNouveaux * transmittanceNouveaux) *
     //          temperatureAmbianteNouveaux ^ 4) / (EmissiviteNouveaux * transmittanceNouveaux)

@@ -42,7 +42,6 @@ namespace WeldaTix.Model.Images
             temp = Math.Min(tempMax, temp);
 
             int pos;
-            byte[] c = new byte[4];
 
             // At or above the upper palette bound the scale saturates at its top, at or below the
             // lower bound at its bottom; in between it is linear, e.g. bounds 20..40 and temp 30
@@ -74,7 +73,7 @@ namespace WeldaTix.Model.Images
             byte r = (byte)((couleurReference.R * opacityInverse) + (color.R * color.A) >> 8);
             byte g = (byte)((couleurReference.G * opacityInverse) + (color.G * color.A) >> 8);
             byte b = (byte)((couleurReference.B * opacityInverse) + (color.B * color.A) >> 8);
-            return new Couleur(){ A = (byte)255, R=r, G=g, B=b };
+            return new Couleur(){ A = 255, R=r, G=g, B=b };
         }
 
         public void couleurImage(int width, int height, int stride, ref float[,] temperatures, ref byte[] pixels,

@@ -524,7 +524,6 @@ namespace WeldaTix.Model.Video {
             List<int> lNumImgToPick = new List<int>();
 
             int numImage, tmpNumImage, nbImgToFill;
-            int numImgToPick = 0;
             int tmpNumImgToPick = 0;
 
             long posEnd = _headerSize;
@@ -532,7 +531,6 @@ namespace WeldaTix.Model.Video {
 
             lNumImgToPick.Add(0);
             numImage = ParserNumImage(_fsVideo, posEnd);
-            numImgToPick++;
             tmpNumImgToPick++;
             posEnd += _imageSize;
 
@@ -544,14 +542,12 @@ namespace WeldaTix.Model.Video {
                     nbImgToFill = tmpNumImage - numImage - 1;
                     for (int j = 0; j < nbImgToFill; j++) {
                         lNumImgToPick.Add(tmpNumImgToPick);
-                        numImgToPick++;
                     }
                 }
 
                 lNumImgToPick.Add(tmpNumImgToPick);
                 numImage = tmpNumImage;
                 posEnd += _imageSize;
-                numImgToPick++;
                 tmpNumImgToPick++;
             }
 

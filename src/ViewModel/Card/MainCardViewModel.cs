@@ -369,7 +369,6 @@ namespace WeldaTix.ViewModel.Card
                         new Action(() =>
                         {
                             NewCardConfirmationViewModel.IsFocused = true;
-                            NewCardConfirmationViewModel.IsFocused = true;
                         }), DispatcherPriority.Loaded);
                 }
                 else

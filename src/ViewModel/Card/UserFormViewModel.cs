@@ -491,10 +491,7 @@ namespace WeldaTix.ViewModel.Card
                 // edited and overwrites RealEmail; FillForm restores both afterwards.
                 emailEdited = true;
                 email = value;
-                if(emailEdited)
-                {
-                    this.RealEmail = value; 
-                }
+                this.RealEmail = value;
                 OnPropertyChanged(nameof(Email));
                 OnPropertyChanged(nameof(CanSubmit));
                 OnPropertyChanged(nameof(IsButtonEnabled));

@@ -79,7 +79,7 @@ namespace WeldaTix.ViewModel.Converter
 
                 // The number is everything before the first M, F or space. For example, "10 ft"
                 // gives 10, which becomes 3.048 m.
-                double valueDouble = double.Parse(value.ToString().ToUpper().Split(new char[] { 'M', 'F', ' ' })[0].ToString().Replace(',', '.'), CultureInfo.InvariantCulture);
+                double valueDouble = double.Parse(value.ToString().ToUpper().Split(new char[] { 'M', 'F', ' ' })[0].Replace(',', '.'), CultureInfo.InvariantCulture);
 
                 if (unit == "F")
                 {

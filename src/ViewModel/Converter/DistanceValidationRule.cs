@@ -24,7 +24,7 @@ namespace WeldaTix.ViewModel.Converter
                 // Text is cut at the first lowercase "m" or space, so "2,5 m" checks 2.5. Other
                 // unit text is dropped too, so "16.40 ft" is checked as 16.4 against the same
                 // bounds.
-                double valeur = Double.Parse(value.ToString().Split(new char[] {'m', ' '})[0].ToString().Replace(',', '.'), CultureInfo.InvariantCulture);
+                double valeur = Double.Parse(value.ToString().Split(new char[] {'m', ' '})[0].Replace(',', '.'), CultureInfo.InvariantCulture);
                 // The inclusive range [0.01, 1000] matches the clamp limits in DistanceConverter.
                 if (valeur < DistanceConverter.DistanceMin)
                 {

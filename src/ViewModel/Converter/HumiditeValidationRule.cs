@@ -26,7 +26,7 @@ namespace WeldaTix.ViewModel.Converter
             try {
                 // Only the text before the first "%" or space is read, so "55 %" and "55%" both
                 // check 55. A comma works as the decimal separator.
-                double valeur = Double.Parse(value.ToString().Split(new char[] {'%', ' '})[0].ToString().Replace(',', '.'), CultureInfo.InvariantCulture);
+                double valeur = Double.Parse(value.ToString().Split(new char[] {'%', ' '})[0].Replace(',', '.'), CultureInfo.InvariantCulture);
                 // Both bounds are inclusive: 1 and 100 pass and 0.5 fails. Null or non-numeric
                 // text fails through the catch.
                 if (valeur < HumiditeConverter.HumiditeMin)

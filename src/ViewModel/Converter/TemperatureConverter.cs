@@ -227,7 +227,7 @@ namespace WeldaTix.ViewModel.Converter
                 // The number is the text before the first unit letter, degree sign or space, so
                 // "21,5 °C" gives 21.5. Text with a leading space gives an empty number, which
                 // fails to parse.
-                decimal temp = decimal.Parse(value.ToString().ToUpper().Split(new char[] { 'C', 'G', 'K', 'F', '°',' '})[0].ToString().Replace(',', '.'), CultureInfo.InvariantCulture);
+                decimal temp = decimal.Parse(value.ToString().ToUpper().Split(new char[] { 'C', 'G', 'K', 'F', '°',' '})[0].Replace(',', '.'), CultureInfo.InvariantCulture);
                 Temperature tempCelsius = new Temperature(format, temp);
                 if (tempCelsius.Celsius < TemperatureMin)
                 {

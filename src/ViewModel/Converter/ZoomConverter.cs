@@ -2,7 +2,6 @@ namespace WeldaTix.ViewModel.Converter
 {
     using System;
     using System.Windows;
-    using System.Windows.Controls;
     using System.Windows.Data;
     using System.Globalization;
 
@@ -20,15 +19,12 @@ namespace WeldaTix.ViewModel.Converter
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string zoomDisplay;
-            Label label = new Label();
             if (value == null || value == DependencyProperty.UnsetValue)
             {
-                label.Content = "";
                 return "";
             }
             zoomDisplay = ((double)value).ToString();
             zoomDisplay = zoomDisplay + "%";
-            label.Content = zoomDisplay;
             return zoomDisplay;
         }
 

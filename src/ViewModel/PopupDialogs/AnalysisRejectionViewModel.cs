@@ -54,7 +54,6 @@ public class AnalysisRejectionViewModel : ViewModelBase
     private string okBtn = Resources.OkBtn;
     private string cancel = Resources.Cancel;
     private string aiAnalysis = Resources.AIAnalysis;
-    private string aiAna = Resources.ReasonMaxLength;
 
     /// <summary>
     /// Confirm is not gated on CanSubmit here, so validity relies on the view's binding or the

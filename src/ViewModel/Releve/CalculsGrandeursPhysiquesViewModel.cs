@@ -171,7 +171,7 @@ namespace WeldaTix.ViewModel.Releve {
 
             vidIRVM.VideoPlayerView.TempMaxVideoIR.Text = vidIRVM.GetTempMaxImage;
             vidIRVM.VideoPlayerView.TempMinVideoIR.Text = vidIRVM.GetTempMinImage;
-            String TemperatureMoyenne = vidIRVM.GetTempMoyImage;
+            _ = vidIRVM.GetTempMoyImage;
 
             //Calculs du plan droite et mise à jour du tableau de température 
             vidIRVM.MiseAJoursDeTout();

@@ -251,7 +251,6 @@ namespace WeldaTix.ViewModel.Souscription
 
         private void RemoveCard()
         {
-            var popup = new PopupText(removeCardTitle, removeCardDescription, remove, cancel);
             // The warning is asynchronous from this method's view: the answer comes back through
             // OnRemoveCardConfirmed.
             userInteraction.Warning(

@@ -132,8 +132,6 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
         public BtDeviceViewMeausure(BtDeviceMeausure device, TabBluetoothViewModel tab)
         {
             this.deviceMeasure = device;
-            int idxRet = deviceMeasure.Name.Length;
-            idxRet = deviceMeasure.Name.IndexOf("\0");
             this.tabBlueDevice = tab;
 
             //Gestion récupération de l'url de l'icone device (Historique BASCULE Device/GrandeursPhysique)

@@ -558,7 +558,6 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     // Reading this property rebuilds the charts before the first plot model is
                     // returned.
                     MAJGraphe(false);
-                    PlotModel temperature_cible = new PlotModel();
                     PlotModel plotHisto = ModelGraphiqueForme[0];
                     Liste_de_plotmodel.Add(plotHisto);
                 }
@@ -578,7 +577,6 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 if (modelGraphiqueRapport != null)
                 {
                     MAJGraphe(false);
-                    PlotModel temperature_cible = new PlotModel();
                     PlotModel plotHisto = ModelGraphiqueFormeRapport[0];
                     Liste_de_plotmodel.Add(plotHisto);
                 }

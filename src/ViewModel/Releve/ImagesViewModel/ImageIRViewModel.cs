@@ -978,7 +978,6 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
 
         private void DoLecteurAudio()
         {
-            String extension = System.IO.Path.GetExtension(Uri.LocalPath);
             // The audio only plays when the image file reports a voice note and the .wav file
             // exists; otherwise the command does nothing.
             if (ImageIR.ImageIRFileHasWaveFile(this.Uri) && System.IO.File.Exists(wavPath))

@@ -1086,7 +1086,6 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         private void DoLecteurAudio()
         {
 
-            Path.GetExtension(Uri.LocalPath);
             if (VideoIR.VideoIRFileHasWaveFile(Uri) && File.Exists(_wavPath))
             {
                 if (_audioPlayer == null)
@@ -1139,7 +1138,6 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         }
         public bool CanDoLecteurAudio()
         {
-            Path.GetExtension(Uri.LocalPath);
             if (VideoIR.VideoIRFileHasWaveFile(Uri))
             {
                 if (File.Exists(_wavPath))
@@ -1304,7 +1302,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
             _videoPlayerView.TempMaxVideoIR.Text = GetTempMaxImage;
             _videoPlayerView.TempMinVideoIR.Text = GetTempMinImage;
             // Read only for its side effect of updating TempMoy; the text itself is unused.
-            string GetTempMoy = GetTempMoyImage;
+            _ = GetTempMoyImage;
             if (ListeFormeViewModel != null)
             {
                 for (int i = 0; i < ListeFormeViewModel.Count; i++)
