@@ -228,7 +228,7 @@ namespace WeldaTix.ViewModel
                         //Charger l'image dans l'explorateur
                         BitmapImage bitmapImage = new BitmapImage();
                         BitmapImage bitmapImageNum = new BitmapImage();
-                        bool bitmapImg = true;
+                        bool imageNumeriqueChargee = true;
 
                         // If the thumbnail cannot be loaded, the file is left out of the panel
                         // entirely.
@@ -250,7 +250,7 @@ namespace WeldaTix.ViewModel
                         }
                         catch
                         {
-                            bitmapImg = false;
+                            imageNumeriqueChargee = false;
                         }
 
                         ImageExplorerReleveView fullImagePreview = new ImageExplorerReleveView();
@@ -268,7 +268,7 @@ namespace WeldaTix.ViewModel
                         //Tooltip
                         ToolTip toolTip = new ToolTip();
 
-                        if (bitmapImg)
+                        if (imageNumeriqueChargee)
                         {
                             Image img = new Image();
                             img.Source = bitmapImageNum;

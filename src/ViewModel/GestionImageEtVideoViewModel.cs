@@ -2188,7 +2188,7 @@ namespace WeldaTix.ViewModel
             if (!Mouse.LeftButton.Equals(MouseButtonState.Pressed)) // evite que les images changent de largeurs/hauteurs sans que l'utilisateur change la taille de l'image, fonctionne lors du changement de hauteur sur le redimensionnement
                 return;
             double paletteWidth = 0;
-            double getHeightCommands = 0;
+            double hauteurCommandes = 0;
             if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR) // image
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageModelViewModel) // image IR et image numérique
@@ -2198,20 +2198,20 @@ namespace WeldaTix.ViewModel
                     FenetreImageFusionneeView fenetreImageFusionneeView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreImageFusionneeView;
                     if (fenetreImageFusionneeView == null)
                         return;
-                    getHeightCommands = Math.Round(fenetreImageFusionneeView.PanelControl.Height.Value);
+                    hauteurCommandes = Math.Round(fenetreImageFusionneeView.PanelControl.Height.Value);
                 }
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO) // video
             {
                 VideoPlayerView videoPlayerView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as VideoPlayerView;
                 paletteWidth = videoPlayerView.gridPalette.Width.Value;
-                getHeightCommands = videoPlayerView.gridPlayer.Height.Value;
+                hauteurCommandes = videoPlayerView.gridPlayer.Height.Value;
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING) // streaming
             {
                 StreamingPlayerView streamingPlayerView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as StreamingPlayerView;
                 paletteWidth = streamingPlayerView.gridPalette.Width.Value;
-                getHeightCommands = streamingPlayerView.BandeauStreamingInformations.Height.Value;
+                hauteurCommandes = streamingPlayerView.BandeauStreamingInformations.Height.Value;
             }
             if (sizeInfo.WidthChanged)
             {
@@ -2219,14 +2219,14 @@ namespace WeldaTix.ViewModel
                 // width is rebuilt from the new height: image height = new height minus caption
                 // and command band; image width = image height times the ratio (MinWidth −
                 // palette) / (MinHeight − commands); then the palette width is added back.
-                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Width = ((sizeInfo.NewSize.Height - SystemParameters.CaptionHeight - getHeightCommands) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - getHeightCommands))) + paletteWidth;
+                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Width = ((sizeInfo.NewSize.Height - SystemParameters.CaptionHeight - hauteurCommandes) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - hauteurCommandes))) + paletteWidth;
             }
             else
             {
                 // When only the height changes, the height is rebuilt from the width the same way.
                 // Example: MinWidth 140 with a 40 palette and MinHeight 80 with no commands gives
                 // a ratio of 80/100. A new width of 290 then gives (250 × 0.8) + caption.
-                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Height = ((sizeInfo.NewSize.Width - paletteWidth) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - getHeightCommands) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth))) + SystemParameters.CaptionHeight + getHeightCommands;
+                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Height = ((sizeInfo.NewSize.Width - paletteWidth) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - hauteurCommandes) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth))) + SystemParameters.CaptionHeight + hauteurCommandes;
             }
         }
         #endregion

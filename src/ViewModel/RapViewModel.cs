@@ -603,9 +603,9 @@ namespace WeldaTix.ViewModel
             XmlSerializer xmlSerializerTitres = new XmlSerializer(typeof(SetCollection<string>));
             try
             {
-                using (StreamWriter rd = new StreamWriter(App.DataDirectory.LocalPath + listeTitresFilePath))
+                using (StreamWriter wr = new StreamWriter(App.DataDirectory.LocalPath + listeTitresFilePath))
                 {
-                    xmlSerializerTitres.Serialize(rd, titres);
+                    xmlSerializerTitres.Serialize(wr, titres);
                 }
             }
             catch

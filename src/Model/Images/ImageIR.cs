@@ -957,47 +957,47 @@ namespace WeldaTix.Model.Images
                         formes.Add(rectangle1958);
                         break;
                     case 3:
-                        PointModel point2_1958 = new PointModel();
-                        point2_1958.Point = new Point(chunkData.CursX, chunkData.CursY);
-                        point2_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        point2_1958.ImageIR = this;
-                        formes.Add(point2_1958);
+                        PointModel premierPoint1958 = new PointModel();
+                        premierPoint1958.Point = new Point(chunkData.CursX, chunkData.CursY);
+                        premierPoint1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        premierPoint1958.ImageIR = this;
+                        formes.Add(premierPoint1958);
 
                         // The second and third points are only added when CursNumber is above 1
                         // and above 2 respectively.
                         if (ChunkData.CursNumber > 1)
                         {
-                            PointModel point3_1958 = new PointModel();
-                            point3_1958.Point = new Point(chunkData.Curs2X, chunkData.Curs2Y);
-                            point3_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                            point3_1958.ImageIR = this;
-                            formes.Add(point3_1958);
+                            PointModel deuxiemePoint1958 = new PointModel();
+                            deuxiemePoint1958.Point = new Point(chunkData.Curs2X, chunkData.Curs2Y);
+                            deuxiemePoint1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                            deuxiemePoint1958.ImageIR = this;
+                            formes.Add(deuxiemePoint1958);
                         }
 
                         if (ChunkData.CursNumber > 2)
                         {
-                            PointModel point4_1958 = new PointModel();
-                            point4_1958.Point = new Point(chunkData.Curs3X, chunkData.Curs3Y);
-                            point4_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                            point4_1958.ImageIR = this;
-                            formes.Add(point4_1958);
+                            PointModel troisiemePoint1958 = new PointModel();
+                            troisiemePoint1958.Point = new Point(chunkData.Curs3X, chunkData.Curs3Y);
+                            troisiemePoint1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                            troisiemePoint1958.ImageIR = this;
+                            formes.Add(troisiemePoint1958);
                         }
                         
                         break;
                     case 4:
-                        PolylineModel polyline2_1958 = new PolylineModel();
+                        PolylineModel ligne1958 = new PolylineModel();
                         // Builds a horizontal line across the full image width at the cursor row,
                         // with one vernier at the cursor's X.
-                        polyline2_1958.PolylinePoints.Add(new Point(0, chunkData.CursY));
-                        polyline2_1958.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
-                        polyline2_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        polyline2_1958.ImageIR = this;
+                        ligne1958.PolylinePoints.Add(new Point(0, chunkData.CursY));
+                        ligne1958.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
+                        ligne1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        ligne1958.ImageIR = this;
 
-                        polyline2_1958.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY),
+                        ligne1958.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY),
                                                                             new Point(chunkImgc.Largeur, chunkData.CursY),
                                                                             new Point(chunkData.CursX, chunkData.CursY))));
-                        formes.Add(polyline2_1958);
-                        polyline2_1958.GrapheAssocieOuvert = true;
+                        formes.Add(ligne1958);
+                        ligne1958.GrapheAssocieOuvert = true;
                         break;
                     case 5:
                         // The isotherm band is CursIsoRef ± CursIsoWidth, drawn in opaque white.
@@ -1019,11 +1019,11 @@ namespace WeldaTix.Model.Images
                         maxVisible = true;
                         break;
                     case 2:
-                        PointModel point2 = new PointModel();
-                        point2.Point = new Point(chunkData.CursX, chunkData.CursY);
-                        point2.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        point2.ImageIR = this;
-                        formes.Add(point2);
+                        PointModel pointCurseur = new PointModel();
+                        pointCurseur.Point = new Point(chunkData.CursX, chunkData.CursY);
+                        pointCurseur.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        pointCurseur.ImageIR = this;
+                        formes.Add(pointCurseur);
                         break;
                     case 3:
                         RectangleModel rectangle = new RectangleModel();
@@ -1036,17 +1036,17 @@ namespace WeldaTix.Model.Images
                         formes.Add(rectangle);
                         break;
                     case 4:
-                        PolylineModel polyline2 = new PolylineModel();
-                        polyline2.PolylinePoints.Add(new Point(0, chunkData.CursY));
-                        polyline2.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
-                        polyline2.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        polyline2.ImageIR = this;
+                        PolylineModel ligneCurseur = new PolylineModel();
+                        ligneCurseur.PolylinePoints.Add(new Point(0, chunkData.CursY));
+                        ligneCurseur.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
+                        ligneCurseur.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        ligneCurseur.ImageIR = this;
 
-                        polyline2.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY), 
+                        ligneCurseur.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY), 
                                                                             new Point(chunkImgc.Largeur, chunkData.CursY), 
                                                                             new Point(chunkData.CursX, chunkData.CursY))));
-                        formes.Add(polyline2);
-                        polyline2.GrapheAssocieOuvert = true;
+                        formes.Add(ligneCurseur);
+                        ligneCurseur.GrapheAssocieOuvert = true;
                         break;
                     case 5:
                         isothermeMax = chunkData.CursIsoRef + chunkData.CursIsoWidth;

@@ -127,10 +127,10 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float ajustMax = _ajustementMax;
-                float _marche = 0f;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref ajustMax,
-                    ref _marche);
-                return _marche;
+                    ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -139,11 +139,11 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float ajustMin = _ajustementMin;
-                float _marche = 0f;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref ajustMin,
-                    ref _marche);
+                    ref temperatureAffichee);
 
-                return _marche;
+                return temperatureAffichee;
             }
         }
 
@@ -168,10 +168,10 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float _isothermeMin = _paletteInformations.isothermeMin.Value;
-                float _marche = 0f;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref _isothermeMin,
-                    ref _marche);
-                return _marche;
+                    ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -180,10 +180,10 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float _isothermeMax = _paletteInformations.isothermeMax.Value;
-                float _marche = 0f;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref _isothermeMax,
-                    ref _marche);
-                return _marche;
+                    ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -221,9 +221,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float _tempMin = TempMinVideo;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMin, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMin, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -232,9 +232,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float _tempMax = TempMaxVideo;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMax, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMax, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -245,9 +245,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float borneInf = BorneInfPalette;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneInf, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneInf, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
         public float BorneSupPaletteAffiche
@@ -255,9 +255,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float borneSup = BorneSupPalette;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneSup, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneSup, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 

@@ -61,7 +61,7 @@ public class HistoryDetailsPopupViewModel : DialogViewModel
     private bool isOriginalVisible;
     private bool isRejectedByFilter;
     private bool isSameObservations;
-    private bool isModifiedModeDiff;
+    private bool isModeDiff;
     private bool isSameRepairPriority;
     private bool isSameRecommendations;
 
@@ -355,10 +355,10 @@ public class HistoryDetailsPopupViewModel : DialogViewModel
 
     public bool IsModeDiff
     {
-        get => isModifiedModeDiff;
+        get => isModeDiff;
         set
         {
-            isModifiedModeDiff = value;
+            isModeDiff = value;
             OnPropertyChanged(nameof(IsModeDiff));
         }
 

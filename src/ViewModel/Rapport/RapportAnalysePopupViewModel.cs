@@ -566,7 +566,7 @@ namespace WeldaTix.ViewModel.Rapport
             }
             catch (Exception ex)
             {
-                CheckToClose(aiAnalysis, ex.Message);
+                ConfirmWarning(aiAnalysis, ex.Message);
                 return;
             }
         }
@@ -626,7 +626,7 @@ namespace WeldaTix.ViewModel.Rapport
         private void UndoChanges()
         {
             // Fields are reset only if the user confirms the warning.
-            if (CheckToClose(aiAnalysis, undoChanges))
+            if (ConfirmWarning(aiAnalysis, undoChanges))
             {
                 Observations = AnalysisResult.Observations;
                 Recommandations = AnalysisResult.Recommendations;
@@ -655,7 +655,7 @@ namespace WeldaTix.ViewModel.Rapport
 
             return result;
         }
-        private bool CheckToClose(string title, string description)
+        private bool ConfirmWarning(string title, string description)
         {
             // Returns the user's choice in the warning, which callers treat as confirm or cancel.
             return userInteraction.Warning(title, description, okBtn, cancel);

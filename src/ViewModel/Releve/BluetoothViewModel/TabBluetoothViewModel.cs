@@ -70,7 +70,7 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
             // The snapshot must be taken before the loop below applies any stored influence, so
             // that it holds the image's own values.
             this.SaveGrandeursPhysique = new GrandeursPhysiques(image.GrandeursPhysiquesActuelles.GrandeursPhysiquesModel);
-            string nameIdent = "";
+            string adressePrecedente = "";
             nBDevice = 0;
 
 
@@ -95,9 +95,9 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
                             btDMeas.DoChangeInfluence(true);
                         }
                         //juste compter le nombre de device, pas le nombre de measure dans la liste
-                        if(nameIdent != btMeasure.Address)
+                        if(adressePrecedente != btMeasure.Address)
                             nBDevice ++;
-                        nameIdent = btMeasure.Address;
+                        adressePrecedente = btMeasure.Address;
                     }
                 }
                 else
@@ -141,13 +141,13 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
         public string GetNameDevice(int index)
         {
             int dev = 0;
-            string nameIdent = "";
+            string adressePrecedente = "";
             string nameDeviceCur = null;
             if (index < nBDevice)
             {
                 foreach (BtDeviceViewMeausure btMeasure in listBluetoothMeasure)
                 {
-                    if (nameIdent != btMeasure.Address)
+                    if (adressePrecedente != btMeasure.Address)
                     {
                         if (index == dev)
                         {
@@ -159,7 +159,7 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
                             dev++;
                         }
                     }
-                    nameIdent = btMeasure.Address;
+                    adressePrecedente = btMeasure.Address;
                 }
             }
             return nameDeviceCur;
@@ -168,13 +168,13 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
         public string GetAddressDevice(int index)
         {
             int dev = 0;
-            string nameIdent = null;
+            string adressePrecedente = null;
             string addressDeviceCur = null;
             if (index < nBDevice)
             {
                 foreach (BtDeviceViewMeausure btMeasure in listBluetoothMeasure)
                 {
-                    if (nameIdent != btMeasure.Address)
+                    if (adressePrecedente != btMeasure.Address)
                     {
                         if (index == dev)
                         {
@@ -186,7 +186,7 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
                             dev++;
                         }
                     }
-                    nameIdent = btMeasure.Address;
+                    adressePrecedente = btMeasure.Address;
                 }
             }
             return addressDeviceCur;
@@ -195,18 +195,18 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
         public BitmapImage GetIconeDevice(int index)
         {
             int dev = 0;
-            string nameIdent = null;
-            BitmapImage urlIconeDevice = null;
+            string adressePrecedente = null;
+            BitmapImage iconeDevice = null;
 
             if (index < nBDevice)
             {
                 foreach (BtDeviceViewMeausure btMeasure in listBluetoothMeasure)
                 {
-                    if (nameIdent != btMeasure.Address)
+                    if (adressePrecedente != btMeasure.Address)
                     {
                         if (index == dev)
                         {
-                            urlIconeDevice = btMeasure.IconeDevice;
+                            iconeDevice = btMeasure.IconeDevice;
                             break;
                         }
                         else
@@ -214,10 +214,10 @@ namespace WeldaTix.ViewModel.Releve.BluetoothViewModel
                             dev++;
                         }
                     }
-                    nameIdent = btMeasure.Address;
+                    adressePrecedente = btMeasure.Address;
                 }
             }
-            return urlIconeDevice;
+            return iconeDevice;
         }
 
         /// <summary>

@@ -322,7 +322,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             // The inner Max is never below 300, so the outer Min gives 240 unless the container is
             // less than 240 high; then the container height is used. For a 1000 x 700 container:
             // max(300, 500 - 50) = 450, min(450, 700) = 450, min(450, 240) = 240.
-            double rapportle = Math.Min(Math.Min(Math.Max(300, ((FrameworkElement)imageFusionneeVM.MainViewModel.MainWindow.Releve.Container).ActualWidth / 2 - ((FrameworkElement)imageFusionneeVM.MainViewModel.MainWindow.Releve.Container).ActualWidth * 0.05), ((FrameworkElement)imageFusionneeVM.MainViewModel.MainWindow.Releve.Container).ActualHeight), 240);
+            double largeurReference = Math.Min(Math.Min(Math.Max(300, ((FrameworkElement)imageFusionneeVM.MainViewModel.MainWindow.Releve.Container).ActualWidth / 2 - ((FrameworkElement)imageFusionneeVM.MainViewModel.MainWindow.Releve.Container).ActualWidth * 0.05), ((FrameworkElement)imageFusionneeVM.MainViewModel.MainWindow.Releve.Container).ActualHeight), 240);
 
             FenetreImageFusionneeView window;
             window = new FenetreImageFusionneeView();
@@ -350,11 +350,11 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                     break;
             }
 
-            widthMdiChild = ((rapportle)) * coef_largeur_visu_cam;
+            widthMdiChild = ((largeurReference)) * coef_largeur_visu_cam;
             // Height follows the visible photo's aspect ratio, plus the fixed control panel. For
-            // rapportle 240, a 640 x 480 photo and coefficient 2: 240 / 640 * 480 * 2 = 360, plus
+            // largeurReference 240, a 640 x 480 photo and coefficient 2: 240 / 640 * 480 * 2 = 360, plus
             // the panel height.
-            heightMdiChild = rapportle / imageFusionneeVM.imageNumVM.ApercuImage.PixelWidth * imageFusionneeVM.imageNumVM.ApercuImage.PixelHeight * coef_largeur_visu_cam + window.PanelControl.Height.Value;
+            heightMdiChild = largeurReference / imageFusionneeVM.imageNumVM.ApercuImage.PixelWidth * imageFusionneeVM.imageNumVM.ApercuImage.PixelHeight * coef_largeur_visu_cam + window.PanelControl.Height.Value;
             minheightMdiChild = taille_min + window.PanelControl.Height.Value;
             // The minimum width follows the sensor coefficient, so a 240-high sensor gives 80 *
             // 1.325 = 106.
@@ -421,15 +421,15 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             // pixels match the reduced visible photo before correlation.
             BitmapImage imageIRbmp = Screenshot.BitmapImageFromBitmapSourceResized(ImageIRVM.ImageIR.ScreenshotImageInitialeNoirEtBlanc,
                 (int)(ImageIRVM.ImageIR.ScreenshotImageInitialeNoirEtBlanc.PixelWidth * cooefficientTailleMatrice * ImageIRVM.ImageIR.ChunkData.AdjRationVisibleIr));
-            byte[,] imageNum = DetectionContours.DetectionContoursBytesArray(Screenshot.BitmapImageFromBitmapSourceResized(ImageNum.ApercuImage, (int)(ImageNum.ApercuImage.PixelWidth * cooefficientTailleMatrice)));
-            double moyenne_imageNum = ImagesIntercorrelation.MoyenneMatricielle(ref imageNum);
+            byte[,] contoursImageNum = DetectionContours.DetectionContoursBytesArray(Screenshot.BitmapImageFromBitmapSourceResized(ImageNum.ApercuImage, (int)(ImageNum.ApercuImage.PixelWidth * cooefficientTailleMatrice)));
+            double moyenne_contoursImageNum = ImagesIntercorrelation.MoyenneMatricielle(ref contoursImageNum);
 
-            byte[,] imageMax = DetectionContours.DetectionContoursBytesArray(imageIRbmp);
-            double moyenne_imageMax = ImagesIntercorrelation.MoyenneMatricielle(ref imageMax);
+            byte[,] contoursImageIR = DetectionContours.DetectionContoursBytesArray(imageIRbmp);
+            double moyenne_contoursImageIR = ImagesIntercorrelation.MoyenneMatricielle(ref contoursImageIR);
 
             // The calibration score is divided by the product of both matrix norms, with each
             // matrix centred on its own mean.
-            intercorrélationCalibration = ImagesIntercorrelation.Intercorrelation2Matrices(ref imageNum, ref imageMax, positionCalibration, moyenne_imageNum, moyenne_imageMax) / (Fusion.CalculsMatriciels.NormeMatricielle(ref imageNum, moyenne_imageNum) * Fusion.CalculsMatriciels.NormeMatricielle(ref imageMax, moyenne_imageMax));
+            intercorrélationCalibration = ImagesIntercorrelation.Intercorrelation2Matrices(ref contoursImageNum, ref contoursImageIR, positionCalibration, moyenne_contoursImageNum, moyenne_contoursImageIR) / (Fusion.CalculsMatriciels.NormeMatricielle(ref contoursImageNum, moyenne_contoursImageNum) * Fusion.CalculsMatriciels.NormeMatricielle(ref contoursImageIR, moyenne_contoursImageIR));
 
             // Saved offsets are keyed by IDENT_ and SENSID_ joined together, so every camera and
             // sensor pair keeps its own offset.
@@ -440,7 +440,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
 
             if (positionSauvegardee != null)
             {
-                intercorrélationPositionSauvegardee = ImagesIntercorrelation.Intercorrelation2Matrices(ref imageNum, ref imageMax, positionSauvegardee, ImagesIntercorrelation.MoyenneMatricielle(ref imageNum), ImagesIntercorrelation.MoyenneMatricielle(ref imageMax)) / (Fusion.CalculsMatriciels.NormeMatricielle(ref imageNum, moyenne_imageNum) * Fusion.CalculsMatriciels.NormeMatricielle(ref imageMax, moyenne_imageMax));
+                intercorrélationPositionSauvegardee = ImagesIntercorrelation.Intercorrelation2Matrices(ref contoursImageNum, ref contoursImageIR, positionSauvegardee, moyenne_contoursImageNum, moyenne_contoursImageIR) / (Fusion.CalculsMatriciels.NormeMatricielle(ref contoursImageNum, moyenne_contoursImageNum) * Fusion.CalculsMatriciels.NormeMatricielle(ref contoursImageIR, moyenne_contoursImageIR));
             }
         }
 

@@ -694,7 +694,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         private void GenererPlotDistributionTemperature_Donnees()
         {
             this.plotDistributionTemperature[0].Series.Clear();
-            BarSeries plotDistributionTemperature = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
+            BarSeries serieBarres = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
             List<BarItem> data = new List<BarItem>();
 
             for (int i = 0; i < nbBars; i++)
@@ -738,10 +738,10 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                 // 100 whatever the image size. Value is a double, so the division is not
                 // truncated.
                 bi.Value = (bi.Value / nb_data) * 100;
-                plotDistributionTemperature.Items.Add(bi);
+                serieBarres.Items.Add(bi);
                 j++;
             }
-            this.plotDistributionTemperature[0].Series.Add(plotDistributionTemperature);
+            this.plotDistributionTemperature[0].Series.Add(serieBarres);
         }
         private void GenererPlotDistributionTemperature_Annotations()
         {
@@ -861,16 +861,16 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             // and only the colours follow the palette, bounds and isotherm settings.
             List<BarItem> data = new List<BarItem>(((BarSeries)this.plotDistributionTemperature[0].Series[0]).Items);
             this.plotDistributionTemperature[0].Series.RemoveAt(0);
-            BarSeries plotDistributionTemperature = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
+            BarSeries serieBarres = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
             int j = 0;
             foreach (BarItem bi in data)
             {
                 float tempMoyPlace = ((TempMax - TempMin) / nbBars) * (j + 0.5f) + TempMin;
                 bi.Color = Palette.ConvertCouleurToOxyColor(Palettes.CouleurTemperaturePalette(TempMin, TempMax, BorneInfPalette, BorneSupPalette, tempMoyPlace, NumeroPalette, IsothermeMin, IsothermeMax, IsothermeOpacity, IsothermeColor));
-                plotDistributionTemperature.Items.Add(bi);
+                serieBarres.Items.Add(bi);
                 j++;
             }
-            this.plotDistributionTemperature[0].Series.Add(plotDistributionTemperature);
+            this.plotDistributionTemperature[0].Series.Add(serieBarres);
             this.plotDistributionTemperature[0].InvalidatePlot(true);
         }
 
