@@ -415,8 +415,8 @@ namespace WeldaTix.ViewModel
                     {
                         // Each new stand-alone window is shifted 25 right and 25 down from the
                         // previous one.
-                        offsetHauteur += ZoomIncre;
-                        offsetGauche += ZoomIncre;
+                        offsetHauteur += decalageHautCascade;
+                        offsetGauche += decalageGaucheCascade;
                     }
                     imageModelVM.MdiChild.Position = position;
                 }
@@ -445,7 +445,6 @@ namespace WeldaTix.ViewModel
             ImageModelViewModel imageIRVM = IsImageOpen(uri, mainViewModel.RelViewModel.MdiChildren);
             if (imageIRVM == null)
             {
-                imageIRVM = null;
                 //gestion du chargement de l'image
                 try
                 {
@@ -489,14 +488,12 @@ namespace WeldaTix.ViewModel
                 // The cascade offset is increased only after the linked digital image has been
                 // opened. That image is placed next to the IR window rather than at the offset, so
                 // it does not move the cascade forward.
-                offsetHauteur += ZoomIncre;
-                offsetGauche += ZoomIncre;
+                offsetHauteur += decalageHautCascade;
+                offsetGauche += decalageGaucheCascade;
             }
             else
             {
                 // on ouvre l'image numérique associé à l'image IR
-                // on recupere l'extension du fichier IR (doit être de type .fir.irb)
-                string extension = System.IO.Path.GetExtension(uri.LocalPath);
                 // on recupere l'image numérique associé
                 string path = GetLocalPathImageNum(uri, ImageModel.ExtensionImageNum);
                 Uri uriImageNum = new Uri(path);
@@ -547,8 +544,8 @@ namespace WeldaTix.ViewModel
                     return;
                 }
                 videoIRVM.MdiChild.Position = new Point(offsetGauche, offsetHauteur);
-                offsetHauteur += ZoomIncre;
-                offsetGauche += ZoomIncre;
+                offsetHauteur += decalageHautCascade;
+                offsetGauche += decalageGaucheCascade;
                 Mouse.OverrideCursor = null;
             }
         }
@@ -678,8 +675,8 @@ namespace WeldaTix.ViewModel
                 }
                 mdiChild.SetBinding(MdiChild.TitleProperty, mBinding);
 
-                mdiChild.Closing += (formeViewModel as FormeViewModel).DoFermerGraphique;
-                mdiChild.Position = new Point(offsetGauche + 50, offsetHauteur + 50);
+                mdiChild.Closing += formeViewModel.DoFermerGraphique;
+                mdiChild.Position = new Point(offsetGauche + decalageGaucheCascadeForme, offsetHauteur + decalageHautCascadeForme);
             }
             if (imageFusionneeVM != null)
             {
@@ -770,8 +767,8 @@ namespace WeldaTix.ViewModel
 
                 mdiChild.SetBinding(MdiChild.TitleProperty, mBinding);
 
-                mdiChild.Closing += (formeViewModel as FormeViewModel).DoFermerGraphique;
-                mdiChild.Position = new Point(offsetGauche + 50, offsetHauteur + 50);
+                mdiChild.Closing += formeViewModel.DoFermerGraphique;
+                mdiChild.Position = new Point(offsetGauche + decalageGaucheCascadeForme, offsetHauteur + decalageHautCascadeForme);
             }
         }
         public void OpenMdiChildStreaming(MdiChildViewModel mdiChildViewModel)
@@ -919,7 +916,7 @@ namespace WeldaTix.ViewModel
             videoIRVM.FormeCanvasViewModel.FormeCanvas = videoPlayerView.MyFormeCanvasView;
 
             videoPlayerView.SelectionPalette.SelectedIndex = (int)videoIRVM.VideoIR.PaletteInformations.paletteCouleur;
-            contenuMdiChild = (UIElement)videoPlayerView;
+            contenuMdiChild = videoPlayerView;
 
             // Dimensions analyse 
             double coef = 1;
@@ -980,7 +977,7 @@ namespace WeldaTix.ViewModel
             // Link Canvas
             streamingIRVM.FormeCanvasViewModel.FormeCanvas = streamingPlayerView.MyFormeCanvasView;
 
-            contenuMdiChild = (UIElement)streamingPlayerView;
+            contenuMdiChild = streamingPlayerView;
 
             // Dimensions analyse 
             double coef = 1;
@@ -1102,8 +1099,8 @@ namespace WeldaTix.ViewModel
                     FermerFenetresFormes(imageIRVM);
                     // Closing a window steps the cascade offset back by one increment, but never
                     // below zero.
-                    offsetHauteur = offsetHauteur - ZoomIncre <= 0 ? 0 : offsetHauteur - ZoomIncre;
-                    offsetGauche = offsetGauche - ZoomIncre <= 0 ? 0 : offsetGauche - ZoomIncre;
+                    offsetHauteur = offsetHauteur - decalageHautCascade <= 0 ? 0 : offsetHauteur - decalageHautCascade;
+                    offsetGauche = offsetGauche - decalageGaucheCascade <= 0 ? 0 : offsetGauche - decalageGaucheCascade;
                 }
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
@@ -1113,8 +1110,8 @@ namespace WeldaTix.ViewModel
                 {
                     FermerFenetresAjustementIsothermeVideo(videoIRVM);
                     FermerFenetresFormesVideo(videoIRVM);
-                    offsetHauteur = offsetHauteur - ZoomIncre <= 0 ? 0 : offsetHauteur - ZoomIncre;
-                    offsetGauche = offsetGauche - ZoomIncre <= 0 ? 0 : offsetGauche - ZoomIncre;
+                    offsetHauteur = offsetHauteur - decalageHautCascade <= 0 ? 0 : offsetHauteur - decalageHautCascade;
+                    offsetGauche = offsetGauche - decalageGaucheCascade <= 0 ? 0 : offsetGauche - decalageGaucheCascade;
                 }
             }
             else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
@@ -1126,8 +1123,8 @@ namespace WeldaTix.ViewModel
                     {
                         streamingPlayerViewModel.DoDisconnectCamera();
                     }
-                    offsetHauteur = offsetHauteur - ZoomIncre <= 0 ? 0 : offsetHauteur - ZoomIncre;
-                    offsetGauche = offsetGauche - ZoomIncre <= 0 ? 0 : offsetGauche - ZoomIncre;
+                    offsetHauteur = offsetHauteur - decalageHautCascade <= 0 ? 0 : offsetHauteur - decalageHautCascade;
+                    offsetGauche = offsetGauche - decalageGaucheCascade <= 0 ? 0 : offsetGauche - decalageGaucheCascade;
                 }
             }
 
@@ -1248,7 +1245,7 @@ namespace WeldaTix.ViewModel
                                 videoIRVM.VideoIR.ImagesVideoIR.CalculerBitmapLive(videoIRVM.VideoIR.PaletteInformations, videoIRVM.TempMinVideo, videoIRVM.TempMaxVideo, videoIRVM.AjustementMin, videoIRVM.AjustementMax),
                                 LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, VideoIR.ChunkInfoSize, 20),
                                 LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, videoIRVM.VideoIR.DatabaseSize, 20 + VideoIR.ChunkInfoSize),
-                                LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol * videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine * 4, videoIRVM.VideoIR.HeaderSize + (videoIRVM.VideoIR.NumImgToPick[videoIRVM.CurrentImageTotale] * videoIRVM.VideoIR.ImageSize) + 128), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol));
+                                LectureFichier.getByteTabFromFileStream(videoIRVM.VideoIR.FsVideo, videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol * videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine * 4, videoIRVM.VideoIR.HeaderSize + (videoIRVM.VideoIR.NumImgToPick[videoIRVM.CurrentImageTotale] * videoIRVM.VideoIR.ImageSize) + ImageVideoIR.HEADER_SIZE), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbLine), ((ushort)videoIRVM.VideoIR.ImagesVideoIR.HeaderImg.NbCol));
                         }
                     }
                     else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
@@ -1259,8 +1256,8 @@ namespace WeldaTix.ViewModel
                             // Fixed buffer size for one streaming frame without its first 128
                             // bytes. LastImageByte must be no longer than this size plus 128, or
                             // Array.Copy throws.
-                            byte[] headerImgb = new byte[307328];
-                            Array.Copy(streamingIRVM.StreamingClient.LastImageByte, 128, headerImgb, 0, streamingIRVM.StreamingClient.LastImageByte.Length - 128);
+                            byte[] headerImgb = new byte[StreamingClient.TAILLE_IMAGE_OCTETS];
+                            Array.Copy(streamingIRVM.StreamingClient.LastImageByte, ImageStreamingIR.HEADER_SIZE, headerImgb, 0, streamingIRVM.StreamingClient.LastImageByte.Length - ImageStreamingIR.HEADER_SIZE);
                             WeldaTix.Model.Images.Screenshot.ExportImageVideoIR(new Uri(path),
                                 streamingIRVM.StreamingClient.LastImage.CalculerBitmapLive(streamingIRVM.StreamingClient.PaletteInformations),
                                 streamingIRVM.StreamingClient.ChunkInFOByte, streamingIRVM.StreamingClient.DatabaseByte, headerImgb, ((ushort)streamingIRVM.StreamingClient.LastImage.Height), ((ushort)streamingIRVM.StreamingClient.LastImage.Width));
@@ -1398,7 +1395,7 @@ namespace WeldaTix.ViewModel
                         return false;
                     // The parameter must look like "150%". If it has no '%', IndexOf returns −1
                     // and Substring throws.
-                    double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
+                    double zoomCoef = double.Parse(s.Substring(0, s.IndexOf("%")));
                     ret = imageModelViewModel.CanDoZoom(zoomCoef);
                 }
                 else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
@@ -1406,7 +1403,7 @@ namespace WeldaTix.ViewModel
                     VideoIRModelViewModel videoModelViewModel = mainViewModel.RelViewModel.MdiChildActive as VideoIRModelViewModel;
                     if (videoModelViewModel == null)
                         return false;
-                    double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
+                    double zoomCoef = double.Parse(s.Substring(0, s.IndexOf("%")));
                     ret = videoModelViewModel.CanDoZoom(zoomCoef);
                 }
                 else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING)
@@ -1414,7 +1411,7 @@ namespace WeldaTix.ViewModel
                     StreamingPlayerModelViewModel videoModelViewModel = mainViewModel.RelViewModel.MdiChildActive as StreamingPlayerModelViewModel;
                     if (videoModelViewModel == null)
                         return false;
-                    double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
+                    double zoomCoef = double.Parse(s.Substring(0, s.IndexOf("%")));
                     ret = videoModelViewModel.CanDoZoom(zoomCoef);
                 }
             }
@@ -1435,7 +1432,6 @@ namespace WeldaTix.ViewModel
                     ImageModelViewModel imageModelViewModel = mainViewModel.RelViewModel.MdiChildActive as ImageModelViewModel;
                     if (imageModelViewModel != null)
                     {
-                        double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
                         imageModelViewModel.MdiChild.WindowState = WindowState.Normal;
                     }
                 }
@@ -1444,7 +1440,6 @@ namespace WeldaTix.ViewModel
                     VideoIRModelViewModel videoModelViewModel = mainViewModel.RelViewModel.MdiChildActive as VideoIRModelViewModel;
                     if (videoModelViewModel != null)
                     {
-                        double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
                         videoModelViewModel.MdiChild.WindowState = WindowState.Normal;
                     }
                 }
@@ -1453,7 +1448,6 @@ namespace WeldaTix.ViewModel
                     StreamingPlayerModelViewModel streamingPlayerModelViewModel = mainViewModel.RelViewModel.MdiChildActive as StreamingPlayerModelViewModel;
                     if (streamingPlayerModelViewModel != null)
                     {
-                        double zoomCoef = double.Parse(s.Substring(0, s.ToString().IndexOf("%")));
                         streamingPlayerModelViewModel.MdiChild.WindowState = WindowState.Normal;
                     }
                 }
@@ -2070,24 +2064,14 @@ namespace WeldaTix.ViewModel
         {
             if (sender is FenetreIsothermeView fenetreIsotherme)
             {
-                // The image or video branch is picked from the active child's type, not from the
-                // window's DataContext. If the active child differs in kind, the reference is not
-                // cleared.
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
+                // The image or video branch is picked from the window's DataContext.
+                if (fenetreIsotherme.DataContext is ImageIRViewModel imageIRVM)
                 {
-                    ImageIRViewModel imageIRVM = fenetreIsotherme.DataContext as ImageIRViewModel;
-                    if (imageIRVM != null)
-                    {
-                        imageIRVM.FenetreIsotherme = null;
-                    }
+                    imageIRVM.FenetreIsotherme = null;
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
+                else if (fenetreIsotherme.DataContext is VideoIRViewModel videoIRVM)
                 {
-                    VideoIRViewModel videoIRVM = fenetreIsotherme.DataContext as VideoIRViewModel;
-                    if (videoIRVM != null)
-                    {
-                        videoIRVM.FenetreIsotherme = null;
-                    }
+                    videoIRVM.FenetreIsotherme = null;
                 }
             }
         }
@@ -2099,23 +2083,15 @@ namespace WeldaTix.ViewModel
         {
             foreach (MdiChildViewModel mdiChildViewModel in mainViewModel.RelViewModel.MdiChildren)
             {
-                // The branch is picked from the active child's type, so only the windows of
-                // children of that same kind are closed.
-                if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR)
+                // The branch is picked from each child's own kind, so windows of images and
+                // videos are all closed.
+                if (mdiChildViewModel is ImageIRViewModel imageIRVM)
                 {
-                    ImageIRViewModel imageIRVM = mdiChildViewModel as ImageIRViewModel;
-                    if (imageIRVM != null)
-                    {
-                        FermerFenetresAjustementIsotherme(imageIRVM);
-                    }
+                    FermerFenetresAjustementIsotherme(imageIRVM);
                 }
-                else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO)
+                else if (mdiChildViewModel is VideoIRViewModel videoIRVM)
                 {
-                    VideoIRViewModel videoIRVM = mdiChildViewModel as VideoIRViewModel;
-                    if (videoIRVM != null)
-                    {
-                        FermerFenetresAjustementIsothermeVideo(videoIRVM);
-                    }
+                    FermerFenetresAjustementIsothermeVideo(videoIRVM);
                 }
             }
         }
@@ -2212,33 +2188,30 @@ namespace WeldaTix.ViewModel
             if (!Mouse.LeftButton.Equals(MouseButtonState.Pressed)) // evite que les images changent de largeurs/hauteurs sans que l'utilisateur change la taille de l'image, fonctionne lors du changement de hauteur sur le redimensionnement
                 return;
             double paletteWidth = 0;
-            double getHeightCommands = 0;
-            // The numbers 0, 1 and 2 here stand for the image, video and streaming types. They
-            // must stay the same as the MdiChildViewModel type constants used elsewhere in this
-            // file.
-            if (mainViewModel.RelViewModel.MdiChildActive.Type == 0) // image
+            double hauteurCommandes = 0;
+            if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._IMAGENUMIR) // image
             {
                 if (mainViewModel.RelViewModel.MdiChildActive is ImageModelViewModel) // image IR et image numérique
                     paletteWidth = (mainViewModel.RelViewModel.MdiChildActive as ImageModelViewModel).IsFichierIR ? (mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreReleveView).gridPalette.Width.Value : 0;
                 else // image fusionnée
                 {
-                    FenetreImageFusionneeView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreImageFusionneeView;
-                    if (fenetreReleveView == null)
+                    FenetreImageFusionneeView fenetreImageFusionneeView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as FenetreImageFusionneeView;
+                    if (fenetreImageFusionneeView == null)
                         return;
-                    getHeightCommands = Math.Round(fenetreReleveView.PanelControl.Height.Value);
+                    hauteurCommandes = Math.Round(fenetreImageFusionneeView.PanelControl.Height.Value);
                 }
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 1) // video
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEO) // video
             {
-                VideoPlayerView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as VideoPlayerView;
-                paletteWidth = fenetreReleveView.gridPalette.Width.Value;
-                getHeightCommands = fenetreReleveView.gridPlayer.Height.Value;
+                VideoPlayerView videoPlayerView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as VideoPlayerView;
+                paletteWidth = videoPlayerView.gridPalette.Width.Value;
+                hauteurCommandes = videoPlayerView.gridPlayer.Height.Value;
             }
-            else if (mainViewModel.RelViewModel.MdiChildActive.Type == 2) // streaming
+            else if (mainViewModel.RelViewModel.MdiChildActive.Type == MdiChildViewModel._VIDEOSTREAMING) // streaming
             {
-                StreamingPlayerView fenetreReleveView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as StreamingPlayerView;
-                paletteWidth = fenetreReleveView.gridPalette.Width.Value;
-                getHeightCommands = fenetreReleveView.BandeauStreamingInformations.Height.Value;
+                StreamingPlayerView streamingPlayerView = mainViewModel.RelViewModel.MdiChildActive.MdiChild.Content as StreamingPlayerView;
+                paletteWidth = streamingPlayerView.gridPalette.Width.Value;
+                hauteurCommandes = streamingPlayerView.BandeauStreamingInformations.Height.Value;
             }
             if (sizeInfo.WidthChanged)
             {
@@ -2246,14 +2219,14 @@ namespace WeldaTix.ViewModel
                 // width is rebuilt from the new height: image height = new height minus caption
                 // and command band; image width = image height times the ratio (MinWidth −
                 // palette) / (MinHeight − commands); then the palette width is added back.
-                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Width = ((sizeInfo.NewSize.Height - SystemParameters.CaptionHeight - getHeightCommands) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - getHeightCommands))) + paletteWidth;
+                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Width = ((sizeInfo.NewSize.Height - SystemParameters.CaptionHeight - hauteurCommandes) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - hauteurCommandes))) + paletteWidth;
             }
             else
             {
                 // When only the height changes, the height is rebuilt from the width the same way.
                 // Example: MinWidth 140 with a 40 palette and MinHeight 80 with no commands gives
                 // a ratio of 80/100. A new width of 290 then gives (250 × 0.8) + caption.
-                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Height = ((sizeInfo.NewSize.Width - paletteWidth) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - getHeightCommands) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth))) + SystemParameters.CaptionHeight + getHeightCommands;
+                mainViewModel.RelViewModel.MdiChildActive.MdiChild.Height = ((sizeInfo.NewSize.Width - paletteWidth) * ((mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinHeight - hauteurCommandes) / (mainViewModel.RelViewModel.MdiChildActive.MdiChild.MinWidth - paletteWidth))) + SystemParameters.CaptionHeight + hauteurCommandes;
             }
         }
         #endregion

@@ -215,8 +215,6 @@ namespace WeldaTix.ViewModel
                 /////////////
                 //////////
                 ///AUDIO Pour chaque image IR je cherche si le wav du même nom est disponible
-                //création d'une variable int
-                int typeFichier = 0;
                 //variable pour stocker l'emplacement du rapport extrait
                 Uri uriFichierExtrait = new Uri(App.DataDirectory.LocalPath + repertoireExtractionDeSerialisationNom + "/");
                 //Les images sont désignées par "image.IR.img" mais les audio uniquement par "image.wav" : on retire la dernière extension de l'image pour la comparaison.
@@ -225,19 +223,18 @@ namespace WeldaTix.ViewModel
                     //Comme le type d'image IR est different de imageModel on test si l'image est du type IR pour recuperer l'emplacement de ces images IR
                     if (child is ImageIRViewModel)
                     {
-                        typeFichier = Math.Max(typeFichier, ((ImageIRViewModel)child).ListeFormeViewModel.Count);
                       
                         //On extrait chaque noms de fichiers des images
                         string nomImageCouranteAvecExtension = Path.GetFileName(((ImageIRViewModel)child).Uri.LocalPath);
                         //on enlève la dernière extension du nom de l'image
                         string nomImageCouranteSansExtension = nomImageCouranteAvecExtension.Substring(0, nomImageCouranteAvecExtension.Length - Path.GetExtension(nomImageCouranteAvecExtension).Length);
                         //on ajout ".wav" au nom de l'image
-                        Uri uriImageVers = new Uri(uriFichierExtrait, nomImageCouranteSansExtension + MainViewModel.RmRapport.GetString(".wav"));
+                        Uri uriWav = new Uri(uriFichierExtrait, nomImageCouranteSansExtension + MainViewModel.RmRapport.GetString(".wav"));
                         //Si le wav de ce chemin existe, on stock son emplacement pour le lancer lorsque l'image est visionnée
-                        if (File.Exists(uriImageVers.LocalPath) == true)
+                        if (File.Exists(uriWav.LocalPath) == true)
                         {
                             //WavPath nouvelle variable de ImageIRVM
-                            ((ImageIRViewModel)child).WavPath = uriImageVers.LocalPath;
+                            ((ImageIRViewModel)child).WavPath = uriWav.LocalPath;
 
                         }
 
@@ -264,22 +261,19 @@ namespace WeldaTix.ViewModel
         {
             //Récupère le chemin d'accès au repertoire qui sera utilisé pour extraire les fichiers du rapport
             Uri repertoireExtraction = new Uri(App.DataDirectory.LocalPath + repertoireExtractionDeSerialisationNom + "/");
-
-            //Nettoyage du workspace (si jamais il avait été préalablement utilisé)
-            if (Directory.Exists(repertoireExtraction.LocalPath) == true)
+            // The archive is read in a separate folder first, so the files of the report already
+            // open stay in place until the new one is known to be valid.
+            string repertoireTemporaire = App.DataDirectory.LocalPath + repertoireExtractionDeSerialisationNom + "Tmp" + Path.DirectorySeparatorChar;
+            if (Directory.Exists(repertoireTemporaire) == true)
             {
-                // The extraction folder is deleted recursively first. Otherwise files from a
-                // previously opened report, such as its .wav notes, would still sit there and be
-                // found by the audio lookup in OpenRapport.
-                DirectoryInfo directoryInfo = new DirectoryInfo(repertoireExtraction.LocalPath);
-                directoryInfo.Delete(true);
+                Directory.Delete(repertoireTemporaire, true);
             }
 
             //Extraction du rapport dans ce répertoire
-            ExtractAllZipSharpZipLib(uri.LocalPath, repertoireExtraction.LocalPath);
+            ExtractAllZipSharpZipLib(uri.LocalPath, repertoireTemporaire);
 
             //Ouverture du rapport extrait
-            RapportModel? rapportModel = Serialization.Charger<RapportModel>(repertoireExtraction.LocalPath + rapportSerialisationNom);
+            RapportModel? rapportModel = Serialization.Charger<RapportModel>(repertoireTemporaire + rapportSerialisationNom);
             if (rapportModel == null)
             {
                 // The null checks turn an unusable archive into an exception that OpenRapport
@@ -288,11 +282,22 @@ namespace WeldaTix.ViewModel
             }
 
             //Ouverture des images ouvertes qui sont en attente de l'option import/export (Pour les afficher sur la pages d'accueil)
-            listeImagesOuvertes = Serialization.Charger<List<ImageModel>>(repertoireExtraction.LocalPath + imagesOuvertesSerialisationNom);
+            listeImagesOuvertes = Serialization.Charger<List<ImageModel>>(repertoireTemporaire + imagesOuvertesSerialisationNom);
             if (listeImagesOuvertes == null)
             {
                 throw new NullReferenceException();
             }
+
+            //Nettoyage du workspace (si jamais il avait été préalablement utilisé)
+            if (Directory.Exists(repertoireExtraction.LocalPath) == true)
+            {
+                // The extraction folder is deleted recursively before the new files are moved in.
+                // Otherwise files from a previously opened report, such as its .wav notes, would
+                // still sit there and be found by the audio lookup in OpenRapport.
+                DirectoryInfo directoryInfo = new DirectoryInfo(repertoireExtraction.LocalPath);
+                directoryInfo.Delete(true);
+            }
+            Directory.Move(repertoireTemporaire.TrimEnd('\\', '/'), repertoireExtraction.LocalPath.TrimEnd('\\', '/'));
 
             //Si le fichier est ouvert, on l'ajoute en première position dans la liste dans les documents recemments ouverts
             SauvegardeHistoriqueViewModel.HistoriqueSauvegardes.Insert(0, uri.LocalPath);
@@ -548,14 +553,14 @@ namespace WeldaTix.ViewModel
         /// <param name="fileName">Emplacement du document à sauvegarder</param>
         private void EnregistrerWorkspace(string fileName)
         {
-            int i = 0;
+            bool videoOuverte = false;
             //definition du chemin du document rap à sauvegarder
             Uri uriFilename = new Uri(fileName);
             //repertoire temporaire de traitement du compresseur
             Uri uriRepertoire = new Uri(uriFilename, ".");
             // GetFileName keeps the extension, e.g. "autoSave.rap". The autosave checks below rely
             // on that.
-            string nomFichierSansExtention = Path.GetFileName(uriFilename.LocalPath);
+            string nomFichier = Path.GetFileName(uriFilename.LocalPath);
             Uri repertoirexSerialisation = new Uri(uriRepertoire.OriginalString);
             repertoirexSerialisation = new Uri(repertoirexSerialisation, repertoireExtractionSerialisationNom + "/");
 
@@ -580,20 +585,20 @@ namespace WeldaTix.ViewModel
                     if (child is ImageIRViewModel && ((ImageIRViewModel)child).CanDoLecteurAudio())
                     {
                         //on stock le chemin du wav associé à l'image en cours
-                        Uri uriImageVers = new Uri(repertoirexSerialisation, ((ImageIRViewModel)child).Uri.LocalPath.Substring(0, ((ImageIRViewModel)child).Uri.LocalPath.Length - Path.GetExtension(((ImageIRViewModel)child).Uri.LocalPath).Length) + ".wav");
+                        Uri uriWav = new Uri(repertoirexSerialisation, ((ImageIRViewModel)child).Uri.LocalPath.Substring(0, ((ImageIRViewModel)child).Uri.LocalPath.Length - Path.GetExtension(((ImageIRViewModel)child).Uri.LocalPath).Length) + ".wav");
 
                         //Copie du fichier wav dans le dossier repertoire d'enregistrement
-                        File.Copy(uriImageVers.LocalPath, new Uri(repertoirexSerialisation, System.IO.Path.GetFileName(uriImageVers.LocalPath)).LocalPath, true);
+                        File.Copy(uriWav.LocalPath, new Uri(repertoirexSerialisation, System.IO.Path.GetFileName(uriWav.LocalPath)).LocalPath, true);
                     }
                 }
                 else if (child.Type == MdiChildViewModel.TypeViewModel.Video)
                 {
                     // Any open video sets the flag. Videos are not written into the archive.
-                    i = 1;
+                    videoOuverte = true;
                 }
             }
             // The warning is kept out of autosaves, so the timer never raises a dialog.
-            if (i == 1 && nomFichierSansExtention.Contains("autoSave.rap") == false) 
+            if (videoOuverte && nomFichier.Contains("autoSave.rap") == false) 
             {
                 MessageBox.Show(MainViewModel.RmRapport.GetString("VideoImpossibleEnregistrer"));
             }
@@ -608,11 +613,13 @@ namespace WeldaTix.ViewModel
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine("exception: " + ex);
+                repTemp.Delete(true);
+                throw;
             }
 
             //Suppression du dossier temporaire
             repTemp.Delete(true);
-            if (nomFichierSansExtention.Contains("autoSave.rap") == false)
+            if (nomFichier.Contains("autoSave.rap") == false)
             {
                 mainViewModel.StatusBarViewModel.AfficherMessageTemporaire(MainViewModel.RmRapport.GetString("SauvegardeEffectuéeALEmplacement") + fileName, 2);
             }
@@ -680,7 +687,7 @@ namespace WeldaTix.ViewModel
                 {
                     string entryPath = entry.Name;
                     // Vérification anti-Zip Slip
-                    if (entryPath.Contains(".."))
+                    if (entryPath.Contains("..") || Path.IsPathRooted(entryPath))
                         continue;
 
                     // For example, "sub/x.wav" becomes extractTo\sub\x.wav, and its folder is

@@ -44,9 +44,9 @@ namespace WeldaTix.ViewModel
             this.MainViewModel = mainViewModel;
             // GridViewColumnHeader derives from ButtonBase, so its Click event bubbles up to the
             // ListView. One handler registered for Button.ClickEvent catches the clicks of every
-            // column header. Clicks on real buttons inside rows also reach MyHandlerFunc, where
+            // column header. Clicks on real buttons inside rows also reach TrierSurClicEnTete, where
             // the cast to GridViewColumnHeader filters them out.
-            this.MainViewModel.MainWindow.Releve.TableauInformations.listeTableauInformations.AddHandler(System.Windows.Controls.Button.ClickEvent, new RoutedEventHandler(MyHandlerFunc));
+            this.MainViewModel.MainWindow.Releve.TableauInformations.listeTableauInformations.AddHandler(System.Windows.Controls.Button.ClickEvent, new RoutedEventHandler(TrierSurClicEnTete));
             // MouseDoubleClick fires for a double-click anywhere in the ListView, including its
             // headers and empty space. FocusForme therefore acts on the current selection rather
             // than on the element under the mouse.
@@ -74,7 +74,7 @@ namespace WeldaTix.ViewModel
             }
         }
 
-        private void MyHandlerFunc(object sender, RoutedEventArgs e)
+        private void TrierSurClicEnTete(object sender, RoutedEventArgs e)
         {
             // OriginalSource is used instead of sender because sender is always the ListView here.
             GridViewColumnHeader headerClicked = e.OriginalSource as GridViewColumnHeader;
@@ -122,12 +122,14 @@ namespace WeldaTix.ViewModel
         /// </summary>
         private void Sort(string sortBy, ListSortDirection direction)
         {
-            // MdiChildActive must be non-null here, because its Type is read before any cast.
+            // With no active view there is nothing to sort; its Type is read below before any cast.
             var currentView = this.MainViewModel.RelViewModel.MdiChildActive;
+            if (currentView == null)
+                return;
 
-            // Type selects the view kind: 0 image, 1 video, 2 stream. The cast below is still
+            // Type selects the view kind: image, video or stream. The cast below is still
             // checked, so a view whose Type and class disagree is left unsorted without an error.
-            if (currentView.Type == 0)
+            if (currentView.Type == MdiChildViewModel._IMAGENUMIR)
             {
                 ImageIRViewModel imageIRViewModel = this.MainViewModel.RelViewModel.MdiChildActive as ImageIRViewModel;
 
@@ -193,7 +195,7 @@ namespace WeldaTix.ViewModel
                     }
                 }
             }
-            else if (currentView.Type == 1)
+            else if (currentView.Type == MdiChildViewModel._VIDEO)
             {
                 // Same header names and keys as the image branch. A change to one branch must be
                 // repeated in the video and stream branches.
@@ -254,7 +256,7 @@ namespace WeldaTix.ViewModel
                     }
                 }
             }
-            else if (currentView.Type == 2)
+            else if (currentView.Type == MdiChildViewModel._VIDEOSTREAMING)
             {
                 // Streams are sorted the same way. Because the collection is replaced, zones a
                 // live stream adds to the old collection afterwards do not appear in the sorted

@@ -23,7 +23,7 @@ internal class GrandeursPhysiques
   private float distanceEffective;
   private float transmittance;
   private float tempAtm;
-  private float _transHublot;
+  private float _transHublot = 1f;
   private float tempMaxImage;
   private float tempMinImage;
   private int imageOrigin;
@@ -53,9 +53,9 @@ internal class GrandeursPhysiques
     set
     {
       this.humidite = value;
-      // Recomputing here overwrites transmittance, so any earlier window factor is no longer
-      // applied until TransHublot is set again.
+      // Recomputing here overwrites transmittance, so the window factor is applied again.
       this.CalculTransmittance();
+      this.transmittance *= this._transHublot;
     }
   }
 
@@ -69,6 +69,7 @@ internal class GrandeursPhysiques
     {
       this.tempAmbiantReflect = value;
       this.CalculTransmittance();
+      this.transmittance *= this._transHublot;
     }
   }
 
@@ -83,6 +84,7 @@ internal class GrandeursPhysiques
       this.distanceEffective = value;
       // Distance 0 is passed straight to Transmittance, as the three-value constructor also does.
       this.CalculTransmittance();
+      this.transmittance *= this._transHublot;
     }
   }
 
@@ -418,13 +420,10 @@ internal class GrandeursPhysiques
     float emissivite = GrandeursInitiales.Emissivite;
     float tempAmbReflect = GrandeursInitiales.TempAmbiantReflect;
     float transmittance = GrandeursInitiales.Transmittance;
-    // tempAtm is read but does not enter the formula.
-    float tempAtm = GrandeursInitiales.tempAtm;
 
     float emissiviteNew = GrandeursNouvelles.Emissivite;
     float tempAmbReflectNew = GrandeursNouvelles.TempAmbiantReflect;
     float transmittanceNew = GrandeursNouvelles.Transmittance;
-    float tempAtmNew = GrandeursNouvelles.tempAtm;
     // f(x) := ((emissivité * transmittance * x ^ 4) + (1 - emissivité * transmittance) *
     //          temperatureAmbiante ^ 4 - (1 - EmissiviteNouveaux * transmittanceNouveaux) *
     //          temperatureAmbianteNouveaux ^ 4) / (EmissiviteNouveaux * transmittanceNouveaux)

@@ -738,7 +738,7 @@ namespace WeldaTix.Model.Images
                 int tailleChunk = 0;
                 int offsetChunkData = 0;
                 int tailleChunkData = 0;
-                bool okChData = false;
+                bool okChImgc = false;
                 uint[] tableauValeurCRC = CreationTableCRC();
                 ASCIIEncoding encodage = new ASCIIEncoding();
                 #endregion
@@ -776,7 +776,7 @@ namespace WeldaTix.Model.Images
                         case "daTA":
                             offsetChunkData = indice;
                             tailleChunkData = tailleChunk;
-                            if (okChData)
+                            if (okChImgc)
                             {
                                 chunkData = new ChunkData(tabFich, indice, ChunkImgc, tailleChunk);
                             }
@@ -793,7 +793,7 @@ namespace WeldaTix.Model.Images
                             {
                                 chunkData = new ChunkData(tabFich, offsetChunkData, ChunkImgc, tailleChunkData);
                             }
-                            okChData = true;
+                            okChImgc = true;
                             break;
                     }
                     #endregion
@@ -855,16 +855,16 @@ namespace WeldaTix.Model.Images
             // A gain of 1 with an offset of 0 falls back to a fixed range of -20 to 250 °C.
             if ((chunkImgc.OffsetB == 0) && (chunkImgc.GainA == 1))
             {
-                tempMinCamera = (float)-20;
-                tempMaxCamera = (float)250;
+                tempMinCamera = -20;
+                tempMaxCamera = 250;
             }
             else
             {
                 // Otherwise the range is the temperature at raw readings 0 and 65535, computed as
                 // (raw - OffsetB) / GainA. Example: GainA 100 and OffsetB 2000 give -20 and about
                 // 635.
-                tempMinCamera = (float)((0 - chunkImgc.OffsetB) / chunkImgc.GainA);
-                tempMaxCamera = (float)((65535 - chunkImgc.OffsetB) / chunkImgc.GainA);
+                tempMinCamera = (0 - chunkImgc.OffsetB) / chunkImgc.GainA;
+                tempMaxCamera = (65535 - chunkImgc.OffsetB) / chunkImgc.GainA;
             }
             #endregion
             #region CALCUL TABLEAU TEMPÉRATURES EN °C
@@ -957,47 +957,47 @@ namespace WeldaTix.Model.Images
                         formes.Add(rectangle1958);
                         break;
                     case 3:
-                        PointModel point2_1958 = new PointModel();
-                        point2_1958.Point = new Point(chunkData.CursX, chunkData.CursY);
-                        point2_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        point2_1958.ImageIR = this;
-                        formes.Add(point2_1958);
+                        PointModel premierPoint1958 = new PointModel();
+                        premierPoint1958.Point = new Point(chunkData.CursX, chunkData.CursY);
+                        premierPoint1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        premierPoint1958.ImageIR = this;
+                        formes.Add(premierPoint1958);
 
                         // The second and third points are only added when CursNumber is above 1
                         // and above 2 respectively.
                         if (ChunkData.CursNumber > 1)
                         {
-                            PointModel point3_1958 = new PointModel();
-                            point3_1958.Point = new Point(chunkData.Curs2X, chunkData.Curs2Y);
-                            point3_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                            point3_1958.ImageIR = this;
-                            formes.Add(point3_1958);
+                            PointModel deuxiemePoint1958 = new PointModel();
+                            deuxiemePoint1958.Point = new Point(chunkData.Curs2X, chunkData.Curs2Y);
+                            deuxiemePoint1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                            deuxiemePoint1958.ImageIR = this;
+                            formes.Add(deuxiemePoint1958);
                         }
 
                         if (ChunkData.CursNumber > 2)
                         {
-                            PointModel point4_1958 = new PointModel();
-                            point4_1958.Point = new Point(chunkData.Curs3X, chunkData.Curs3Y);
-                            point4_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                            point4_1958.ImageIR = this;
-                            formes.Add(point4_1958);
+                            PointModel troisiemePoint1958 = new PointModel();
+                            troisiemePoint1958.Point = new Point(chunkData.Curs3X, chunkData.Curs3Y);
+                            troisiemePoint1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                            troisiemePoint1958.ImageIR = this;
+                            formes.Add(troisiemePoint1958);
                         }
                         
                         break;
                     case 4:
-                        PolylineModel polyline2_1958 = new PolylineModel();
+                        PolylineModel ligne1958 = new PolylineModel();
                         // Builds a horizontal line across the full image width at the cursor row,
                         // with one vernier at the cursor's X.
-                        polyline2_1958.PolylinePoints.Add(new Point(0, chunkData.CursY));
-                        polyline2_1958.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
-                        polyline2_1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        polyline2_1958.ImageIR = this;
+                        ligne1958.PolylinePoints.Add(new Point(0, chunkData.CursY));
+                        ligne1958.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
+                        ligne1958.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        ligne1958.ImageIR = this;
 
-                        polyline2_1958.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY),
+                        ligne1958.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY),
                                                                             new Point(chunkImgc.Largeur, chunkData.CursY),
                                                                             new Point(chunkData.CursX, chunkData.CursY))));
-                        formes.Add(polyline2_1958);
-                        polyline2_1958.GrapheAssocieOuvert = true;
+                        formes.Add(ligne1958);
+                        ligne1958.GrapheAssocieOuvert = true;
                         break;
                     case 5:
                         // The isotherm band is CursIsoRef ± CursIsoWidth, drawn in opaque white.
@@ -1019,11 +1019,11 @@ namespace WeldaTix.Model.Images
                         maxVisible = true;
                         break;
                     case 2:
-                        PointModel point2 = new PointModel();
-                        point2.Point = new Point(chunkData.CursX, chunkData.CursY);
-                        point2.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        point2.ImageIR = this;
-                        formes.Add(point2);
+                        PointModel pointCurseur = new PointModel();
+                        pointCurseur.Point = new Point(chunkData.CursX, chunkData.CursY);
+                        pointCurseur.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        pointCurseur.ImageIR = this;
+                        formes.Add(pointCurseur);
                         break;
                     case 3:
                         RectangleModel rectangle = new RectangleModel();
@@ -1036,17 +1036,17 @@ namespace WeldaTix.Model.Images
                         formes.Add(rectangle);
                         break;
                     case 4:
-                        PolylineModel polyline2 = new PolylineModel();
-                        polyline2.PolylinePoints.Add(new Point(0, chunkData.CursY));
-                        polyline2.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
-                        polyline2.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
-                        polyline2.ImageIR = this;
+                        PolylineModel ligneCurseur = new PolylineModel();
+                        ligneCurseur.PolylinePoints.Add(new Point(0, chunkData.CursY));
+                        ligneCurseur.PolylinePoints.Add(new Point(chunkImgc.Largeur, chunkData.CursY));
+                        ligneCurseur.GrandeursPhysiquesActuelles = new GrandeursPhysiques(grandeursPhysiquesActuelles);
+                        ligneCurseur.ImageIR = this;
 
-                        polyline2.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY), 
+                        ligneCurseur.Verniers.Add(new VernierModel(Mesures.GetPourcentageVernierByPoint(new Point(0, chunkData.CursY), 
                                                                             new Point(chunkImgc.Largeur, chunkData.CursY), 
                                                                             new Point(chunkData.CursX, chunkData.CursY))));
-                        formes.Add(polyline2);
-                        polyline2.GrapheAssocieOuvert = true;
+                        formes.Add(ligneCurseur);
+                        ligneCurseur.GrapheAssocieOuvert = true;
                         break;
                     case 5:
                         isothermeMax = chunkData.CursIsoRef + chunkData.CursIsoWidth;
@@ -1205,8 +1205,8 @@ namespace WeldaTix.Model.Images
             #region TEMPERATURES
             // The statistics come from the displayed array, so shape temperatures count. The array
             // must hold at least one element.
-            tempMax = (float)temperaturesAffiches[0, 0];
-            tempMin = (float)temperaturesAffiches[0, 0];
+            tempMax = temperaturesAffiches[0, 0];
+            tempMin = temperaturesAffiches[0, 0];
             tempMoy = 0;
             for (int i = 0; i < temperaturesAffiches.GetLength(0); ++i)
             {
@@ -1217,7 +1217,7 @@ namespace WeldaTix.Model.Images
                     if (tempMax < temperaturesAffiches[i, j])
                     {
                         #region TEM MAX
-                        tempMax = (float)temperaturesAffiches[i, j];
+                        tempMax = temperaturesAffiches[i, j];
                         tempMaxPoint.X = j;
                         tempMaxPoint.Y = i;
                         #endregion
@@ -1225,7 +1225,7 @@ namespace WeldaTix.Model.Images
                     if (tempMin > temperaturesAffiches[i, j])
                     {
                         #region TEM MIN
-                        tempMin = (float)temperaturesAffiches[i, j];
+                        tempMin = temperaturesAffiches[i, j];
                         tempMinPoint.X = j;
                         tempMinPoint.Y = i;
                         #endregion
@@ -1265,8 +1265,8 @@ namespace WeldaTix.Model.Images
             // Shifts each value by the difference from the previous correction, so corrections do
             // not accumulate. Example: going from 2 to 5 adds 3 to every pixel. tempCorrection is
             // only updated at the end, after every use of the old value.
-            tempMax = (float)temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
-            tempMin = (float)temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
+            tempMax = temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
+            tempMin = temperaturesActuelles[0, 0] - tempCorrection + newCorrection;
             tempMoy = 0;
             for (int i = 0; i < temperaturesActuelles.GetLength(0); ++i)
             {
@@ -1280,13 +1280,13 @@ namespace WeldaTix.Model.Images
                     #region NOUVELLE TEST TEMPERATURE MAX ET MIN:
                     if (tempMax < temperaturesActuelles[i, j])
                     {
-                        tempMax = (float)temperaturesActuelles[i, j];
+                        tempMax = temperaturesActuelles[i, j];
                         tempMaxPoint.X = j;
                         tempMaxPoint.Y = i;
                     }
                     if (tempMin > temperaturesActuelles[i, j])
                     {
-                        tempMin = (float)temperaturesActuelles[i, j];
+                        tempMin = temperaturesActuelles[i, j];
                         tempMinPoint.X = j;
                         tempMinPoint.Y = i;
                     }
@@ -1312,8 +1312,8 @@ namespace WeldaTix.Model.Images
 
             #region CALCUL MAXIMUM ET MINIMUM POUR AFFICHAGE
             // The palette bounds are reset to the full new range.
-            ajustementMin = (float)tempMin;
-            ajustementMax = (float)tempMax;
+            ajustementMin = tempMin;
+            ajustementMax = tempMax;
             #endregion
 
             this.tempCorrection = newCorrection;

@@ -127,10 +127,10 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float ajustMax = _ajustementMax;
-                float _marche = 0f;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref ajustMax,
-                    ref _marche);
-                return _marche;
+                    ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -139,11 +139,11 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float ajustMin = _ajustementMin;
-                float _marche = 0f;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref ajustMin,
-                    ref _marche);
+                    ref temperatureAffichee);
 
-                return _marche;
+                return temperatureAffichee;
             }
         }
 
@@ -167,11 +167,11 @@ namespace WeldaTix.Model.Video {
         {
             get
             {
-                float _isothermeMin = (float)_paletteInformations.isothermeMin.Value;
-                float _marche = 0f;
+                float _isothermeMin = _paletteInformations.isothermeMin.Value;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref _isothermeMin,
-                    ref _marche);
-                return _marche;
+                    ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -179,11 +179,11 @@ namespace WeldaTix.Model.Video {
         {
             get
             {
-                float _isothermeMax = (float)_paletteInformations.isothermeMax.Value;
-                float _marche = 0f;
+                float _isothermeMax = _paletteInformations.isothermeMax.Value;
+                float temperatureAffichee = 0f;
                 GrandeursPhysiques.CalculerValeurTemperature1958(GrandeursPhysiquesActuelles, ref _isothermeMax,
-                    ref _marche);
-                return _marche;
+                    ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -221,9 +221,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float _tempMin = TempMinVideo;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMin, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMin, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -232,9 +232,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float _tempMax = TempMaxVideo;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMax, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref _tempMax, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -245,9 +245,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float borneInf = BorneInfPalette;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneInf, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneInf, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
         public float BorneSupPaletteAffiche
@@ -255,9 +255,9 @@ namespace WeldaTix.Model.Video {
             get
             {
                 float borneSup = BorneSupPalette;
-                float _marche = 0f;
-                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneSup, ref _marche);
-                return _marche;
+                float temperatureAffichee = 0f;
+                GrandeursPhysiques.CalculerValeurTemperature1958(_grandeursPhysiquesActuelles, ref borneSup, ref temperatureAffichee);
+                return temperatureAffichee;
             }
         }
 
@@ -524,7 +524,6 @@ namespace WeldaTix.Model.Video {
             List<int> lNumImgToPick = new List<int>();
 
             int numImage, tmpNumImage, nbImgToFill;
-            int numImgToPick = 0;
             int tmpNumImgToPick = 0;
 
             long posEnd = _headerSize;
@@ -532,7 +531,6 @@ namespace WeldaTix.Model.Video {
 
             lNumImgToPick.Add(0);
             numImage = ParserNumImage(_fsVideo, posEnd);
-            numImgToPick++;
             tmpNumImgToPick++;
             posEnd += _imageSize;
 
@@ -544,14 +542,12 @@ namespace WeldaTix.Model.Video {
                     nbImgToFill = tmpNumImage - numImage - 1;
                     for (int j = 0; j < nbImgToFill; j++) {
                         lNumImgToPick.Add(tmpNumImgToPick);
-                        numImgToPick++;
                     }
                 }
 
                 lNumImgToPick.Add(tmpNumImgToPick);
                 numImage = tmpNumImage;
                 posEnd += _imageSize;
-                numImgToPick++;
                 tmpNumImgToPick++;
             }
 

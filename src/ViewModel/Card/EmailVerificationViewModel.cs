@@ -210,7 +210,7 @@ namespace WeldaTix.ViewModel.Card
             {
                 // On failure the flow stays on this screen with the error shown; the card is not
                 // activated.
-                HandleErrorAsync(result.Message); 
+                HandleError(result.Message); 
             }
             else
             {
@@ -223,12 +223,20 @@ namespace WeldaTix.ViewModel.Card
                 
                 // The card must become active before advancing, since the next screen reads the
                 // active card.
-                await SetActiveCard();
+                try
+                {
+                    await SetActiveCard();
+                }
+                catch (Exception ex)
+                {
+                    HandleError(ex.Message);
+                    return;
+                }
                 GoToNextStep();
             }
         }
 
-        private void HandleErrorAsync(string message)
+        private void HandleError(string message)
         {
             IsCodeValid = false;
             Error = message ?? somethingWrongTryLater;

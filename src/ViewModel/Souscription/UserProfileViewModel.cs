@@ -608,9 +608,14 @@ namespace WeldaTix.ViewModel.Souscription
         }
         private async Task SendOtpAndShowVerificationAsync()
         {
-            // If sending fails, the popup still opens, with Error set and verificationId keeping
-            // its earlier value.
+            // If sending fails, the error is shown and the popup does not open.
+            verificationId = null;
             await SendOTPAsync();
+            if (string.IsNullOrEmpty(verificationId))
+            {
+                ShowError(Error);
+                return;
+            }
             OpenEmailVerificationPopup();
         }
         private void OpenEmailVerificationPopup()
@@ -701,7 +706,7 @@ namespace WeldaTix.ViewModel.Souscription
 
             if (!response.IsSuccess)
             {
-                HandleErrorAsync(response.Message);
+                HandleError(response.Message);
                 return;
             }
             // On success the response message is taken as the verification id passed on to the
@@ -718,7 +723,7 @@ namespace WeldaTix.ViewModel.Souscription
                 Culture = culture
             };
         }
-        private void HandleErrorAsync( string message)
+        private void HandleError( string message)
         {
             IsCodeValid = false;
             // A null message falls back to the generic text; unlike ShowError, an empty message is

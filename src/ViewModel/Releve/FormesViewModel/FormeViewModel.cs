@@ -558,7 +558,6 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                     // Reading this property rebuilds the charts before the first plot model is
                     // returned.
                     MAJGraphe(false);
-                    PlotModel temperature_cible = new PlotModel();
                     PlotModel plotHisto = ModelGraphiqueForme[0];
                     Liste_de_plotmodel.Add(plotHisto);
                 }
@@ -578,7 +577,6 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 if (modelGraphiqueRapport != null)
                 {
                     MAJGraphe(false);
-                    PlotModel temperature_cible = new PlotModel();
                     PlotModel plotHisto = ModelGraphiqueFormeRapport[0];
                     Liste_de_plotmodel.Add(plotHisto);
                 }
@@ -1068,7 +1066,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 }
             }
 
-            else
+            else if (videoIRVM != null)
             {
                 // For video, the export is a time series, not a point list: one "frame
                 // index;temperature;" line per value in TemperatureGraphique. ListePoint only
@@ -1157,7 +1155,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
 
         public virtual void CreateFormeDownStreaming(MouseButtonEventArgs e, FormesTypes typeForme)
         {
-            this.VideoIRVM.FormeCanvasViewModel.UnSelectAll();
+            this.StreamingPlayerVM.FormeCanvasViewModel.UnSelectAll();
         }
 
 
@@ -1318,7 +1316,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
         {
             // Surfaces produce histograms for images and a distribution for video or streams.
             // Polylines always produce a temperature distribution.
-            if ((this as SurfaceViewModel) is SurfaceViewModel surface)
+            if (this is SurfaceViewModel surface)
             {
                 if (modelGraphiqueForme != null && ImageIR != null)
                 {
@@ -1342,7 +1340,7 @@ namespace WeldaTix.ViewModel.Releve.FormesViewModel
                 }
             }
 
-            else if ((this as PolylineViewModel) is PolylineViewModel polyligne)
+            else if (this is PolylineViewModel polyligne)
             {
                 if (modelGraphiqueForme != null)
                 {

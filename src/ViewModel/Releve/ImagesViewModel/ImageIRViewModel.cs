@@ -618,6 +618,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             if (plotDistributionTemperature != null && (e.PropertyName == "TempMin" || e.PropertyName == "TempMax"))
             {
                 GenererPlotDistributionTemperature();
+                OnPropertyChanged("PlotDistributionTemperature");
             }
         }
 
@@ -693,7 +694,7 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         private void GenererPlotDistributionTemperature_Donnees()
         {
             this.plotDistributionTemperature[0].Series.Clear();
-            BarSeries plotDistributionTemperature = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
+            BarSeries serieBarres = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
             List<BarItem> data = new List<BarItem>();
 
             for (int i = 0; i < nbBars; i++)
@@ -737,10 +738,10 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
                 // 100 whatever the image size. Value is a double, so the division is not
                 // truncated.
                 bi.Value = (bi.Value / nb_data) * 100;
-                plotDistributionTemperature.Items.Add(bi);
+                serieBarres.Items.Add(bi);
                 j++;
             }
-            this.plotDistributionTemperature[0].Series.Add(plotDistributionTemperature);
+            this.plotDistributionTemperature[0].Series.Add(serieBarres);
         }
         private void GenererPlotDistributionTemperature_Annotations()
         {
@@ -860,16 +861,16 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             // and only the colours follow the palette, bounds and isotherm settings.
             List<BarItem> data = new List<BarItem>(((BarSeries)this.plotDistributionTemperature[0].Series[0]).Items);
             this.plotDistributionTemperature[0].Series.RemoveAt(0);
-            BarSeries plotDistributionTemperature = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
+            BarSeries serieBarres = new BarSeries { XAxisKey = "Data", YAxisKey = "Temp" };
             int j = 0;
             foreach (BarItem bi in data)
             {
                 float tempMoyPlace = ((TempMax - TempMin) / nbBars) * (j + 0.5f) + TempMin;
                 bi.Color = Palette.ConvertCouleurToOxyColor(Palettes.CouleurTemperaturePalette(TempMin, TempMax, BorneInfPalette, BorneSupPalette, tempMoyPlace, NumeroPalette, IsothermeMin, IsothermeMax, IsothermeOpacity, IsothermeColor));
-                plotDistributionTemperature.Items.Add(bi);
+                serieBarres.Items.Add(bi);
                 j++;
             }
-            this.plotDistributionTemperature[0].Series.Add(plotDistributionTemperature);
+            this.plotDistributionTemperature[0].Series.Add(serieBarres);
             this.plotDistributionTemperature[0].InvalidatePlot(true);
         }
 
@@ -901,9 +902,8 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         private Boolean CanDoBornesPaletteAutomatiques()
         {
             // The command is enabled only while the histogram holds both lines and at least one is
-            // off its extreme bar; this reads plotDistributionTemperature[0], so the plot must
-            // have been generated first.
-            if (this.plotDistributionTemperature[0].Annotations.Count == 2)
+            // off its extreme bar; it stays disabled until the plot has been generated.
+            if (this.plotDistributionTemperature != null && this.plotDistributionTemperature[0].Annotations.Count == 2)
             {
                 var lineAnnotationMax = this.plotDistributionTemperature[0].Annotations[1] as LineAnnotation;
                 var lineAnnotationMin = this.plotDistributionTemperature[0].Annotations[0] as LineAnnotation;
@@ -978,7 +978,6 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
 
         private void DoLecteurAudio()
         {
-            String extension = System.IO.Path.GetExtension(Uri.LocalPath);
             // The audio only plays when the image file reports a voice note and the .wav file
             // exists; otherwise the command does nothing.
             if (ImageIR.ImageIRFileHasWaveFile(this.Uri) && System.IO.File.Exists(wavPath))
@@ -1111,8 +1110,8 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
         {
             formeCanvasViewModel.FormeCanvas.UpdateLayout();
             formeCanvasViewModel.UnSelectAll();
-            double w = TemperaturesActuelles.GetLength(0);
-            double h = TemperaturesActuelles.GetLength(1);
+            double h = TemperaturesActuelles.GetLength(0);
+            double w = TemperaturesActuelles.GetLength(1);
             double heightMargin = ((FenetreReleveView)this.MdiChild.Content).GridImageFormes.RenderSize.Height;
             double widthMargin = ((FenetreReleveView)this.MdiChild.Content).GridImageFormes.RenderSize.Width;
             // A zero render size, for example before layout, is replaced by 1 to avoid dividing by
@@ -1127,13 +1126,13 @@ namespace WeldaTix.ViewModel.Releve.ImagesViewModel
             }
             // The scale is the temperature array size over the rendered size, multiplied by 5 so
             // the report snapshot has more pixels than the image itself.
-            double screenshotResolutionScaleWidth = w / heightMargin;
-            double screenshotResolutionScaleHeight = h / widthMargin;
+            double screenshotResolutionScaleHeight = h / heightMargin;
+            double screenshotResolutionScaleWidth = w / widthMargin;
             screenshotResolutionScaleWidth = screenshotResolutionScaleWidth * 5;
             screenshotResolutionScaleHeight = screenshotResolutionScaleHeight * 5;
             // Clearing the refresh flag afterwards marks the snapshot as up to date; every setter
             // that changes the look of the image sets it again.
-            ScreenshotImageFormes = Screenshot.SnapShotToBitmap(((FenetreReleveView)this.MdiChild.Content).GridImageFormes, screenshotResolutionScaleHeight, screenshotResolutionScaleWidth);
+            ScreenshotImageFormes = Screenshot.SnapShotToBitmap(((FenetreReleveView)this.MdiChild.Content).GridImageFormes, screenshotResolutionScaleWidth, screenshotResolutionScaleHeight);
             ScreenshotImageFormesRefresh = false;
         }
 

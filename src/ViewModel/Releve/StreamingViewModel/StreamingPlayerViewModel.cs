@@ -167,8 +167,8 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             {
                 // Green below 100 ms with no image error, orange below 500 ms with fewer than 3
                 // errors, red otherwise.
-                if (_timeToDoneImg < 100 && _streamingClient.NbErrorImage == 0) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_green.png")); }
-                else if (_timeToDoneImg < 500 && _streamingClient.NbErrorImage < 3) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_orange.png")); }
+                if (_timeToDoneImg < ORANGE_LEVEL_CADENCE && _streamingClient.NbErrorImage == 0) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_green.png")); }
+                else if (_timeToDoneImg < RED_LEVEL_CADENCE && _streamingClient.NbErrorImage < 3) { return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_orange.png")); }
                 return new BitmapImage(new Uri("pack://application:,,,/CAmReport;component/Ressources/Icones/wifi_service_red.png"));
             } 
         }
@@ -530,10 +530,13 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             _streamingPlayerView.IpAddr3.IsEnabled = false;
             _streamingPlayerView.IpAddr4.IsEnabled = false;
 
+            bool fluxOuvert = false;
+            int tentatives = 0;
             try
             {
 
                 _streamingClient.OpenFlux();
+                fluxOuvert = true;
                 ShowPaletteVideo();
                 // Polls every 250 ms until a first image arrives; a failed fetch raises
                 // _timeoutScore, so six failures (about 1.5 s plus fetch time) end the attempt
@@ -542,7 +545,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
                 {
                     GetNextImageFromCamera();
                     System.Threading.Thread.Sleep(250);
-                    if (_timeoutScore > 5)
+                    if (_timeoutScore > 5 || ++tentatives > 5)
                     {
                         // Throw l'exeption
                         throw new Exception(MainViewModel.RmReleve.GetString("ConnexionPerdueAvecLaCamera"));
@@ -552,6 +555,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             {
                 // Any failure, including the loop's own timeout exception, goes through the normal
                 // disconnect path so the IP fields become editable again.
+                if (fluxOuvert) { _streamingClient.CloseFlux(); }
                 DoDisconnectCamera();
                 MessageBox.Show(e.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
                 _isConnectingDisconnecting = true;
@@ -693,23 +697,23 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
         public void CalculCoordonnees(object sender, MouseEventArgs e)
         {
             // Mettre dans la position actuelle de l'image la température actuelle
-            int index1, index2;
-            index1 = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).X;
-            index2 = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).Y;
+            int positionX, positionY;
+            positionX = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).X;
+            positionY = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).Y;
 
             var tempConvert = new TemperatureConverter();
 
             // Chargement du pointeur et des couleurs
-            if (index2 < _streamingClient.LastImage.HeaderImg.NbLine && index1 < _streamingClient.LastImage.HeaderImg.NbCol && index1 >= 0 && index2 >= 0)
+            if (positionY < _streamingClient.LastImage.HeaderImg.NbLine && positionX < _streamingClient.LastImage.HeaderImg.NbCol && positionX >= 0 && positionY >= 0)
             {
-                if (index2 < _streamingClient.LastImage.Donnees.GetLength(0) && index1 < _streamingClient.LastImage.Donnees.GetLength(1))
+                if (positionY < _streamingClient.LastImage.Donnees.GetLength(0) && positionX < _streamingClient.LastImage.Donnees.GetLength(1))
                 {
                     float valeurRetournee = 0;
                     // Donnees is indexed [line, column], hence [Y, X]; the raw value goes through
                     // the same 1958 conversion as the min/max display.
-                    GrandeursPhysiques.CalculerValeurTemperature1958(_streamingClient.GrandeursPhysiquesActuelles, ref _streamingClient.LastImage.Donnees[index2, index1], ref valeurRetournee);
+                    GrandeursPhysiques.CalculerValeurTemperature1958(_streamingClient.GrandeursPhysiquesActuelles, ref _streamingClient.LastImage.Donnees[positionY, positionX], ref valeurRetournee);
                     // Example: cursor at X=12, Y=40 gives text like "23.50 [12, 40] ".
-                    Pointeur = $"{tempConvert.Convert(valeurRetournee, null, 2, System.Globalization.CultureInfo.InvariantCulture)}" + " [" + index1 + ", " + index2 + "] ";
+                    Pointeur = $"{tempConvert.Convert(valeurRetournee, null, 2, System.Globalization.CultureInfo.InvariantCulture)}" + " [" + positionX + ", " + positionY + "] ";
                 }
                 else
                 {
@@ -745,7 +749,7 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
                 {
                     // A failed fetch adds 40 to the quality score (35 + 5) and counts one more
                     // consecutive timeout.
-                    _qualityFluxScore += RED_LEVEL_CONNECTION + (int)Math.Round(5.0);
+                    _qualityFluxScore += RED_LEVEL_CONNECTION + 5;
                     _timeoutScore += 1;
                 }
                 else
@@ -785,13 +789,13 @@ namespace WeldaTix.ViewModel.Releve.StreamingViewModel
             catch (SocketException)
             {
                 // A socket error counts exactly like a failed fetch: +40 and one more timeout.
-                _qualityFluxScore += RED_LEVEL_CONNECTION + (int)Math.Round(5.0);
+                _qualityFluxScore += RED_LEVEL_CONNECTION + 5;
                 _timeoutScore += 1;
             }
             catch (Exception)
             {
                 // Other errors only add 5 and do not count as timeouts.
-                _qualityFluxScore += (int)Math.Round(5.0);
+                _qualityFluxScore += 5;
             }
 
             //*** Vérification connexion ***//

@@ -324,6 +324,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
                     AffichageImageVideo();
                     DisplayMinMaxPoint();
                     ShowPaletteVideo();
+                    _currentImageTotale++;
                     // A full ImageVideoIR is allocated on every seek, so a collection is forced to
                     // release the previous frame buffers quickly.
                     GC.Collect();
@@ -994,7 +995,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
                 {
                     // Walks back over the slots of the current file frame and any repeated gap
                     // slots until it reaches the first slot of the preceding distinct frame.
-                    int trouBlanc = _videoIR.NumImgToPick[_currentImageTotale] - 1;
+                    int trouBlanc = _videoIR.NumImgToPick[_currentImageTotale + 1] - 1;
                     bool end = false;
                     while (!end && _currentImageTotale > 0)
                     {
@@ -1085,7 +1086,6 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         private void DoLecteurAudio()
         {
 
-            Path.GetExtension(Uri.LocalPath);
             if (VideoIR.VideoIRFileHasWaveFile(Uri) && File.Exists(_wavPath))
             {
                 if (_audioPlayer == null)
@@ -1138,7 +1138,6 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         }
         public bool CanDoLecteurAudio()
         {
-            Path.GetExtension(Uri.LocalPath);
             if (VideoIR.VideoIRFileHasWaveFile(Uri))
             {
                 if (File.Exists(_wavPath))
@@ -1184,15 +1183,15 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
         {
             int posX = (int)Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).X;
             int posY = (int) Mouse.GetPosition(_formeCanvasViewModel.FormeCanvas).Y;
-            var tempConvertver = new TemperatureConverter();
+            var temperatureConverter = new TemperatureConverter();
             if (posY < _videoIR.ImagesVideoIR.Height && posX < _videoIR.ImagesVideoIR.Width && posX >= 0 && posY >= 0)
             {
-                float tempConvert = 0;
+                float temperatureConvertie = 0;
                 // The pixel is read from TemperaturesAffiches with rows indexed by Y and columns
                 // by X, so the bounds check tests Y against Height and X against Width; swapping
                 // them would throw on non-square images.
-                GrandeursPhysiques.CalculerValeurTemperature1958(_videoIR.GrandeursPhysiquesActuelles,ref _videoIR.ImagesVideoIR.TemperaturesAffiches[posY, posX], ref tempConvert);
-                Pointeur = $"{tempConvertver.Convert(tempConvert, null, 2, CultureInfo.InvariantCulture)?.ToString()} [{posX.ToString()}, {posY.ToString()}] ";
+                GrandeursPhysiques.CalculerValeurTemperature1958(_videoIR.GrandeursPhysiquesActuelles,ref _videoIR.ImagesVideoIR.TemperaturesAffiches[posY, posX], ref temperatureConvertie);
+                Pointeur = $"{temperatureConverter.Convert(temperatureConvertie, null, 2, CultureInfo.InvariantCulture)?.ToString()} [{posX.ToString()}, {posY.ToString()}] ";
             }
             else { Pointeur = ""; }
         }
@@ -1242,7 +1241,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
             VideoIR.Formes.Remove(formeVM.FormeModel);
             foreach (InspectionViewModel inspectionVM in MainViewModel.RapViewModel.ListeInspectionViewModel)
             {
-                if (inspectionVM.ImageIRViewModel == formeVM.ImageIR) { inspectionVM.Graphes.Remove((FormeViewModel)formeVM); }
+                if (inspectionVM.ImageIRViewModel == formeVM.ImageIR) { inspectionVM.Graphes.Remove(formeVM); }
             }
         }
 
@@ -1303,7 +1302,7 @@ namespace WeldaTix.ViewModel.Releve.VideoViewModel
             _videoPlayerView.TempMaxVideoIR.Text = GetTempMaxImage;
             _videoPlayerView.TempMinVideoIR.Text = GetTempMinImage;
             // Read only for its side effect of updating TempMoy; the text itself is unused.
-            string GetTempMoy = GetTempMoyImage;
+            _ = GetTempMoyImage;
             if (ListeFormeViewModel != null)
             {
                 for (int i = 0; i < ListeFormeViewModel.Count; i++)
