@@ -446,8 +446,8 @@ namespace WeldaTix.ViewModel
 
                 bool utiliseeDansRapport = false;
 
-                // The loop does not stop at the first match; utiliseeDansRapport ends true if any inspection
-                // of the report points to this very window instance.
+                // The loop does not stop at the first match; utiliseeDansRapport ends true if any
+                // inspection of the report points to this very window instance.
                 foreach (InspectionViewModel inspection in mainViewModel.RapViewModel.ListeInspectionViewModel)
                 {
                     if (inspection.ImageIRViewModel == fenetre)
