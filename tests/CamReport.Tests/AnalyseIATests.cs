@@ -79,6 +79,8 @@ namespace CamReport.Tests
 
             popup.AnalysisResult = Resultat("obs");
             popup.IsInitialized = true;
+            popup.IsBusy = true;
+            Assert.True(popup.IsReadOnly);
             popup.IsBusy = false;
             Assert.False(popup.AssessmentWasUpdated);
             Assert.False(popup.IsAdjusted);

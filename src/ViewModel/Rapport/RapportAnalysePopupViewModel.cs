@@ -166,7 +166,7 @@ namespace WeldaTix.ViewModel.Rapport
 
 
         public bool IsNotBusy => !IsBusy;
-        public bool IsReadOnly => IsNotBusy && !IsEditing;
+        public bool IsReadOnly => IsBusy || !IsEditing;
         public bool IsEnabled => !IsReadOnly;
         /// <summary>
         /// An analysis counts as existing only when LastCharge is zero and nothing is loading.
