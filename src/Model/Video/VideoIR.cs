@@ -357,6 +357,8 @@ namespace WeldaTix.Model.Video {
             CalculerMinMaxTabs();
             _ajustementMax = _tempMaxVideo;
             _ajustementMin = _tempMinVideo;
+            _paletteInformations.isothermeMax = _tempMaxVideo;
+            _paletteInformations.isothermeMin = _tempMinVideo;
 
             RemplirTableauNumImgToPick();
             _imageNbAvecTrou = _numImgToPick.Length;
