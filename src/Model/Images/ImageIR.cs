@@ -550,6 +550,9 @@ namespace WeldaTix.Model.Images
             {
                 origin = ParserFichierPNG(uri);
             }
+            // Only the parsers above show the dialog texts, so the static event lets the image go
+            // once they have run.
+            CultureManager.UICultureChanged -= OnLanguageChanged;
 
             RemplirFichierIR();
 
@@ -588,7 +591,8 @@ namespace WeldaTix.Model.Images
         }
 
         /// <summary>
-        /// Subscribed in the constructor so that the dialog texts follow the UI language.
+        /// Subscribed while the constructor parses the file, so that the dialog texts follow the UI
+        /// language.
         /// </summary>
         private void OnLanguageChanged(object sender, EventArgs e)
         {
